@@ -1,0 +1,9 @@
+using System;
+
+namespace Member.MemberModel
+{
+    public class MemberActivity
+    {
+        public int ActivityID { get; set; }
+    }
+}

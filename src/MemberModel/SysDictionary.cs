@@ -1,0 +1,8 @@
+using System;
+
+namespace Member.MemberModel
+{
+    public class SysDictionary
+    {
+    }
+}
