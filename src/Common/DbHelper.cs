@@ -2,6 +2,7 @@ using System;
 using System.Configuration;
 using System.Data;
 using System.Data.Common;
+using System.Reflection;
 
 namespace Member.Common
 {
@@ -93,6 +94,27 @@ namespace Member.Common
             DbCommand cmd = CreateCommand(storedProcName, parameters);
             cmd.CommandType = CommandType.StoredProcedure;
             return Fill(cmd, tableName);
+        }
+
+        /// <summary>
+        /// 查询第一行，按列名填入实体的同名属性；无记录时返回 null
+        /// </summary>
+        public static T GetModel<T>(string sql, params IDataParameter[] parameters) where T : class, new()
+        {
+            DataTable dt = Query(sql, parameters).Tables[0];
+            if (dt.Rows.Count == 0)
+                return null;
+            T model = new T();
+            foreach (PropertyInfo p in typeof(T).GetProperties())
+            {
+                if (dt.Columns.Contains(p.Name) && dt.Rows[0][p.Name] != DBNull.Value)
+                {
+                    object value = dt.Rows[0][p.Name];
+                    Type type = Nullable.GetUnderlyingType(p.PropertyType) ?? p.PropertyType;
+                    p.SetValue(model, type == typeof(Guid) ? new Guid(value.ToString()) : Convert.ChangeType(value, type));
+                }
+            }
+            return model;
         }
     }
 }

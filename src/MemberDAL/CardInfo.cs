@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Data;
 using System.Text;
+using Member.Common;
 
 namespace Member.MemberDAL
 {
@@ -138,9 +139,13 @@ namespace Member.MemberDAL
             throw new NotImplementedException();
         }
 
+        /// <summary>
+        /// 执行查询设置值的语句，返回值文本（无该设置时为空串）
+        /// </summary>
         public string MustApplicationForm(string strSql)
         {
-            throw new NotImplementedException();
+            object obj = DbHelper.ExecuteScalar(strSql);
+            return obj == null ? string.Empty : obj.ToString().Trim();
         }
 
         public int ReUesCard(string cardno, bool isLoss, string why)

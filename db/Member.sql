@@ -1,0 +1,1134 @@
+-- 会员管理系统数据库（Microsoft SQL Server）：表、视图、参考数据
+-- 在空数据库上运行一次；批之间以 GO 分隔
+
+-- 门店（分店）
+CREATE TABLE Organization (
+    OrganizationID int identity(1,1) PRIMARY KEY,
+    OrganizationName nvarchar(100) NOT NULL,
+    Address nvarchar(200),
+    Telephone varchar(50)
+)
+GO
+
+-- 客户（会员）资料，state=1 为有效
+CREATE TABLE Member (
+    MemberID int identity(1,1) PRIMARY KEY,
+    FirstName nvarchar(50) NOT NULL,
+    LastName nvarchar(50) NOT NULL DEFAULT(''),
+    NickName nvarchar(50),
+    Sex nvarchar(10),
+    BirthDate datetime,
+    IDCard varchar(50),
+    CustomerType nvarchar(50),
+    Mobile varchar(50),
+    Mobile2 varchar(50),
+    WorkTel varchar(50),
+    HomeTel varchar(50),
+    LinkManTel varchar(50),
+    LinkManMobile varchar(50),
+    Fax varchar(50),
+    Email varchar(100),
+    QQ varchar(50),
+    Province nvarchar(50),
+    City nvarchar(50),
+    Address nvarchar(200),
+    PostCode varchar(20),
+    Photo nvarchar(200),
+    CarVinNo varchar(50),
+    Password varchar(100),
+    Remark nvarchar(500),
+    OID int NOT NULL,
+    state int NOT NULL DEFAULT(1),
+    Creator varchar(50),
+    CreateDate datetime NOT NULL DEFAULT(getdate())
+)
+GO
+
+-- 客户车辆
+CREATE TABLE CarInfo (
+    CarID uniqueidentifier NOT NULL PRIMARY KEY DEFAULT(newid()),
+    MemberID int NOT NULL,
+    CarNo nvarchar(20),
+    CarVinNo varchar(50),
+    InsureType nvarchar(200),
+    CarTakeDate datetime,
+    LastCourse decimal(18,2),
+    LastMaintenanceDate1 datetime,
+    LastMaintenance1 decimal(18,2),
+    LastMaintenanceDate2 datetime,
+    LastMaintenance2 decimal(18,2),
+    LastMaintenanceDate3 datetime,
+    LastMaintenance3 decimal(18,2),
+    NextMaintenanceDate datetime,
+    NextMaintenance decimal(18,2),
+    CarInsureOverdue datetime,
+    AnnualDate datetime,
+    Warranty datetime,
+    WarrantyCourse decimal(18,2)
+)
+GO
+
+-- 保养记录
+CREATE TABLE MaintenanceRecord (
+    ID uniqueidentifier NOT NULL PRIMARY KEY,
+    MemberID int NOT NULL,
+    MaintenanceDate datetime,
+    Maintenance decimal(18,2),
+    LastMaintenanceDate1 datetime,
+    LastMaintenance1 decimal(18,2),
+    LastMaintenanceDate2 datetime,
+    LastMaintenance2 decimal(18,2),
+    CreateDate datetime DEFAULT(getdate()),
+    Creator varchar(50)
+)
+GO
+
+-- 民族组（按车龄分组的日均里程）
+CREATE TABLE EthnicGroup (
+    ID int identity(1,1) PRIMARY KEY,
+    EthnicGroupName nvarchar(50),
+    MinMonth int NOT NULL,
+    MaxMonth int NOT NULL,
+    Average decimal(18,2) NOT NULL
+)
+GO
+
+-- 会员卡类型（卡类型名称、卡级别、有效期、年费、升级条件）
+CREATE TABLE CardType (
+    TypeCode int identity(1,1) PRIMARY KEY,
+    CardTypeName nvarchar(50) NOT NULL,
+    CardLevel nvarchar(50),
+    PeriodOfValidity int,
+    POVUnit nvarchar(10),
+    YearFee money NOT NULL DEFAULT(0),
+    DiscountYearFee int NOT NULL DEFAULT(0),
+    UpBalanceIntegral decimal(18,2) NOT NULL DEFAULT(0),
+    UpTotalConsume money NOT NULL DEFAULT(0),
+    UpSumIntegral decimal(18,2) NOT NULL DEFAULT(0),
+    UpOnceConsume money NOT NULL DEFAULT(0),
+    UpDeductIntegral decimal(18,2) NOT NULL DEFAULT(0),
+    Remark nvarchar(200)
+)
+GO
+
+-- 会员卡（余额、赠送金、积分、状态）
+CREATE TABLE CardInfo (
+    CardNo varchar(50) NOT NULL PRIMARY KEY,
+    MemberID int NOT NULL,
+    CardTypeCode int NOT NULL,
+    OID int NOT NULL,
+    SaleMan nvarchar(50),
+    IniIntegral decimal(18,2) NOT NULL DEFAULT(0),
+    SumIntegral decimal(18,2) NOT NULL DEFAULT(0),
+    BalanceIntegral decimal(18,2) NOT NULL DEFAULT(0),
+    SumInMoney money NOT NULL DEFAULT(0),
+    BalanceMoney money NOT NULL DEFAULT(0),
+    SumGiven money NOT NULL DEFAULT(0),
+    BalanceGiven money NOT NULL DEFAULT(0),
+    TotalConsume money NOT NULL DEFAULT(0),
+    ConsumeTimes int NOT NULL DEFAULT(0),
+    IsLoss bit NOT NULL DEFAULT(0),
+    IsPause bit NOT NULL DEFAULT(0),
+    IsUntread bit NOT NULL DEFAULT(0),
+    IssueDate datetime NOT NULL DEFAULT(getdate()),
+    EndDate datetime,
+    DateOfPayment datetime,
+    Remark nvarchar(500) NOT NULL DEFAULT(''),
+    Creator varchar(50)
+)
+GO
+
+-- 主卡与附属卡
+CREATE TABLE CardInfoJoin (
+    MainCard varchar(50) NOT NULL,
+    JoinCard varchar(50) NOT NULL,
+    CreateDate datetime DEFAULT(getdate()),
+    Creator varchar(50)
+)
+GO
+
+-- 卡号库（预制卡号与加密卡号）
+CREATE TABLE CardNoList (
+    ID int identity(1,1) PRIMARY KEY,
+    CardNo varchar(50) NOT NULL,
+    DecryptionCardNo varchar(50),
+    ICCardID varchar(50),
+    IsPublish bit NOT NULL DEFAULT(0),
+    IsLock bit DEFAULT(0)
+)
+GO
+
+-- 介绍人记录
+CREATE TABLE CardIntro (
+    ID int identity(1,1) PRIMARY KEY,
+    IntroName nvarchar(50),
+    IntroCard varchar(50),
+    ReIntroCard varchar(50) NOT NULL,
+    IsAdd bit NOT NULL DEFAULT(0),
+    Integral decimal(18,2) NOT NULL DEFAULT(0),
+    CreateDate datetime DEFAULT(getdate()),
+    Creator varchar(50),
+    OID int
+)
+GO
+
+-- 充值记录
+CREATE TABLE CardInMoney (
+    ID int identity(1,1) PRIMARY KEY,
+    CardNo varchar(50) NOT NULL,
+    InType nvarchar(20),
+    InMoney money NOT NULL DEFAULT(0),
+    Given money NOT NULL DEFAULT(0),
+    ProposalID int,
+    IsUndo bit NOT NULL DEFAULT(0),
+    Remark nvarchar(500),
+    CreateDate datetime NOT NULL DEFAULT(getdate()),
+    Creator varchar(50),
+    OID int
+)
+GO
+
+-- 会员卡使用的预存赠送方案
+CREATE TABLE CardProposal (
+    ID int identity(1,1) PRIMARY KEY,
+    CardNo varchar(50) NOT NULL,
+    ProposalID int NOT NULL,
+    CreateDate datetime DEFAULT(getdate()),
+    Creator varchar(50),
+    OID int
+)
+GO
+
+-- 积分调整记录（ID 由 fn_GetMaxNum6 或程序给出）
+CREATE TABLE CardIntegralAdjust (
+    ID int NOT NULL PRIMARY KEY,
+    CardNo varchar(50) NOT NULL,
+    Integral decimal(18,2) NOT NULL DEFAULT(0),
+    AdjustType nvarchar(20),
+    Reason nvarchar(500),
+    CreateDate datetime NOT NULL DEFAULT(getdate()),
+    CreatorId varchar(50),
+    Remark nvarchar(500),
+    OID int
+)
+GO
+
+-- 积分明细
+CREATE TABLE New_PointsDetail (
+    ID int identity(1,1) PRIMARY KEY,
+    CardNo varchar(50) NOT NULL,
+    ItemName nvarchar(100),
+    CreateTime datetime NOT NULL DEFAULT(getdate()),
+    Points decimal(18,2) NOT NULL DEFAULT(0),
+    Operator nvarchar(50),
+    OID int,
+    PointsType int,
+    TotalScore decimal(18,2)
+)
+GO
+
+-- 积分抵现记录
+CREATE TABLE IntegralToMoney (
+    ID int identity(1,1) PRIMARY KEY,
+    CardNo varchar(50) NOT NULL,
+    IntegralToMoney varchar(50),
+    Integral decimal(18,2) NOT NULL DEFAULT(0),
+    Money money NOT NULL DEFAULT(0),
+    BalanceIntegral decimal(18,2),
+    BalanceMoney money,
+    IsCancel bit NOT NULL DEFAULT(0),
+    CreateDate datetime NOT NULL DEFAULT(getdate()),
+    Creator varchar(50),
+    OID int
+)
+GO
+
+-- 会员卡升降级记录
+CREATE TABLE CardUpgrade (
+    ID int identity(1,1) PRIMARY KEY,
+    CardNo varchar(50) NOT NULL,
+    CustomerName nvarchar(50),
+    OldLevel nvarchar(50),
+    NewLevel nvarchar(50),
+    OldTypeCode int,
+    NewTypeCode int,
+    CardInMoneyID int,
+    UpgradeType nvarchar(20),
+    IsUpgrade bit NOT NULL DEFAULT(1),
+    Reason nvarchar(200),
+    Remark nvarchar(500),
+    Creator varchar(50),
+    CreateDate datetime NOT NULL DEFAULT(getdate())
+)
+GO
+
+-- 会员卡延期记录
+CREATE TABLE ExtandDays (
+    ID int identity(1,1) PRIMARY KEY,
+    CardNo varchar(50) NOT NULL,
+    Days int NOT NULL DEFAULT(0),
+    CreateDate datetime DEFAULT(getdate()),
+    Creator varchar(50)
+)
+GO
+
+-- 服务项目
+CREATE TABLE ServiceItem (
+    ID int identity(1,1) PRIMARY KEY,
+    ItemCode varchar(50) NOT NULL,
+    ItemName nvarchar(100) NOT NULL,
+    ItemType nvarchar(50),
+    ItemPrice money NOT NULL DEFAULT(0),
+    VIPPrice money NOT NULL DEFAULT(0),
+    Unit nvarchar(20),
+    Remark nvarchar(200)
+)
+GO
+
+-- 服务项目按卡类型的折扣（10 为不打折）
+CREATE TABLE ServiceItemDiscount (
+    ItemCode varchar(50) NOT NULL,
+    CardTypeCode int NOT NULL,
+    Discount decimal(18,2) NOT NULL DEFAULT(10)
+)
+GO
+
+-- 开卡赠送的服务项目（按卡类型）
+CREATE TABLE CardPresentItem (
+    ID int identity(1,1) PRIMARY KEY,
+    CardTypeCode int NOT NULL,
+    ItemName nvarchar(100) NOT NULL,
+    ItemType nvarchar(50),
+    Times int NOT NULL DEFAULT(0)
+)
+GO
+
+-- 套餐卡类型包含的服务项目（ServiceItem 为 ServiceItem.ID）
+CREATE TABLE CardServiceItem (
+    TypeCode int NOT NULL,
+    ServiceItem int NOT NULL,
+    Times int NOT NULL DEFAULT(0),
+    Overdue datetime
+)
+GO
+
+-- 会员卡的服务次数
+CREATE TABLE CardServiceTimes (
+    ID int identity(1,1) PRIMARY KEY,
+    CardNo varchar(50) NOT NULL,
+    ServiceItemId int NOT NULL,
+    InitServiceTimes int NOT NULL DEFAULT(0),
+    ServiceTimes int NOT NULL DEFAULT(0),
+    Overdue datetime,
+    ServiceType nvarchar(20),
+    TypeCode int
+)
+GO
+
+-- 服务套餐
+CREATE TABLE Combo (
+    ID varchar(50) NOT NULL PRIMARY KEY,
+    ComboName nvarchar(100) NOT NULL,
+    Price money NOT NULL DEFAULT(0),
+    Remark nvarchar(200)
+)
+GO
+
+-- 卡类型可购买的套餐
+CREATE TABLE CardTypeCombo (
+    CardTypeCode int NOT NULL,
+    ComboID varchar(50) NOT NULL,
+    Price money NOT NULL DEFAULT(0),
+    Integral decimal(18,2) NOT NULL DEFAULT(0),
+    Usefulllife int,
+    UsefullLifeUnit nvarchar(10),
+    Operator nvarchar(50),
+    OperateTime datetime DEFAULT(getdate())
+)
+GO
+
+-- 套餐销售记录
+CREATE TABLE RecordSalesPackage (
+    ID int identity(1,1) PRIMARY KEY,
+    BillNo varchar(50),
+    CardNo varchar(50) NOT NULL,
+    ComboID varchar(50),
+    SalesMoney money NOT NULL DEFAULT(0),
+    TotalMoney money NOT NULL DEFAULT(0),
+    CreateDate datetime DEFAULT(getdate()),
+    EndDate datetime,
+    Creator varchar(50),
+    OID int
+)
+GO
+
+-- 套餐销售记录（结算前的临时单）
+CREATE TABLE RecordSalesPackageTemporary (
+    ID int identity(1,1) PRIMARY KEY,
+    BillNo varchar(50) NOT NULL,
+    CardNo varchar(50),
+    ComboID varchar(50),
+    ChooseDate nvarchar(50),
+    CycleTime int,
+    CreateDate datetime DEFAULT(getdate()),
+    Creator varchar(50),
+    OID int
+)
+GO
+
+-- 会员卡套餐的服务项目与剩余次数（SalesPackageID 为 RecordSalesPackage.ID）
+CREATE TABLE CardComboService (
+    ID int identity(1,1) PRIMARY KEY,
+    SalesPackageID int NOT NULL,
+    CardNo varchar(50) NOT NULL,
+    ItemName nvarchar(100) NOT NULL,
+    ItemType nvarchar(50),
+    Times int NOT NULL DEFAULT(0),
+    SumTimes int NOT NULL DEFAULT(0),
+    BeginDate datetime,
+    EndDate datetime,
+    ChooseDate nvarchar(50),
+    CycleTime int
+)
+GO
+
+-- 消费单
+CREATE TABLE CardConsume (
+    ID int identity(1,1) PRIMARY KEY,
+    BillNo varchar(50) NOT NULL,
+    CardNo varchar(50) NOT NULL,
+    OID int,
+    CardTypeCode int,
+    IsIntegral bit NOT NULL DEFAULT(0),
+    Integral decimal(18,2) NOT NULL DEFAULT(0),
+    SumFee money NOT NULL DEFAULT(0),
+    DiscountFee money NOT NULL DEFAULT(0),
+    DiscountPrice money NOT NULL DEFAULT(0),
+    PayType nvarchar(20),
+    GivenPart money NOT NULL DEFAULT(0),
+    IniGivenPart money,
+    Returnmoney money NOT NULL DEFAULT(0),
+    BeforeBalanceMoney money,
+    BalanceMoney money,
+    BalanceIntegral decimal(18,2),
+    PointsDeductionMoney money NOT NULL DEFAULT(0),
+    PointsDeductionIntegral decimal(18,2) NOT NULL DEFAULT(0),
+    IntegralRemain decimal(18,2),
+    integralPeriod datetime,
+    ServiceType nvarchar(50),
+    CurrentCourse decimal(18,2),
+    SaleMan nvarchar(50),
+    MaintenanceBillNo varchar(50),
+    SourceDB varchar(50),
+    NoduleNumber int,
+    CardConsumeTemporaryID varchar(50),
+    CarID uniqueidentifier,
+    IsUndo bit NOT NULL DEFAULT(0),
+    Remark nvarchar(500),
+    CreateDate datetime NOT NULL DEFAULT(getdate()),
+    Creator varchar(50),
+    GenerateTime datetime DEFAULT(getdate()),
+    state int DEFAULT(0)
+)
+GO
+
+-- 消费明细（ID 取自 TableRunningNumber，可重复）
+CREATE TABLE CardConsumeItem (
+    ID int,
+    BillNo varchar(50) NOT NULL,
+    ServiceItem nvarchar(100),
+    Number decimal(18,2) NOT NULL DEFAULT(0),
+    Sumfee money NOT NULL DEFAULT(0),
+    FactSumfee money NOT NULL DEFAULT(0),
+    Integral decimal(18,2) NOT NULL DEFAULT(0),
+    ParentID int,
+    PointsDeductionMoney money NOT NULL DEFAULT(0),
+    PointsDeductionIntegral decimal(18,2) NOT NULL DEFAULT(0),
+    VIPPrice money NOT NULL DEFAULT(0)
+)
+GO
+
+-- 消费时扣除的套餐项目（RecordID 由 fn_GetMaxNumInt 给出）
+CREATE TABLE CardPresentedItem (
+    RecordID int NOT NULL,
+    CardNo varchar(50) NOT NULL,
+    ItemName nvarchar(100),
+    Operator nvarchar(50),
+    ConsumeBillNo varchar(50),
+    OID int,
+    CreateDate datetime DEFAULT(getdate())
+)
+GO
+
+-- 开卡赠品（PresentAmount 赠送数量，BalanceAmount 剩余数量）
+CREATE TABLE PresntService (
+    PresentID int identity(1,1) PRIMARY KEY,
+    CardNo varchar(50) NOT NULL,
+    PresentType nvarchar(50),
+    PresentProject nvarchar(100),
+    PresentAmount int NOT NULL DEFAULT(0),
+    BalanceAmount int NOT NULL DEFAULT(0),
+    ValidityDate datetime,
+    CreateDate datetime DEFAULT(getdate()),
+    Creator varchar(50),
+    OID int
+)
+GO
+
+-- 赠品使用记录（ID 为门店编号加 fn_GetMaxNum）
+CREATE TABLE PresntServiceRecord (
+    ID varchar(50) NOT NULL,
+    PresntServiceID int,
+    PresentType nvarchar(50),
+    PresentProject nvarchar(100),
+    CardNo varchar(50),
+    UsedTime int NOT NULL DEFAULT(0),
+    PresentAmount int,
+    BalanceAmount int,
+    BillNo varchar(50),
+    Creator varchar(50),
+    OID int,
+    CreateDate datetime DEFAULT(getdate())
+)
+GO
+
+-- 接车（前台）单据临时消费单
+CREATE TABLE CardConsumeTemporary (
+    ID int identity(1,1) PRIMARY KEY,
+    BillNo varchar(50) NOT NULL,
+    CardNo varchar(50) NOT NULL,
+    OID int,
+    IsIntegral bit NOT NULL DEFAULT(0),
+    Integral decimal(18,2) NOT NULL DEFAULT(0),
+    SumFee money NOT NULL DEFAULT(0),
+    DiscountFee money NOT NULL DEFAULT(0),
+    DiscountPrice money NOT NULL DEFAULT(0),
+    IniGivenPart money,
+    PointsDeductionMoney money NOT NULL DEFAULT(0),
+    PointsDeductionIntegral decimal(18,2) NOT NULL DEFAULT(0),
+    ServiceType nvarchar(50),
+    CurrentCourse decimal(18,2),
+    SA nvarchar(50),
+    ReceptionBillNo varchar(50),
+    MaintenanceBillNo varchar(50),
+    SourceDB varchar(50),
+    CarID uniqueidentifier,
+    IsAccount bit NOT NULL DEFAULT(0),
+    IsUndo bit NOT NULL DEFAULT(0),
+    Remark nvarchar(500),
+    CreateDate datetime NOT NULL DEFAULT(getdate()),
+    Creator varchar(50),
+    GenerateTime datetime DEFAULT(getdate()),
+    SynchronousTime datetime,
+    state int DEFAULT(0)
+)
+GO
+
+-- 临时消费单明细
+CREATE TABLE CardConsumeItemTemporary (
+    ID int identity(1,1) PRIMARY KEY,
+    BillNo varchar(50) NOT NULL,
+    ItemCode varchar(50),
+    ServiceItem nvarchar(100),
+    Number decimal(18,2) NOT NULL DEFAULT(0),
+    Sumfee money NOT NULL DEFAULT(0),
+    FactSumfee money NOT NULL DEFAULT(0),
+    Integral decimal(18,2) NOT NULL DEFAULT(0),
+    Discount decimal(18,2) NOT NULL DEFAULT(10),
+    ParentID int,
+    PointsDeductionMoney money NOT NULL DEFAULT(0),
+    PointsDeductionIntegral decimal(18,2) NOT NULL DEFAULT(0),
+    GivenPartPerecent decimal(18,2) NOT NULL DEFAULT(0),
+    VIPPrice money NOT NULL DEFAULT(0)
+)
+GO
+
+-- 临时消费单扣除的套餐项目
+CREATE TABLE CardPresentedItemTemporary (
+    ID int identity(1,1) PRIMARY KEY,
+    CardNo varchar(50) NOT NULL,
+    ItemName nvarchar(100),
+    Operator nvarchar(50),
+    SABillNo varchar(50),
+    OID int,
+    CreateDate datetime DEFAULT(getdate())
+)
+GO
+
+-- 临时消费单的赠品使用
+CREATE TABLE PresntServiceRecordTemporary (
+    ID int identity(1,1) PRIMARY KEY,
+    PresntServiceID int,
+    PresentType nvarchar(50),
+    PresentProject nvarchar(100),
+    CardNo varchar(50),
+    UsedTime int NOT NULL DEFAULT(0),
+    PresentAmount int,
+    BalanceAmount int,
+    BillNo varchar(50),
+    Creator varchar(50),
+    OID int,
+    CreateDate datetime DEFAULT(getdate())
+)
+GO
+
+-- 临时消费单的耗材卡扣减
+CREATE TABLE NickInsuranceUsedTemporary (
+    ID uniqueidentifier NOT NULL PRIMARY KEY,
+    ConsumeBillNo varchar(50) NOT NULL,
+    SumFee money NOT NULL DEFAULT(0),
+    Integral decimal(18,2) NOT NULL DEFAULT(0),
+    BalanceNickInsurance money,
+    CreateDate datetime DEFAULT(getdate()),
+    Creator varchar(50)
+)
+GO
+
+-- 接车单（ConsumeID 为结算后的消费单号）
+CREATE TABLE Reception (
+    ID int identity(1,1) PRIMARY KEY,
+    BillNo varchar(50) NOT NULL,
+    CardNo varchar(50) NOT NULL,
+    CarID uniqueidentifier,
+    ServiceType nvarchar(50),
+    CurrentCourse decimal(18,2),
+    SA nvarchar(50),
+    IsReserve bit NOT NULL DEFAULT(0),
+    IsHandOver bit NOT NULL DEFAULT(0),
+    ConsumeID varchar(50),
+    Remark nvarchar(500),
+    OID int,
+    Creator varchar(50),
+    CreateDate datetime NOT NULL DEFAULT(getdate())
+)
+GO
+
+-- 维修结算单（来自维修系统）
+CREATE TABLE ServiceBill (
+    BillNo varchar(50) NOT NULL,
+    VinNO varchar(50),
+    CarNo nvarchar(20),
+    CustomerName nvarchar(50),
+    ServiceType nvarchar(50),
+    ReceiveDate datetime,
+    SumFee money,
+    SourceDB varchar(50)
+)
+GO
+
+-- 维修工时项目
+CREATE TABLE ServiceList (
+    id int identity(1,1) PRIMARY KEY,
+    BillNo varchar(50) NOT NULL,
+    ServiceNumber varchar(50),
+    ServiceName nvarchar(100),
+    ServiceType nvarchar(50),
+    WorkSort nvarchar(50),
+    ServiceFee money,
+    TimeLong decimal(18,2),
+    RepairStation nvarchar(50),
+    SourceDB varchar(50),
+    Checked bit NOT NULL DEFAULT(0)
+)
+GO
+
+-- 维修配件
+CREATE TABLE ServicePart (
+    ID int identity(1,1) PRIMARY KEY,
+    BillNo varchar(50) NOT NULL,
+    PartNumber varchar(50),
+    PartName nvarchar(100),
+    BO nvarchar(50),
+    Number decimal(18,2),
+    Unit nvarchar(20),
+    Price money,
+    ServiceType nvarchar(50),
+    Deport nvarchar(50),
+    SourceDB varchar(50),
+    Checked bit NOT NULL DEFAULT(0)
+)
+GO
+
+-- 消费项目积分规则（按卡类型；Integral 为“积分/金额”）
+CREATE TABLE ConsumeItem (
+    CardType int NOT NULL,
+    ConsumeItem nvarchar(50) NOT NULL,
+    Discount decimal(18,2) NOT NULL DEFAULT(10),
+    Integral varchar(50)
+)
+GO
+
+-- 结算界面的消费项目
+CREATE TABLE UIForeGround (
+    ID int identity(1,1) PRIMARY KEY,
+    ItemName nvarchar(50) NOT NULL,
+    ShowName nvarchar(50),
+    ColumnIndex int,
+    UpperLimit decimal(18,2)
+)
+GO
+
+-- 开卡赠送金的使用方式（UseType1 为“抵用/每满”，UseType2 为百分比）
+CREATE TABLE IniPresentUseType (
+    ID int identity(1,1) PRIMARY KEY,
+    IniPresent varchar(50) NOT NULL,
+    ConsumeItem nvarchar(50),
+    UseType1 varchar(50),
+    UseType2 decimal(18,2)
+)
+GO
+
+-- 积分规则：RuleType 3 时间、2 星期时段、4 生日、5 会员日
+CREATE TABLE IntegralRules (
+    ID int identity(1,1) PRIMARY KEY,
+    RuleType int NOT NULL,
+    BeginDate datetime,
+    EndDate datetime,
+    BeginWeek int,
+    EndWeek int,
+    BeginTime varchar(10),
+    EndTime varchar(10),
+    BirthdayTime nvarchar(10),
+    MemberCycleTime int,
+    MemberTime varchar(500),
+    IntegralPerMoney varchar(50)
+)
+GO
+
+-- 积分规则使用顺序（RuleType -1 为未设置）
+CREATE TABLE IntegralRuleOrder (
+    [Order] int NOT NULL PRIMARY KEY,
+    RuleType int NOT NULL DEFAULT(-1)
+)
+GO
+
+-- 系统设置
+CREATE TABLE SysSeting (
+    KeyWord varchar(50) NOT NULL PRIMARY KEY,
+    Value nvarchar(500)
+)
+GO
+
+-- 数据字典
+CREATE TABLE SysDictionary (
+    ID int identity(1,1) PRIMARY KEY,
+    ItemName nvarchar(50) NOT NULL,
+    Items nvarchar(100) NOT NULL
+)
+GO
+
+-- 系统日志
+CREATE TABLE SysLog (
+    ID int identity(1,1) PRIMARY KEY,
+    Infomation nvarchar(max),
+    OperateModule nvarchar(50),
+    OperateMan nvarchar(100),
+    LogTime datetime NOT NULL DEFAULT(getdate())
+)
+GO
+
+-- 各表的流水号（RunningNumber 为下一个可用号）
+CREATE TABLE TableRunningNumber (
+    TableName varchar(50) NOT NULL,
+    OID int NOT NULL,
+    RunningNumber int NOT NULL DEFAULT(1)
+)
+GO
+
+-- 抽奖活动（ID 为门店编号加 fn_GetMaxNum；PeriodOfValidity 为领奖天数，-1 不限）
+CREATE TABLE LuckyDraw (
+    ID varchar(50) NOT NULL PRIMARY KEY,
+    LuckyDrawName nvarchar(100) NOT NULL,
+    Remark nvarchar(500),
+    Blacklist nvarchar(max),
+    Redlist nvarchar(max),
+    PeriodOfValidity int,
+    IsUsed bit NOT NULL DEFAULT(0),
+    OID int
+)
+GO
+
+-- 抽奖奖项（Numbers 为中奖号码列表）
+CREATE TABLE LuckyAwards (
+    ID varchar(50) NOT NULL,
+    LuckyDrawID varchar(50) NOT NULL,
+    Ranking nvarchar(50),
+    Awards nvarchar(100),
+    Probability decimal(18,2),
+    Numbers varchar(max),
+    Amount int,
+    OID int
+)
+GO
+
+-- 参与抽奖的卡类型
+CREATE TABLE LuckyDrawCardType (
+    ID varchar(50) NOT NULL,
+    LuckyDrawID varchar(50) NOT NULL,
+    CardTypeID int NOT NULL,
+    OID int
+)
+GO
+
+-- 中奖记录（PeriodOfValidity 为领奖截止日期）
+CREATE TABLE WinningRecord (
+    ID varchar(50) NOT NULL PRIMARY KEY,
+    LuckyDrawID varchar(50) NOT NULL,
+    CardNo varchar(50) NOT NULL,
+    Numbers varchar(max),
+    Number int,
+    Ranking nvarchar(50),
+    Awards nvarchar(100),
+    Amount int,
+    OID int,
+    PeriodOfValidity datetime,
+    IsTake bit NOT NULL DEFAULT(0),
+    CreateDate datetime NOT NULL DEFAULT(getdate()),
+    Creator varchar(50)
+)
+GO
+
+-- 会员分组（SqlString 为筛选条件）
+CREATE TABLE MemberGroup (
+    GroupID int identity(1,1) PRIMARY KEY,
+    GroupName nvarchar(50) NOT NULL,
+    SqlString nvarchar(max),
+    Txtstring nvarchar(max),
+    Remark nvarchar(200)
+)
+GO
+
+-- 会员活动的邀请名单
+CREATE TABLE ActivityList (
+    ActivityID int NOT NULL,
+    MemberID int NOT NULL,
+    CardNo varchar(50),
+    MemberName nvarchar(50),
+    Selected bit NOT NULL DEFAULT(0),
+    IsParticipate bit NOT NULL DEFAULT(0),
+    IsCall bit NOT NULL DEFAULT(0),
+    CallDate datetime,
+    CallMan nvarchar(50),
+    IsSms bit NOT NULL DEFAULT(0),
+    SmsDate datetime,
+    SmsMan nvarchar(50)
+)
+GO
+
+-- 会员活动邀请名单的临时表（六列与 MemberActivity 一致）
+CREATE TABLE ActivityListTemporary (
+    ActivityID int,
+    CardNo varchar(50),
+    MemberName nvarchar(50),
+    Selected bit,
+    IsParticipate bit,
+    MemberID int
+)
+GO
+
+-- 会员预约（ReserviceState 0 未处理、1 按预约积分、2 不积分）
+CREATE TABLE MemberReserve (
+    ReserveID int identity(1,1) PRIMARY KEY,
+    MemberID int NOT NULL,
+    ReserveTime datetime NOT NULL,
+    ReserveItem nvarchar(100),
+    IsFinished bit NOT NULL DEFAULT(0),
+    ReserviceState int NOT NULL DEFAULT(0),
+    Remark nvarchar(500),
+    OID int,
+    Creator varchar(50),
+    CreateDate datetime DEFAULT(getdate())
+)
+GO
+
+-- 会员意见
+CREATE TABLE MemberOpinion (
+    OpinionID int identity(1,1) PRIMARY KEY,
+    MemberID int NOT NULL,
+    OpinionType nvarchar(50),
+    Opinion nvarchar(max),
+    OpinionDate datetime DEFAULT(getdate()),
+    Creator varchar(50),
+    OID int
+)
+GO
+
+-- 电话回访记录
+CREATE TABLE CallRecord (
+    ID int identity(1,1) PRIMARY KEY,
+    MemberID int NOT NULL,
+    CardNo varchar(50),
+    CallDate datetime DEFAULT(getdate()),
+    Content nvarchar(max),
+    Creator varchar(50),
+    OID int
+)
+GO
+
+-- 礼品发放记录
+CREATE TABLE GiftSendRecord (
+    ID int identity(1,1) PRIMARY KEY,
+    MemberID int NOT NULL,
+    CardNo varchar(50),
+    GiftName nvarchar(100),
+    Amount int NOT NULL DEFAULT(1),
+    CreateDate datetime DEFAULT(getdate()),
+    Creator varchar(50),
+    OID int
+)
+GO
+
+-- 已提醒记录（Model 为提醒类型）
+CREATE TABLE RemindedRecord (
+    ID int identity(1,1) PRIMARY KEY,
+    Model nvarchar(50) NOT NULL,
+    MemberID int NOT NULL,
+    CarID uniqueidentifier,
+    Code varchar(50),
+    IsAutomatic bit NOT NULL DEFAULT(0),
+    ActualDate datetime,
+    IsCall bit NOT NULL DEFAULT(0),
+    IsSms bit NOT NULL DEFAULT(0),
+    CallDate datetime,
+    CallDate2 datetime,
+    CallDate3 datetime,
+    SmsDate datetime,
+    Creator varchar(50),
+    CreateDate datetime DEFAULT(getdate())
+)
+GO
+
+-- 客户投诉
+CREATE TABLE CustomerComplain (
+    ID int identity(1,1) PRIMARY KEY,
+    MemberID int,
+    Content nvarchar(max),
+    CreateDate datetime DEFAULT(getdate()),
+    Creator varchar(50)
+)
+GO
+
+-- 送积分（赠送）条件
+CREATE TABLE ConditionOfGiven (
+    ID int identity(1,1) PRIMARY KEY,
+    ConditionType nvarchar(50),
+    ConditionalSentence nvarchar(max),
+    Integral decimal(18,2) NOT NULL DEFAULT(0),
+    IfInvocation bit NOT NULL DEFAULT(0),
+    Remark nvarchar(200)
+)
+GO
+
+-- 存酒
+CREATE TABLE StoreWine (
+    ID int identity(1,1) PRIMARY KEY,
+    MemberID int NOT NULL,
+    StorageCapacity decimal(18,2) NOT NULL DEFAULT(0),
+    EndDate datetime
+)
+GO
+
+-- 存取酒记录（键为 RecordID：与 StoreWine.ID 同查时不重名）
+CREATE TABLE StoreWineRecord (
+    RecordID int identity(1,1) PRIMARY KEY,
+    StoreWineID int NOT NULL,
+    StoreType nvarchar(10),
+    Amount decimal(18,2) NOT NULL DEFAULT(0),
+    StoreDateTime datetime NOT NULL DEFAULT(getdate()),
+    Remark nvarchar(200),
+    Creator varchar(50),
+    OID int
+)
+GO
+
+-- 会员卡信息视图（会员、卡、卡类型、分店、首辆车）
+CREATE VIEW View_MemberCardInfo AS
+SELECT CAST(0 AS bit) AS 选择, M.Photo AS 头像, M.FirstName AS 会员姓名, M.LastName AS 姓,
+    C.CardNo AS 会员卡号, C.IsLoss AS 是否挂失, M.NickName AS 昵称, M.IDCard AS 身份证,
+    M.Sex AS 性别, M.BirthDate AS 生日, M.CustomerType AS 客户类型,
+    M.WorkTel AS 联系电话, M.Mobile AS 手机号码, M.Mobile2 AS 手机号码2,
+    M.LinkManTel AS 驾驶员联系电话, M.LinkManMobile AS 驾驶员手机号码,
+    M.Address AS 地址, M.City AS [市/县], M.Province AS 省份, M.PostCode AS 邮编,
+    M.Email AS 电子邮件, M.Fax AS 传真机号, M.QQ AS QQ,
+    T.CardTypeName AS 卡类型, T.CardLevel AS 卡类别,
+    C.SumIntegral AS 累计积分, C.BalanceIntegral AS 剩余积分,
+    C.SumInMoney AS 累计充值, C.BalanceMoney AS 余额,
+    C.SumGiven AS 累计充值赠送, C.BalanceGiven AS 剩余充值赠送,
+    C.TotalConsume AS 累计消费, C.ConsumeTimes AS 消费次数,
+    C.EndDate AS 有效期, C.SaleMan AS 销售人员, O.OrganizationName AS 所属分店,
+    (SELECT TOP 1 CarNo FROM CarInfo WHERE CarInfo.MemberID = M.MemberID) AS 车牌号码,
+    (SELECT TOP 1 CarVinNo FROM CarInfo WHERE CarInfo.MemberID = M.MemberID) AS 车架号,
+    M.MemberID AS MemberID, C.CardNo AS CardNo, M.OID AS OID
+FROM CardInfo C
+INNER JOIN Member M ON C.MemberID = M.MemberID
+LEFT JOIN CardType T ON C.CardTypeCode = T.TypeCode
+LEFT JOIN Organization O ON M.OID = O.OrganizationID
+GO
+
+-- 会员卡服务次数视图
+CREATE VIEW View_CardServiceTimes AS
+SELECT S.ID, S.CardNo, S.ServiceItemId, I.ItemName, I.ItemType, S.InitServiceTimes, S.ServiceTimes,
+    S.Overdue, S.ServiceType, S.TypeCode
+FROM CardServiceTimes S
+LEFT JOIN ServiceItem I ON S.ServiceItemId = I.ID
+GO
+
+-- 消费明细视图
+CREATE VIEW View_CardConsumeItem AS
+SELECT I.ID, I.BillNo, C.CardNo, C.ServiceType, I.ServiceItem, I.Number, I.Sumfee, I.FactSumfee,
+    I.Integral, I.VIPPrice, I.PointsDeductionMoney, I.PointsDeductionIntegral, C.CreateDate, C.OID
+FROM CardConsumeItem I
+LEFT JOIN CardConsume C ON I.BillNo = C.BillNo
+GO
+
+-- 会员卡升降级视图
+CREATE VIEW VIEW_CardUpgrade AS
+SELECT U.ID, U.CardNo, U.CustomerName, U.OldLevel, U.NewLevel, U.UpgradeType, U.IsUpgrade,
+    U.Reason, U.Remark, U.Creator, U.CreateDate
+FROM CardUpgrade U
+GO
+
+-- 预存赠送条件可用的会员卡数据
+CREATE VIEW View_RestoreGiven AS
+SELECT C.CardNo, C.MemberID, M.FirstName AS MemberName, M.Sex, M.BirthDate, C.CardTypeCode,
+    T.CardTypeName, T.CardLevel, C.SumInMoney, C.BalanceMoney, C.SumGiven, C.BalanceGiven,
+    C.SumIntegral, C.BalanceIntegral, C.TotalConsume, C.ConsumeTimes, C.IssueDate, C.OID
+FROM CardInfo C
+INNER JOIN Member M ON C.MemberID = M.MemberID
+LEFT JOIN CardType T ON C.CardTypeCode = T.TypeCode
+GO
+
+-- 会员分组条件可筛选的列
+CREATE VIEW View_SysColumns AS
+SELECT 'View_MemberCardInfo' AS ViewName, N'会员姓名' AS ColumnName, 'nvarchar' AS TypeName
+UNION ALL SELECT 'View_MemberCardInfo', N'会员卡号', 'varchar'
+UNION ALL SELECT 'View_MemberCardInfo', N'是否挂失', 'bit'
+UNION ALL SELECT 'View_MemberCardInfo', N'昵称', 'nvarchar'
+UNION ALL SELECT 'View_MemberCardInfo', N'身份证', 'varchar'
+UNION ALL SELECT 'View_MemberCardInfo', N'性别', 'nvarchar'
+UNION ALL SELECT 'View_MemberCardInfo', N'生日', 'datetime'
+UNION ALL SELECT 'View_MemberCardInfo', N'客户类型', 'nvarchar'
+UNION ALL SELECT 'View_MemberCardInfo', N'联系电话', 'varchar'
+UNION ALL SELECT 'View_MemberCardInfo', N'手机号码', 'varchar'
+UNION ALL SELECT 'View_MemberCardInfo', N'地址', 'nvarchar'
+UNION ALL SELECT 'View_MemberCardInfo', N'市/县', 'nvarchar'
+UNION ALL SELECT 'View_MemberCardInfo', N'省份', 'nvarchar'
+UNION ALL SELECT 'View_MemberCardInfo', N'卡类型', 'nvarchar'
+UNION ALL SELECT 'View_MemberCardInfo', N'卡类别', 'nvarchar'
+UNION ALL SELECT 'View_MemberCardInfo', N'累计积分', 'decimal'
+UNION ALL SELECT 'View_MemberCardInfo', N'剩余积分', 'decimal'
+UNION ALL SELECT 'View_MemberCardInfo', N'累计充值', 'money'
+UNION ALL SELECT 'View_MemberCardInfo', N'余额', 'money'
+UNION ALL SELECT 'View_MemberCardInfo', N'累计充值赠送', 'money'
+UNION ALL SELECT 'View_MemberCardInfo', N'剩余充值赠送', 'money'
+UNION ALL SELECT 'View_MemberCardInfo', N'累计消费', 'money'
+UNION ALL SELECT 'View_MemberCardInfo', N'消费次数', 'int'
+UNION ALL SELECT 'View_MemberCardInfo', N'有效期', 'datetime'
+UNION ALL SELECT 'View_MemberCardInfo', N'销售人员', 'nvarchar'
+UNION ALL SELECT 'View_MemberCardInfo', N'所属分店', 'nvarchar'
+UNION ALL SELECT 'View_MemberCardInfo', N'车牌号码', 'nvarchar'
+UNION ALL SELECT 'View_MemberCardInfo', N'车架号', 'varchar'
+GO
+
+-- 参考数据：系统设置
+INSERT INTO SysSeting (KeyWord, Value) VALUES
+('UseRuleType', '1'),
+('AccordingToReserve', '0'),
+('ReserveIntegral', '0'),
+('PrintVoucherInMApplication', '0'),
+('TimeDifference', '00:30:00'),
+('MaintainMileage', '5000'),
+('FirstMaintainMileage', '5000'),
+('FirstMaintenancePeriod', N'6月'),
+('MustApplicationForm', '0'),
+('CardUp', '1'),
+('CardUpMethod', N'不启用'),
+('CardUpMethod2', N'不启用'),
+('CardUpMethod3', N'启用累计积分规则'),
+('CardUpMethod4', N'不启用'),
+('AfterSaleServiceDepartment', '0'),
+('MarketingDepartment', '0'),
+('AdministratingOffice', '0'),
+('FinanceDepartment', '0')
+GO
+
+-- 参考数据：数据字典（抽奖奖项、保险险种）
+INSERT INTO SysDictionary (ItemName, Items) VALUES
+(N'奖项', N'特等奖'),
+(N'奖项', N'一等奖'),
+(N'奖项', N'二等奖'),
+(N'奖项', N'三等奖'),
+(N'奖项', N'纪念奖'),
+(N'保险险种', N'交强险'),
+(N'保险险种', N'车辆损失险'),
+(N'保险险种', N'第三者责任险'),
+(N'保险险种', N'全车盗抢险'),
+(N'保险险种', N'车上人员责任险'),
+(N'保险险种', N'玻璃单独破碎险'),
+(N'保险险种', N'不计免赔险')
+GO
+
+-- 参考数据：流水号（门店 1）
+INSERT INTO TableRunningNumber (TableName, OID, RunningNumber) VALUES
+('CardConsumeItem', 1, 1),
+('CardPresentedItem', 1, 1),
+('PresntServiceRecord', 1, 1),
+('CardIntegralAdjust', 1, 1),
+('LuckyDraw', 1, 1),
+('LuckyAwards', 1, 1),
+('LuckyDrawCardType', 1, 1),
+('WinningRecord', 1, 1)
+GO
+
+-- 参考数据：总店（门店 1）
+INSERT INTO Organization (OrganizationName) VALUES (N'总店')
+GO
+
+-- 参考数据：积分规则使用顺序（未设置）
+INSERT INTO IntegralRuleOrder ([Order], RuleType) VALUES
+(1, -1),
+(2, -1),
+(3, -1)
+GO
+
+-- ==== 员工 ====
+-- 员工，工作状态如 空闲/工作中
+CREATE TABLE EmployeeInfo (
+    EmployeeID varchar(50) NOT NULL,
+    OID int NOT NULL,
+    EmployeeName nvarchar(50) NOT NULL,
+    Sex nvarchar(10),
+    Mobile varchar(50),
+    Post nvarchar(50),
+    WorkState nvarchar(20),
+    PRIMARY KEY (EmployeeID, OID)
+)
+GO
+
+-- 续卡方式等系统设置
+CREATE PROCEDURE SysSeting_GetList
+AS
+    SELECT KeyWord, Value FROM SysSeting
+GO
+-- ==== end 员工 ====
+
+-- ==== 会员、车辆、分组、兴趣、试驾、意见、导入 (issue 4) ====
+-- ==== end 会员、车辆、分组、兴趣、试驾、意见、导入 (issue 4) ====
+
+-- ==== 会员卡 (issue 5) ====
+-- ==== end 会员卡 (issue 5) ====
+
+-- ==== 卡类型、服务项目、套餐 (issue 6) ====
+-- ==== end 卡类型、服务项目、套餐 (issue 6) ====
+
+-- ==== 消费结算 (issue 7) ====
+-- ==== end 消费结算 (issue 7) ====
+
+-- ==== 充值、赠送、接车、前台、交班、寄存 (issue 7) ====
+-- ==== end 充值、赠送、接车、前台、交班、寄存 (issue 7) ====
+
+-- ==== 积分与抽奖 (issue 8) ====
+-- ==== end 积分与抽奖 (issue 8) ====
+
+-- ==== 提醒、预约、活动、违章、备份 (issue 9) ====
+-- ==== end 提醒、预约、活动、违章、备份 (issue 9) ====
