@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Data;
 using System.Text;
+using Member.Common;
 
 namespace Member.MemberDAL
 {
@@ -38,9 +39,17 @@ namespace Member.MemberDAL
             throw new NotImplementedException();
         }
 
+        /// <summary>
+        /// 取下一个消费单号：XF + 当天日期 + 4 位当天流水号
+        /// </summary>
         public string GetMaxBillNo()
         {
-            throw new NotImplementedException();
+            StringBuilder strSql = new StringBuilder();
+            strSql.AppendLine("declare @Prefix varchar(20)");
+            strSql.AppendLine("set @Prefix='XF'+convert(varchar(8),getdate(),112)");
+            strSql.AppendLine("select @Prefix+right('0000'+cast(isnull(max(cast(right(BillNo,4) as int)),0)+1 as varchar(10)),4)");
+            strSql.AppendLine("from CardConsume where BillNo like @Prefix+'%'");
+            return DbHelper.ExecuteScalar(strSql.ToString()).ToString();
         }
 
         public Member.MemberModel.CardConsume GetModel(int ID)

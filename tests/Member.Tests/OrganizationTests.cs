@@ -89,6 +89,15 @@ namespace Member.Tests
             Assert.NotEmpty(new CardType().GetCardupMethod().Tables[0].Select("KeyWord='MustApplicationForm'"));
         }
 
+        [Fact]
+        public void GetMaxBillNo_NextNumberOfTheDay()
+        {
+            string prefix = "XF" + DateTime.Now.ToString("yyyyMMdd");
+            Assert.Equal(prefix + "0001", new CardConsume().GetMaxBillNo());
+            Sql("insert into CardConsume(BillNo,CardNo) values('" + prefix + "0007','C1')");
+            Assert.Equal(prefix + "0008", new CardConsume().GetMaxBillNo());
+        }
+
         [Theory]
         [InlineData("1")]
         [InlineData("2")]
