@@ -1091,6 +1091,51 @@ INSERT INTO IntegralRuleOrder ([Order], RuleType) VALUES
 (3, -1)
 GO
 
+-- 下一个编号：取该表本门店已用的最大编号加 1，6 位，前补 0（调用方在前面加门店编号）
+CREATE FUNCTION fn_GetMaxNum(@TableName varchar(50), @OID int)
+RETURNS varchar(20)
+AS
+BEGIN
+    DECLARE @Max int, @Start int
+    SET @Start = len(cast(@OID as varchar(10))) + 1
+    IF @TableName = 'PresntServiceRecord'
+        SELECT @Max = max(cast(substring(ID, @Start, 20) as int)) FROM PresntServiceRecord WHERE OID = @OID
+    ELSE IF @TableName = 'LuckyDraw'
+        SELECT @Max = max(cast(substring(ID, @Start, 20) as int)) FROM LuckyDraw WHERE OID = @OID
+    ELSE IF @TableName = 'LuckyAwards'
+        SELECT @Max = max(cast(substring(ID, @Start, 20) as int)) FROM LuckyAwards WHERE OID = @OID
+    ELSE IF @TableName = 'LuckyDrawCardType'
+        SELECT @Max = max(cast(substring(ID, @Start, 20) as int)) FROM LuckyDrawCardType WHERE OID = @OID
+    ELSE IF @TableName = 'WinningRecord'
+        SELECT @Max = max(cast(substring(ID, @Start, 20) as int)) FROM WinningRecord WHERE OID = @OID
+    RETURN right('000000' + cast(isnull(@Max, 0) + 1 as varchar(10)), 6)
+END
+GO
+
+-- 下一个整数编号：取该表已用的最大编号加 1
+CREATE FUNCTION fn_GetMaxNumInt(@TableName varchar(50), @OID int)
+RETURNS int
+AS
+BEGIN
+    DECLARE @Max int
+    IF @TableName = 'CardPresentedItem'
+        SELECT @Max = max(RecordID) FROM CardPresentedItem
+    RETURN isnull(@Max, 0) + 1
+END
+GO
+
+-- 下一个积分调整编号：取已用的最大编号加 1
+CREATE FUNCTION fn_GetMaxNum6(@TableName varchar(50), @OID int)
+RETURNS int
+AS
+BEGIN
+    DECLARE @Max int
+    IF @TableName = 'CardIntegralAdjust'
+        SELECT @Max = max(ID) FROM CardIntegralAdjust
+    RETURN isnull(@Max, 0) + 1
+END
+GO
+
 -- ==== 员工 ====
 -- 员工，工作状态如 空闲/工作中
 CREATE TABLE EmployeeInfo (
