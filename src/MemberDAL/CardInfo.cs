@@ -298,9 +298,13 @@ namespace Member.MemberDAL
             throw new NotImplementedException();
         }
 
-        public int getPoints(string introcard)
+        /// <summary>
+        /// 取卡的当前剩余积分（积分明细的累计积分以此为基数）
+        /// </summary>
+        public int getPoints(string cardNo)
         {
-            throw new NotImplementedException();
+            return Convert.ToInt32(DbHelper.ExecuteScalar("select isnull(sum(BalanceIntegral),0) from CardInfo where CardNo=@CardNo",
+                new System.Data.SqlClient.SqlParameter("@CardNo", cardNo)));
         }
 
         public DataSet getPointsDetail(int OID)
