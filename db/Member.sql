@@ -1136,6 +1136,21 @@ BEGIN
 END
 GO
 
+-- 车辆违章记录（按车牌与车辆、会员卡关联），发过短信的记下短信备注
+CREATE TABLE BreakTheRules (
+    ID int identity(1,1) PRIMARY KEY,
+    CarNo nvarchar(50) NOT NULL,
+    IllegalDate datetime,
+    Place nvarchar(200),
+    Content nvarchar(500),
+    Fine money DEFAULT(0),
+    Points int DEFAULT(0),
+    SendMessageRemark nvarchar(500),
+    CreateDate datetime DEFAULT(getdate()),
+    OID int
+)
+GO
+
 -- ==== 员工 ====
 -- 员工，工作状态如 空闲/工作中
 CREATE TABLE EmployeeInfo (
