@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Data;
+using System.Data.SqlClient;
 using System.Text;
 using Member.Common;
 
@@ -89,9 +90,13 @@ namespace Member.MemberDAL
             throw new NotImplementedException();
         }
 
+        /// <summary>
+        /// 得到一个会员卡实体（含持卡人姓名）
+        /// </summary>
         public Member.MemberModel.CardInfo GetModel(string cardNo)
         {
-            throw new NotImplementedException();
+            return DbHelper.GetModel<Member.MemberModel.CardInfo>("select C.*,CustomerName=M.FirstName+M.LastName from CardInfo C left join Member M on C.MemberID=M.MemberID where C.CardNo=@CardNo",
+                new SqlParameter("@CardNo", cardNo));
         }
 
         public DataSet GetOweNickInsurance(string whereStr)
