@@ -1173,6 +1173,93 @@ GO
 -- ==== end 员工 ====
 
 -- ==== 会员、车辆、分组、兴趣、试驾、意见、导入 (issue 4) ====
+-- 会员车辆保险
+CREATE TABLE MemberInsurance (
+    ID int identity(1,1) PRIMARY KEY,
+    MemberID int NOT NULL,
+    CarNo nvarchar(20),
+    InsureType nvarchar(200),
+    InsureCompany nvarchar(100),
+    InsureMoney money NOT NULL DEFAULT(0),
+    BeginDate datetime,
+    EndDate datetime,
+    Creator varchar(50),
+    CreateDate datetime NOT NULL DEFAULT(getdate())
+)
+GO
+
+-- 兴趣类型
+CREATE TABLE InterestType (
+    ID int identity(1,1) PRIMARY KEY,
+    Name nvarchar(50) NOT NULL,
+    Remark nvarchar(200)
+)
+GO
+
+-- 兴趣（TypeID 为 InterestType.ID）
+CREATE TABLE Interest (
+    ID int identity(1,1) PRIMARY KEY,
+    TypeID int NOT NULL,
+    Name nvarchar(50) NOT NULL,
+    Remark nvarchar(200)
+)
+GO
+
+-- 会员组成员
+CREATE TABLE GroupAddMember (
+    ID int identity(1,1) PRIMARY KEY,
+    GroupID int NOT NULL,
+    MemberID int NOT NULL
+)
+GO
+
+-- 拒访会员（拒访期间不回访、不发短信）
+CREATE TABLE NotDisturbMember (
+    ID int identity(1,1) PRIMARY KEY,
+    MemberID int NOT NULL,
+    BeginDate datetime,
+    EndDate datetime,
+    Remark nvarchar(200)
+)
+GO
+
+-- 试驾（CardNo 为试驾卡号）
+CREATE TABLE TestDrive (
+    CardNo varchar(50) NOT NULL PRIMARY KEY,
+    MemberID int NOT NULL,
+    CarModel nvarchar(50),
+    DriveDate datetime,
+    SaleMan nvarchar(50),
+    Remark nvarchar(500)
+)
+GO
+
+-- 会员意见视图（意见时间 OpinionTime，会员姓名、卡号）
+CREATE VIEW View_MemberOpinion AS
+SELECT O.OpinionID, O.MemberID, M.FirstName AS MemberName,
+    (SELECT TOP 1 CardNo FROM CardInfo WHERE CardInfo.MemberID = O.MemberID) AS CardNo,
+    O.OpinionType, O.Opinion, O.OpinionDate AS OpinionTime, O.Creator, O.OID
+FROM MemberOpinion O
+LEFT JOIN Member M ON O.MemberID = M.MemberID
+GO
+
+-- 查询会员信息：@Operate 1 姓名（模糊）、2 手机号码、4 会员卡号、6 会员编号，其余为全部
+CREATE PROCEDURE MemberInfo_Sel
+    @Operate int,
+    @Parameter nvarchar(50)
+AS
+    SELECT * FROM View_MemberCardInfo
+    WHERE (@Operate = 1 AND 会员姓名 LIKE '%' + @Parameter + '%') OR (@Operate = 2 AND 手机号码 = @Parameter)
+        OR (@Operate = 4 AND CardNo = @Parameter) OR (@Operate = 6 AND MemberID = @Parameter)
+        OR @Operate NOT IN (1, 2, 4, 6)
+GO
+
+-- 参考数据：数据字典（意见类别）
+INSERT INTO SysDictionary (ItemName, Items) VALUES
+(N'意见类别', N'建议'),
+(N'意见类别', N'表扬'),
+(N'意见类别', N'投诉')
+GO
 -- ==== end 会员、车辆、分组、兴趣、试驾、意见、导入 (issue 4) ====
 
 -- ==== 会员卡 (issue 5) ====

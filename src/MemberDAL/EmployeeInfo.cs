@@ -82,11 +82,11 @@ namespace Member.MemberDAL
         }
 
         /// <summary>
-        /// 读取 Excel 文件中的员工
+        /// 读取 Excel 文件中的员工（工作表 EmployeeInfo）
         /// </summary>
         public DataTable GetImportList(string filename)
         {
-            throw new NotImplementedException();
+            return new CustomerInfo().GetImportList(filename, "EmployeeInfo");
         }
     }
 }
