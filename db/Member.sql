@@ -1188,6 +1188,123 @@ GO
 -- ==== end 充值、赠送、接车、前台、交班、寄存 (issue 7) ====
 
 -- ==== 积分与抽奖 (issue 8) ====
+-- 积分调整类型
+CREATE TABLE IntegralAdjustType (
+    ID int identity(1,1) PRIMARY KEY,
+    AdjustTypeName nvarchar(20) NOT NULL
+)
+GO
+
+-- 积分清零记录（EndDate 为清零截止日期，IsRollback 为已回滚）
+CREATE TABLE IntegralClearedRecord (
+    ID varchar(50) NOT NULL PRIMARY KEY,
+    EndDate datetime NOT NULL,
+    CardCount int NOT NULL DEFAULT(0),
+    Integral decimal(18,2) NOT NULL DEFAULT(0),
+    IsRollback bit NOT NULL DEFAULT(0),
+    CreateDate datetime NOT NULL DEFAULT(getdate()),
+    Creator varchar(50),
+    OID int
+)
+GO
+
+-- 积分清零备份：每张卡清零前的剩余积分与清掉的积分
+CREATE TABLE IntegralClearedBackup (
+    ID int identity(1,1) PRIMARY KEY,
+    IntegralClearedRecordID varchar(50) NOT NULL,
+    CardNo varchar(50) NOT NULL,
+    BalanceIntegral decimal(18,2) NOT NULL,
+    ClearedIntegral decimal(18,2) NOT NULL
+)
+GO
+
+-- 抽奖活动参与的卡类型名称，以逗号分隔
+CREATE FUNCTION fn_GetCardTypes(@LuckyDrawID varchar(50))
+RETURNS nvarchar(1000)
+AS
+BEGIN
+    DECLARE @Result nvarchar(1000), @TypeCode int
+    SET @Result = ''
+    SELECT @TypeCode = min(CardTypeID) FROM LuckyDrawCardType WHERE LuckyDrawID = @LuckyDrawID
+    WHILE @TypeCode IS NOT NULL
+    BEGIN
+        SET @Result = @Result + (CASE WHEN @Result = '' THEN '' ELSE ',' END) + isnull((SELECT CardTypeName FROM CardType WHERE TypeCode = @TypeCode), '')
+        SELECT @TypeCode = min(CardTypeID) FROM LuckyDrawCardType WHERE LuckyDrawID = @LuckyDrawID AND CardTypeID > @TypeCode
+    END
+    RETURN @Result
+END
+GO
+
+-- 积分兑换现金：扣卡的剩余积分、加卡的余额，记下兑换记录与日志；返回“成功”或原因
+CREATE PROCEDURE P_IntegralToMoney_zhongxy
+    @CardNo varchar(50), @IntegralToMoney varchar(50), @Integral decimal(18,2), @Money money,
+    @Creator varchar(50), @OID int, @MachineName varchar(50)
+AS
+BEGIN
+    IF NOT EXISTS (SELECT 1 FROM CardInfo WHERE CardNo = @CardNo AND BalanceIntegral >= @Integral)
+    BEGIN
+        SELECT '积分不足'
+        RETURN
+    END
+    BEGIN TRANSACTION
+    BEGIN TRY
+        UPDATE CardInfo SET BalanceIntegral = BalanceIntegral - @Integral, BalanceMoney = BalanceMoney + @Money WHERE CardNo = @CardNo
+        INSERT INTO IntegralToMoney (CardNo, IntegralToMoney, Integral, Money, BalanceIntegral, BalanceMoney, Creator, OID)
+        SELECT CardNo, @IntegralToMoney, @Integral, @Money, BalanceIntegral, BalanceMoney, @Creator, @OID FROM CardInfo WHERE CardNo = @CardNo
+        INSERT INTO SysLog (Infomation, OperateModule, OperateMan)
+        VALUES ('积分兑换现金,卡号:' + @CardNo + ',积分:' + cast(@Integral as varchar(20)) + ',金额:' + cast(@Money as varchar(20)), '积分管理', @MachineName + ':' + @Creator)
+        COMMIT TRANSACTION
+        SELECT '成功'
+    END TRY
+    BEGIN CATCH
+        IF @@TRANCOUNT > 0 ROLLBACK TRANSACTION
+        SELECT ERROR_MESSAGE()
+    END CATCH
+END
+GO
+
+-- 撤销积分兑换现金：退回卡的积分、扣回余额，标记撤销并记日志；返回“成功”或原因
+CREATE PROCEDURE USP_CancelIntegralToMoney_IntegralToMoney
+    @ID int, @Creator varchar(50), @OID int, @MachineName varchar(50)
+AS
+BEGIN
+    DECLARE @CardNo varchar(50), @Integral decimal(18,2), @Money money
+    SELECT @CardNo = CardNo, @Integral = Integral, @Money = Money FROM IntegralToMoney WHERE ID = @ID AND IsCancel = 0
+    IF @CardNo IS NULL
+    BEGIN
+        SELECT '该记录不存在或已撤销'
+        RETURN
+    END
+    BEGIN TRANSACTION
+    BEGIN TRY
+        UPDATE CardInfo SET BalanceIntegral = BalanceIntegral + @Integral, BalanceMoney = BalanceMoney - @Money WHERE CardNo = @CardNo
+        UPDATE IntegralToMoney SET IsCancel = 1 WHERE ID = @ID
+        INSERT INTO SysLog (Infomation, OperateModule, OperateMan)
+        VALUES ('撤销积分兑换现金,编号:' + cast(@ID as varchar(20)) + ',卡号:' + @CardNo + ',门店编号:' + cast(@OID as varchar(10)), '积分管理', @MachineName + ':' + @Creator)
+        COMMIT TRANSACTION
+        SELECT '成功'
+    END TRY
+    BEGIN CATCH
+        IF @@TRANCOUNT > 0 ROLLBACK TRANSACTION
+        SELECT ERROR_MESSAGE()
+    END CATCH
+END
+GO
+
+-- 积分调整：记下调整记录（编号为 0 时取 fn_GetMaxNum6），并把积分加到卡上（正数同时计入累计积分）
+CREATE PROCEDURE UP_CardIntegralAdjust_ADD
+    @ID int, @CardNo varchar(50), @Integral decimal(18,2), @AdjustType nvarchar(20), @Reason nvarchar(500),
+    @CreateDate datetime, @CreatorId varchar(50), @Remark nvarchar(500), @OID int
+AS
+BEGIN
+    IF @ID = 0 SET @ID = dbo.fn_GetMaxNum6('CardIntegralAdjust', @OID)
+    INSERT INTO CardIntegralAdjust (ID, CardNo, Integral, AdjustType, Reason, CreateDate, CreatorId, Remark, OID)
+    VALUES (@ID, @CardNo, @Integral, @AdjustType, @Reason, @CreateDate, @CreatorId, @Remark, @OID)
+    UPDATE CardInfo SET BalanceIntegral = BalanceIntegral + @Integral,
+        SumIntegral = SumIntegral + (CASE WHEN @Integral > 0 THEN @Integral ELSE 0 END)
+    WHERE CardNo = @CardNo
+END
+GO
 -- ==== end 积分与抽奖 (issue 8) ====
 
 -- ==== 提醒、预约、活动、违章、备份 (issue 9) ====

@@ -1,6 +1,4 @@
 using System;
-using System.Collections;
-using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
 using System.Text;
@@ -16,12 +14,29 @@ namespace Member.MemberDAL
         public int Add(Member.MemberModel.CardIntegralAdjust model)
         {
             StringBuilder strSql = new StringBuilder();
-            strSql.AppendLine("declare @ID int");
-            strSql.AppendLine("set @ID=dbo.fn_GetMaxNum6('CardIntegralAdjust',@OID)");
+            strSql.AppendLine("declare @NewID int");
+            strSql.AppendLine("set @NewID=dbo.fn_GetMaxNum6('CardIntegralAdjust',@OID)");
             strSql.AppendLine("insert into CardIntegralAdjust(ID,CardNo,Integral,AdjustType,Reason,CreateDate,CreatorId,Remark,OID)");
-            strSql.AppendLine("values(@ID,@CardNo,@Integral,@AdjustType,@Reason,@CreateDate,@CreatorId,@Remark,@OID)");
-            strSql.AppendLine("select @ID");
+            strSql.AppendLine("values(@NewID,@CardNo,@Integral,@AdjustType,@Reason,@CreateDate,@CreatorId,@Remark,@OID)");
+            strSql.AppendLine("select @NewID");
+            return Convert.ToInt32(DbHelper.ExecuteScalar(strSql.ToString(), Parameters(model)));
+        }
+
+        /// <summary>
+        /// 更新一条积分调整记录
+        /// </summary>
+        public void Update(Member.MemberModel.CardIntegralAdjust model)
+        {
+            StringBuilder strSql = new StringBuilder();
+            strSql.AppendLine("update CardIntegralAdjust set CardNo=@CardNo,Integral=@Integral,AdjustType=@AdjustType,Reason=@Reason,");
+            strSql.AppendLine("CreateDate=@CreateDate,CreatorId=@CreatorId,Remark=@Remark,OID=@OID where ID=@ID");
+            DbHelper.ExecuteSql(strSql.ToString(), Parameters(model));
+        }
+
+        private static SqlParameter[] Parameters(Member.MemberModel.CardIntegralAdjust model)
+        {
             SqlParameter[] parameters = {
+                new SqlParameter("@ID", model.ID),
                 new SqlParameter("@CardNo", model.CardNo),
                 new SqlParameter("@Integral", model.Integral),
                 new SqlParameter("@AdjustType", model.AdjustType),
@@ -30,27 +45,31 @@ namespace Member.MemberDAL
                 new SqlParameter("@CreatorId", model.CreatorId),
                 new SqlParameter("@Remark", model.Remark),
                 new SqlParameter("@OID", model.OID == 0 ? CommonFunction.OrgID : model.OID) };
-            return Convert.ToInt32(DbHelper.ExecuteScalar(strSql.ToString(), parameters));
+            return parameters;
         }
 
+        /// <summary>
+        /// 删除一条积分调整记录
+        /// </summary>
         public void Delete(int ID)
         {
-            throw new NotImplementedException();
+            DbHelper.ExecuteSql("delete from CardIntegralAdjust where ID=@ID", new SqlParameter("@ID", ID));
         }
 
+        /// <summary>
+        /// 获得积分调整记录列表
+        /// </summary>
         public DataSet GetList(string strWhere)
         {
-            throw new NotImplementedException();
+            return DbHelper.Query("select * from CardIntegralAdjust" + (strWhere.Trim() != string.Empty ? " where " + strWhere : string.Empty) + " order by ID");
         }
 
+        /// <summary>
+        /// 得到一条积分调整记录
+        /// </summary>
         public Member.MemberModel.CardIntegralAdjust GetModel(int ID)
         {
-            throw new NotImplementedException();
-        }
-
-        public void Update(Member.MemberModel.CardIntegralAdjust model)
-        {
-            throw new NotImplementedException();
+            return DbHelper.GetModel<Member.MemberModel.CardIntegralAdjust>("select * from CardIntegralAdjust where ID=@ID", new SqlParameter("@ID", ID));
         }
     }
 }

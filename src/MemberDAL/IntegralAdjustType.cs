@@ -1,31 +1,44 @@
 using System;
-using System.Collections;
-using System.Collections.Generic;
 using System.Data;
-using System.Text;
+using System.Data.SqlClient;
+using Member.Common;
 
 namespace Member.MemberDAL
 {
     public class IntegralAdjustType
     {
+        /// <summary>
+        /// 增加积分调整类型，编号写回实体
+        /// </summary>
         public void AddAdjustType(ref Member.MemberModel.IntegralAdjustType integralAdjustType)
         {
-            throw new NotImplementedException();
+            integralAdjustType.ID = Convert.ToInt32(DbHelper.ExecuteScalar("insert into IntegralAdjustType(AdjustTypeName) values(@AdjustTypeName) select @@IDENTITY",
+                new SqlParameter("@AdjustTypeName", integralAdjustType.AdjustTypeName)));
         }
 
+        /// <summary>
+        /// 删除积分调整类型，返回“成功”或“失败”
+        /// </summary>
         public string DeleteAdjustType(int integralAdjustTypeID)
         {
-            throw new NotImplementedException();
+            return DbHelper.ExecuteSql("delete from IntegralAdjustType where ID=@ID", new SqlParameter("@ID", integralAdjustTypeID)) > 0 ? "成功" : "失败";
         }
 
+        /// <summary>
+        /// 查询积分调整类型
+        /// </summary>
         public DataTable GetAdjustType()
         {
-            throw new NotImplementedException();
+            return DbHelper.Query("select ID,AdjustTypeName from IntegralAdjustType order by ID").Tables[0];
         }
 
+        /// <summary>
+        /// 修改积分调整类型，返回“成功”或“失败”
+        /// </summary>
         public string UpdateAdjustType(Member.MemberModel.IntegralAdjustType integralAdjustType)
         {
-            throw new NotImplementedException();
+            return DbHelper.ExecuteSql("update IntegralAdjustType set AdjustTypeName=@AdjustTypeName where ID=@ID",
+                new SqlParameter("@ID", integralAdjustType.ID), new SqlParameter("@AdjustTypeName", integralAdjustType.AdjustTypeName)) > 0 ? "成功" : "失败";
         }
     }
 }

@@ -4,5 +4,7 @@ namespace Member.MemberModel
 {
     public class IntegralAdjustType
     {
+        public int ID { get; set; }
+        public string AdjustTypeName { get; set; }
     }
 }

@@ -1,0 +1,166 @@
+using System;
+using System.Data;
+using System.Globalization;
+using System.Threading;
+using Member.MemberBLL;
+using Xunit;
+using AdjustModel = Member.MemberModel.CardIntegralAdjust;
+using AdjustTypeModel = Member.MemberModel.IntegralAdjustType;
+
+namespace Member.Tests
+{
+    /// <summary>
+    /// 积分规则、积分抵现、积分调整与类型、积分清零、抽奖
+    /// </summary>
+    public class PointsTests : DbTestBase
+    {
+        /// <summary>
+        /// 建一张会员卡（卡类型“金卡”，编号 1）
+        /// </summary>
+        private static void Card(string cardNo, decimal integral, decimal money)
+        {
+            Sql("insert into CardType(CardTypeName) select '金卡' where not exists(select 1 from CardType)");
+            Sql("insert into Member(FirstName,OID) values('甲',1)");
+            Sql("insert into CardInfo(CardNo,MemberID,CardTypeCode,OID,BalanceIntegral,SumIntegral,BalanceMoney) values('" + cardNo
+                + "',(select max(MemberID) from Member),1,1," + integral + "," + integral + "," + money + ")");
+        }
+
+        private static decimal Points(string cardNo)
+        {
+            return Convert.ToDecimal(Scalar("select BalanceIntegral from CardInfo where CardNo='" + cardNo + "'"));
+        }
+
+        private static decimal Rule(string useRuleType, string consumeItem, DateTime date, bool isReserve)
+        {
+            Sql("update SysSeting set Value='" + useRuleType + "' where KeyWord='UseRuleType'");
+            IntegralRule.InitializeIntegralRule();
+            return IntegralRule.GetIntegralRule(1, consumeItem, date, isReserve);
+        }
+
+        [Fact]
+        public void IntegralRule_Types1To4()
+        {
+            Sql("insert into ConsumeItem(CardType,ConsumeItem,Integral) values(1,'保养','2/1')");
+            Sql("insert into IntegralRules(RuleType,BeginWeek,EndWeek,BeginTime,EndTime,IntegralPerMoney) values(2,1,5,'08:00','18:00','3/1')");
+            Sql("insert into IntegralRules(RuleType,BeginDate,EndDate,IntegralPerMoney) values(3,'2024-05-01','2024-05-31','5/2')");
+            Sql("update IntegralRuleOrder set RuleType=3 where [Order]=1");
+            Sql("update IntegralRuleOrder set RuleType=1 where [Order]=2");
+            DateTime may15 = new DateTime(2024, 5, 15, 10, 0, 0), june16 = new DateTime(2024, 6, 16, 10, 0, 0);
+
+            Assert.Equal(2m, Rule("1", "保养", may15, false));
+            Assert.Equal(0m, Rule("1", "洗车", may15, false));
+            Assert.Equal(3m, Rule("2", "", may15, false));
+            Assert.Equal(0m, Rule("2", "", june16, false));
+            Assert.Equal(2.5m, Rule("3", "", may15, false));
+            Assert.Equal(0m, Rule("3", "", june16, false));
+            Assert.Equal(2.5m, Rule("4", "保养", may15, false));
+            Assert.Equal(2m, Rule("4", "保养", june16, false));
+        }
+
+        [Fact]
+        public void IntegralRule_ReserveOnlyAndReserveRate()
+        {
+            Sql("insert into ConsumeItem(CardType,ConsumeItem,Integral) values(1,'保养','2/1')");
+            Sql("update SysSeting set Value='1' where KeyWord='AccordingToReserve'");
+            Sql("update SysSeting set Value='0.5' where KeyWord='ReserveIntegral'");
+            Assert.Equal(0m, Rule("1", "保养", DateTime.Now, false));
+            Assert.Equal(2m, Rule("1", "保养", DateTime.Now, true));
+            Assert.Equal(0.5m, IntegralRule.GetIntegral(true));
+            Assert.Equal(0m, IntegralRule.GetIntegral(false));
+        }
+
+        [Fact]
+        public void IntegralToMoney_AddGetCancel()
+        {
+            Card("P1", 500, 100);
+            IntegralToMoney bll = new IntegralToMoney();
+            Assert.Equal("成功", bll.AddIntegralToMoney("P1", 30, 300, "100/10"));
+            Assert.Equal(200m, Points("P1"));
+            Assert.Equal(130m, Convert.ToDecimal(Scalar("select BalanceMoney from CardInfo where CardNo='P1'")));
+            Assert.Equal("积分不足", bll.AddIntegralToMoney("P1", 30, 300, "100/10"));
+
+            // 按日期查询把 ToShortDateString() 与 convert(...,120) 的文本比较：如用户把区域短日期设为 yyyy-MM-dd
+            CultureInfo culture = (CultureInfo)CultureInfo.CurrentCulture.Clone();
+            culture.DateTimeFormat.ShortDatePattern = "yyyy-MM-dd";
+            Thread.CurrentThread.CurrentCulture = culture;
+            DataTable list = bll.GetIntegralToMoney(DateTime.Today, DateTime.Today);
+            Assert.Single(list.Rows);
+            Assert.Equal("甲", list.Rows[0]["MemberName"]);
+            Assert.Equal(200m, Convert.ToDecimal(list.Rows[0]["BalanceIntegral"]));
+            string id = list.Rows[0]["ID"].ToString();
+
+            Assert.Equal("成功", bll.CancelIntegralToMoney(id));
+            Assert.Equal(500m, Points("P1"));
+            Assert.Equal(100m, Convert.ToDecimal(Scalar("select BalanceMoney from CardInfo where CardNo='P1'")));
+            Assert.True(Convert.ToBoolean(bll.GetIntegralToMoney("A.ID=" + id).Rows[0]["IsCancel"]));
+            Assert.Equal("该记录不存在或已撤销", bll.CancelIntegralToMoney(id));
+            Assert.Empty(bll.GetIntegralToMoney(DateTime.Today.AddDays(1), DateTime.Today.AddDays(2)).Rows);
+        }
+
+        [Fact]
+        public void CardIntegralAdjust_AllJobs()
+        {
+            Card("P2", 100, 0);
+            CardIntegralAdjust bll = new CardIntegralAdjust();
+            AdjustModel model = new AdjustModel { ID = 7, CardNo = "P2", Integral = 50, AdjustType = "手工", Reason = "补录", CreateDate = DateTime.Now, CreatorId = "admin", Remark = "", OID = 1 };
+            Assert.True(bll.Add1(model) > 0);
+            Assert.Equal(150m, Points("P2"));
+            Assert.Equal(150m, Convert.ToDecimal(Scalar("select SumIntegral from CardInfo where CardNo='P2'")));
+            bll.Add1(new AdjustModel { CardNo = "P2", Integral = -30, AdjustType = "手工", Reason = "扣减", CreateDate = DateTime.Now, CreatorId = "admin", Remark = "", OID = 1 });
+            Assert.Equal(120m, Points("P2"));
+            Assert.Equal(150m, Convert.ToDecimal(Scalar("select SumIntegral from CardInfo where CardNo='P2'")));
+
+            int id = bll.Add(new AdjustModel { CardNo = "P2", Integral = 5, AdjustType = "自动", Reason = "结算", CreateDate = DateTime.Now, CreatorId = "admin" });
+            Assert.Equal(9, id);
+            AdjustModel got = bll.GetModel(7);
+            Assert.Equal("补录", got.Reason);
+            got.Reason = "补录积分";
+            bll.Update(got);
+            Assert.Equal("补录积分", bll.GetModel(7).Reason);
+            Assert.Equal(3, bll.GetAllList().Tables[0].Rows.Count);
+            Assert.Single(bll.GetList("Integral<0").Tables[0].Rows);
+            bll.Delete(7);
+            Assert.Null(bll.GetModel(7));
+        }
+
+        [Fact]
+        public void IntegralAdjustType_AddGetUpdateDelete()
+        {
+            IntegralAdjustType bll = new IntegralAdjustType();
+            AdjustTypeModel model = new AdjustTypeModel { AdjustTypeName = "活动赠送" };
+            bll.AddAdjustType(ref model);
+            Assert.True(model.ID > 0);
+            model.AdjustTypeName = "活动奖励";
+            Assert.Equal("成功", bll.UpdateAdjustType(model));
+            Assert.Equal("活动奖励", bll.GetAdjustType().Rows[0]["AdjustTypeName"]);
+            Assert.Equal("成功", bll.DeleteAdjustType(model.ID));
+            Assert.Empty(bll.GetAdjustType().Rows);
+            Assert.Equal("失败", bll.DeleteAdjustType(model.ID));
+        }
+
+        [Fact]
+        public void IntegralCleared_ClearKeepsLaterPointsAndRollbackRestores()
+        {
+            Card("P3", 300, 0);
+            Card("P4", 80, 0);
+            Sql("insert into New_PointsDetail(CardNo,ItemName,CreateTime,Points) values('P3','消费积分','2024-06-10',100)");
+            Sql("insert into New_PointsDetail(CardNo,ItemName,CreateTime,Points) values('P4','消费积分','2024-05-10',80)");
+            IntegralClearedRecord bll = new IntegralClearedRecord();
+            Assert.Equal("成功", bll.IntegralCleared("QL001", new DateTime(2024, 5, 31)));
+            Assert.Equal(100m, Points("P3"));
+            Assert.Equal(0m, Points("P4"));
+            DataRow record = bll.GetIntegralClearedRecordList().Rows[0];
+            Assert.Equal(2, Convert.ToInt32(record["CardCount"]));
+            Assert.Equal(280m, Convert.ToDecimal(record["Integral"]));
+            DataTable backup = bll.GetIntegralClearedBackupList("QL001");
+            Assert.Equal(200m, Convert.ToDecimal(backup.Rows[0]["ClearedIntegral"]));
+            Assert.Equal(300m, Convert.ToDecimal(backup.Rows[0]["BalanceIntegral"]));
+
+            Assert.Equal("成功", bll.IntegralClearedRollback("QL001"));
+            Assert.Equal(300m, Points("P3"));
+            Assert.Equal(80m, Points("P4"));
+            Assert.Equal("该清零记录不存在或已回滚", bll.IntegralClearedRollback("QL001"));
+            Assert.Equal(300m, Points("P3"));
+        }
+    }
+}
