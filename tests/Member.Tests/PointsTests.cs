@@ -1,6 +1,7 @@
 using System;
 using System.Data;
 using System.Globalization;
+using System.Linq;
 using System.Threading;
 using Member.MemberBLL;
 using Xunit;
@@ -161,6 +162,98 @@ namespace Member.Tests
             Assert.Equal(80m, Points("P4"));
             Assert.Equal("该清零记录不存在或已回滚", bll.IntegralClearedRollback("QL001"));
             Assert.Equal(300m, Points("P3"));
+        }
+
+        /// <summary>
+        /// 奖项设置表（名次、奖品、中奖号码），如抽奖设置界面
+        /// </summary>
+        private static DataTable Awards(params string[] rankingNumbers)
+        {
+            DataTable dt = new DataTable();
+            foreach (string c in "Ranking,Awards,Probability,Numbers,Amount".Split(','))
+                dt.Columns.Add(c);
+            for (int i = 0; i < rankingNumbers.Length; i += 2)
+                dt.Rows.Add(rankingNumbers[i], "奖品" + i, 1, rankingNumbers[i + 1], 1);
+            return dt;
+        }
+
+        /// <summary>
+        /// 卡类型选择表，勾选给出的类型
+        /// </summary>
+        private static DataTable Pick(DataTable cardTypes, params int[] typeCodes)
+        {
+            foreach (DataRow row in cardTypes.Rows)
+                row["Selected"] = Array.IndexOf(typeCodes, Convert.ToInt32(row["TypeCode"])) >= 0;
+            return cardTypes;
+        }
+
+        [Fact]
+        public void LuckyDraw_ItemsCardTypesAddUpdateDelete()
+        {
+            Sql("insert into CardType(CardTypeName) values('金卡') insert into CardType(CardTypeName) values('银卡') insert into CardType(CardTypeName) values('普卡')");
+            LuckyDraw bll = new LuckyDraw();
+            Assert.Equal(5, bll.GetLuckyItems().Rows.Count);
+            Assert.Equal(3, bll.GetCardType().Rows.Count);
+
+            string result = bll.AddLuckyDraw("春季抽奖", true, 30, Awards("一等奖", "7", "二等奖", "8,9"), Pick(bll.GetCardType(), 1));
+            Assert.Equal("成功:1000001", result);
+            string id = "1000001";
+            DataRow draw = bll.GetAllLuckyDraw().Rows[0];
+            Assert.Equal("金卡", draw["CardTypes"]);
+            Assert.Equal("总店", draw["OrgName"]);
+            Assert.Equal(2, bll.GetLuckyAwards(id).Rows.Count);
+            Assert.Equal(2, bll.GetCardType().Rows.Count);
+            DataTable own = bll.GetCardType(id);
+            Assert.Equal(3, own.Rows.Count);
+            Assert.True((bool)own.Select("TypeCode=1")[0]["Selected"]);
+            Assert.True(bll.CanLuckyDraw("1"));
+            Assert.False(bll.CanLuckyDraw("3"));
+
+            Assert.Equal("成功", bll.UpdateLuckyDraw(id, "夏季抽奖", false, -1, Awards("特等奖", "1"), Pick(own, 1, 2)));
+            draw = bll.GetLuckyDraw("ID='" + id + "'").Rows[0];
+            Assert.Equal("夏季抽奖", draw["LuckyDrawName"]);
+            Assert.Equal("金卡,银卡", draw["CardTypes"]);
+            Assert.Single(bll.GetLuckyAwards(id).Rows);
+            Assert.False(bll.CanLuckyDraw("1"));
+
+            Assert.Equal("成功", bll.DelLuckyDraw(id, "夏季抽奖", "", false, "1"));
+            Assert.Empty(bll.GetAllLuckyDraw().Rows);
+            Assert.Empty(bll.GetLuckyAwards(id).Rows);
+            Assert.Equal(3, bll.GetCardType().Rows.Count);
+            Assert.Equal(3, Convert.ToInt32(Scalar("select count(1) from SysLog where OperateModule='客户关系'")));
+        }
+
+        [Fact]
+        public void LuckyDraw_DrawoffRedBlackListsWinningRecords()
+        {
+            Card("W1", 0, 0);
+            LuckyDraw bll = new LuckyDraw();
+            bll.AddLuckyDraw("春季抽奖", true, 30, Awards("一等奖", "7", "二等奖", "8,9"), Pick(bll.GetCardType(), 1));
+            string id = "1000001";
+            bll.UpdateBlackList(id, "会员姓名='乙'", "黑名单");
+            bll.UpdateBlackList(id, "会员姓名='甲'", "红名单");
+            Assert.Equal("会员姓名='甲'", bll.GetLuckyDraw("").Rows[0]["Redlist"]);
+
+            string won = bll.Drawoff("W1");
+            Assert.Contains(won, new[] { "7,一等奖", "8,二等奖", "9,二等奖" });
+            string today = DateTime.Today.ToString("yyyy-MM-dd");
+            DataTable records = bll.GetWinningRecord(today, today);
+            Assert.Single(records.Rows);
+            Assert.Equal(won.Split(',')[1], records.Rows[0]["Ranking"]);
+            Assert.Equal("春季抽奖", records.Rows[0]["LuckyDrawName"]);
+            Assert.Equal(DateTime.Today.AddDays(30), Convert.ToDateTime(records.Rows[0]["PeriodOfValidity"]).Date);
+            Assert.Equal(1, bll.UpdateIsTale(records.Rows[0]["ID"].ToString(), true));
+            Assert.True((bool)bll.GetWinningRecord("CardNo='W1'").Rows[0]["IsTake"]);
+
+            bll.UpdateBlackList(id, "会员姓名='甲'", "黑名单");
+            Assert.Equal(string.Empty, bll.Drawoff("W1"));
+            Assert.Single(bll.GetWinningRecord("").Rows);
+
+            bll.UpdateBlackList(id, "1=0", "黑名单");
+            bll.UpdateBlackList(id, "1=0", "红名单");
+            bll.UpdateLuckyDraw(id, "春季抽奖", true, 30, Awards("纪念奖", string.Join(",", Enumerable.Range(1, 100))), Pick(bll.GetCardType(id), 1));
+            Assert.EndsWith(",纪念奖", bll.Drawoff("W1"));
+            Assert.Equal(2, bll.GetWinningRecord("").Rows.Count);
         }
     }
 }
