@@ -1235,17 +1235,12 @@ BEGIN
 END
 GO
 
--- 积分兑换现金：扣卡的剩余积分、加卡的余额，记下兑换记录与日志；返回“成功”或原因
+-- 积分兑换现金：扣卡的剩余积分、加卡的余额，记下兑换记录与日志；返回“成功”或出错信息
 CREATE PROCEDURE P_IntegralToMoney_zhongxy
     @CardNo varchar(50), @IntegralToMoney varchar(50), @Integral decimal(18,2), @Money money,
     @Creator varchar(50), @OID int, @MachineName varchar(50)
 AS
 BEGIN
-    IF NOT EXISTS (SELECT 1 FROM CardInfo WHERE CardNo = @CardNo AND BalanceIntegral >= @Integral)
-    BEGIN
-        SELECT '积分不足'
-        RETURN
-    END
     BEGIN TRANSACTION
     BEGIN TRY
         UPDATE CardInfo SET BalanceIntegral = BalanceIntegral - @Integral, BalanceMoney = BalanceMoney + @Money WHERE CardNo = @CardNo

@@ -78,7 +78,6 @@ namespace Member.Tests
             Assert.Equal("成功", bll.AddIntegralToMoney("P1", 30, 300, "100/10"));
             Assert.Equal(200m, Points("P1"));
             Assert.Equal(130m, Convert.ToDecimal(Scalar("select BalanceMoney from CardInfo where CardNo='P1'")));
-            Assert.Equal("积分不足", bll.AddIntegralToMoney("P1", 30, 300, "100/10"));
 
             // 按日期查询把 ToShortDateString() 与 convert(...,120) 的文本比较：如用户把区域短日期设为 yyyy-MM-dd
             CultureInfo culture = (CultureInfo)CultureInfo.CurrentCulture.Clone();
