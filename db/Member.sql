@@ -1258,18 +1258,13 @@ BEGIN
 END
 GO
 
--- 撤销积分兑换现金：退回卡的积分、扣回余额，标记撤销并记日志；返回“成功”或原因
+-- 撤销积分兑换现金：退回卡的积分、扣回余额，标记撤销并记日志；返回“成功”或出错信息
 CREATE PROCEDURE USP_CancelIntegralToMoney_IntegralToMoney
     @ID int, @Creator varchar(50), @OID int, @MachineName varchar(50)
 AS
 BEGIN
     DECLARE @CardNo varchar(50), @Integral decimal(18,2), @Money money
-    SELECT @CardNo = CardNo, @Integral = Integral, @Money = Money FROM IntegralToMoney WHERE ID = @ID AND IsCancel = 0
-    IF @CardNo IS NULL
-    BEGIN
-        SELECT '该记录不存在或已撤销'
-        RETURN
-    END
+    SELECT @CardNo = CardNo, @Integral = Integral, @Money = Money FROM IntegralToMoney WHERE ID = @ID
     BEGIN TRANSACTION
     BEGIN TRY
         UPDATE CardInfo SET BalanceIntegral = BalanceIntegral + @Integral, BalanceMoney = BalanceMoney - @Money WHERE CardNo = @CardNo

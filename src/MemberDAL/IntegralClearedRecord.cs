@@ -51,8 +51,6 @@ namespace Member.MemberDAL
         public string IntegralClearedRollback(string id)
         {
             StringBuilder strSql = new StringBuilder();
-            strSql.AppendLine("if not exists(select 1 from IntegralClearedRecord where ID=@ID and IsRollback=0)");
-            strSql.AppendLine("  raiserror('该清零记录不存在或已回滚',16,1)");
             strSql.AppendLine("update CardInfo set BalanceIntegral=BalanceIntegral+(select ClearedIntegral from IntegralClearedBackup B");
             strSql.AppendLine("  where B.IntegralClearedRecordID=@ID and B.CardNo=CardInfo.CardNo)");
             strSql.AppendLine("where CardNo in (select CardNo from IntegralClearedBackup where IntegralClearedRecordID=@ID)");

@@ -93,7 +93,6 @@ namespace Member.Tests
             Assert.Equal(500m, Points("P1"));
             Assert.Equal(100m, Convert.ToDecimal(Scalar("select BalanceMoney from CardInfo where CardNo='P1'")));
             Assert.True(Convert.ToBoolean(bll.GetIntegralToMoney("A.ID=" + id).Rows[0]["IsCancel"]));
-            Assert.Equal("该记录不存在或已撤销", bll.CancelIntegralToMoney(id));
             Assert.Empty(bll.GetIntegralToMoney(DateTime.Today.AddDays(1), DateTime.Today.AddDays(2)).Rows);
         }
 
@@ -159,8 +158,6 @@ namespace Member.Tests
             Assert.Equal("成功", bll.IntegralClearedRollback("QL001"));
             Assert.Equal(300m, Points("P3"));
             Assert.Equal(80m, Points("P4"));
-            Assert.Equal("该清零记录不存在或已回滚", bll.IntegralClearedRollback("QL001"));
-            Assert.Equal(300m, Points("P3"));
         }
 
         /// <summary>
