@@ -134,7 +134,8 @@ CREATE TABLE CardInfo (
     EndDate datetime,
     DateOfPayment datetime,
     Remark nvarchar(500) NOT NULL DEFAULT(''),
-    Creator varchar(50)
+    Creator varchar(50),
+    KeepLevelDate datetime
 )
 GO
 
@@ -142,6 +143,7 @@ GO
 CREATE TABLE CardInfoJoin (
     MainCard varchar(50) NOT NULL,
     JoinCard varchar(50) NOT NULL,
+    IsLoss bit NOT NULL DEFAULT(0),
     CreateDate datetime DEFAULT(getdate()),
     Creator varchar(50)
 )
@@ -1176,6 +1178,108 @@ GO
 -- ==== end 会员、车辆、分组、兴趣、试驾、意见、导入 (issue 4) ====
 
 -- ==== 会员卡 (issue 5) ====
+-- 会员卡状态变更记录（挂失、撤销挂失、暂停、止付、补卡、换卡）
+CREATE TABLE CardStateRecord (
+    ID int identity(1,1) PRIMARY KEY,
+    CardNo varchar(50) NOT NULL,
+    OperateType nvarchar(20),
+    Reason nvarchar(500),
+    BalanceMoney money NOT NULL DEFAULT(0),
+    BalanceGiven money NOT NULL DEFAULT(0),
+    CreateDate datetime NOT NULL DEFAULT(getdate()),
+    Creator varchar(50),
+    OID int
+)
+GO
+
+-- 会员卡工本费（NickInsurance 应收，PaidMoney 已收；未收足为欠费）
+CREATE TABLE NickInsurance (
+    ID int identity(1,1) PRIMARY KEY,
+    CardNo varchar(50) NOT NULL,
+    NickInsurance money NOT NULL DEFAULT(0),
+    PaidMoney money NOT NULL DEFAULT(0),
+    Remark nvarchar(200),
+    CreateDate datetime NOT NULL DEFAULT(getdate()),
+    Creator varchar(50),
+    OID int
+)
+GO
+
+-- 保级：各卡类型（等级）的保级积分与升级积分
+CREATE TABLE KeepLevelPoints (
+    CardTypeCode int NOT NULL PRIMARY KEY,
+    KeepPoints decimal(18,2) NOT NULL DEFAULT(0),
+    UpPoints decimal(18,2) NOT NULL DEFAULT(0)
+)
+GO
+
+-- 保级升降级记录（KeepLevel_flag 为批次标识，Flag 为建行卡管理中的处理标识）
+CREATE TABLE RecordKeepLevel (
+    ID int identity(1,1) PRIMARY KEY,
+    CardNo varchar(50) NOT NULL,
+    OldLevel nvarchar(50),
+    NewLevel nvarchar(50),
+    Points decimal(18,2) NOT NULL DEFAULT(0),
+    KeepPoints decimal(18,2) NOT NULL DEFAULT(0),
+    BeginDate datetime,
+    EndDate datetime,
+    KeepLevel_flag varchar(50),
+    Flag int NOT NULL DEFAULT(0),
+    Remark nvarchar(500),
+    Creator varchar(50),
+    CreateDate datetime NOT NULL DEFAULT(getdate())
+)
+GO
+
+-- 保级：每张卡的处理标识
+CREATE TABLE KeepLevelFlag (
+    CardNo varchar(50) NOT NULL PRIMARY KEY,
+    Flag int NOT NULL DEFAULT(0),
+    UpdateDate datetime NOT NULL DEFAULT(getdate())
+)
+GO
+
+-- 参考数据：介绍会员赠送积分、保级周期（月）、升降级时是否重设等级生效时间
+INSERT INTO SysSeting (KeyWord, Value) VALUES
+('IntroIntegral', '0'),
+('KeepLevel_Months', '12'),
+('KeepLevel_ResetDate', '1')
+GO
+
+-- 介绍人积分：@IsAdd=1 记下介绍关系并给介绍人卡加 IntroIntegral 积分；2 去除该关系并扣回所加积分
+-- @Points 为介绍人卡的当前剩余积分（积分明细累计积分的基数）
+CREATE PROCEDURE IntroAddIntegral
+    @IntroCard varchar(50),
+    @ReIntroCard varchar(50),
+    @Creator varchar(50),
+    @IntroName nvarchar(50),
+    @IsAdd int,
+    @OID int,
+    @Points decimal(18,2)
+AS
+BEGIN
+    DECLARE @Integral decimal(18,2)
+    SET @Integral = 0
+    IF @IsAdd = 1
+    BEGIN
+        IF EXISTS (SELECT 1 FROM CardIntro WHERE ReIntroCard = @ReIntroCard) RETURN
+        SELECT @Integral = cast(Value as decimal(18,2)) FROM SysSeting WHERE KeyWord = 'IntroIntegral'
+        INSERT INTO CardIntro (IntroName, IntroCard, ReIntroCard, IsAdd, Integral, Creator, OID)
+        VALUES (@IntroName, @IntroCard, @ReIntroCard, 1, @Integral, @Creator, @OID)
+    END
+    ELSE
+    BEGIN
+        SELECT @IntroCard = IntroCard, @Integral = -Integral FROM CardIntro WHERE ReIntroCard = @ReIntroCard
+        DELETE FROM CardIntro WHERE ReIntroCard = @ReIntroCard
+    END
+    IF @Integral <> 0
+    BEGIN
+        UPDATE CardInfo SET SumIntegral = SumIntegral + @Integral, BalanceIntegral = BalanceIntegral + @Integral WHERE CardNo = @IntroCard
+        INSERT INTO New_PointsDetail (CardNo, ItemName, CreateTime, Points, Operator, OID, PointsType, TotalScore)
+        VALUES (@IntroCard, N'介绍会员', getdate(), @Integral, @Creator, @OID, 6, @Points + @Integral)
+    END
+END
+GO
 -- ==== end 会员卡 (issue 5) ====
 
 -- ==== 卡类型、服务项目、套餐 (issue 6) ====

@@ -1,6 +1,4 @@
 using System;
-using System.Collections;
-using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
 using System.Text;
@@ -8,6 +6,9 @@ using Member.Common;
 
 namespace Member.MemberDAL
 {
+    /// <summary>
+    /// 数据访问类:会员卡升降级记录
+    /// </summary>
     public class CardUpgrade
     {
         /// <summary>
@@ -19,7 +20,24 @@ namespace Member.MemberDAL
             strSql.AppendLine("insert into CardUpgrade(CardNo,CustomerName,OldLevel,NewLevel,UpgradeType,IsUpgrade,Reason,Remark,Creator,CreateDate)");
             strSql.AppendLine("values(@CardNo,@CustomerName,@OldLevel,@NewLevel,@UpgradeType,@IsUpgrade,@Reason,@Remark,@Creator,@CreateDate)");
             strSql.AppendLine("select @@IDENTITY");
+            return Convert.ToInt32(DbHelper.ExecuteScalar(strSql.ToString(), Parameters(model)));
+        }
+
+        /// <summary>
+        /// 更新一条升降级记录
+        /// </summary>
+        public void Update(Member.MemberModel.CardUpgrade model)
+        {
+            StringBuilder strSql = new StringBuilder();
+            strSql.AppendLine("update CardUpgrade set CardNo=@CardNo,CustomerName=@CustomerName,OldLevel=@OldLevel,NewLevel=@NewLevel,UpgradeType=@UpgradeType,");
+            strSql.AppendLine("IsUpgrade=@IsUpgrade,Reason=@Reason,Remark=@Remark,Creator=@Creator,CreateDate=@CreateDate where ID=@ID");
+            DbHelper.ExecuteSql(strSql.ToString(), Parameters(model));
+        }
+
+        private static SqlParameter[] Parameters(Member.MemberModel.CardUpgrade model)
+        {
             SqlParameter[] parameters = {
+                new SqlParameter("@ID", model.ID),
                 new SqlParameter("@CardNo", model.CardNo),
                 new SqlParameter("@CustomerName", model.CustomerName),
                 new SqlParameter("@OldLevel", model.OldLevel),
@@ -30,27 +48,31 @@ namespace Member.MemberDAL
                 new SqlParameter("@Remark", model.Remark),
                 new SqlParameter("@Creator", model.Creator),
                 new SqlParameter("@CreateDate", model.CreateDate) };
-            return Convert.ToInt32(DbHelper.ExecuteScalar(strSql.ToString(), parameters));
+            return parameters;
         }
 
+        /// <summary>
+        /// 删除一条升降级记录
+        /// </summary>
         public void Delete(int ID)
         {
-            throw new NotImplementedException();
+            DbHelper.ExecuteSql("delete from CardUpgrade where ID=@ID", new SqlParameter("@ID", ID));
         }
 
-        public DataSet GetList(string strWhere)
-        {
-            throw new NotImplementedException();
-        }
-
+        /// <summary>
+        /// 得到一个对象实体
+        /// </summary>
         public Member.MemberModel.CardUpgrade GetModel(int ID)
         {
-            throw new NotImplementedException();
+            return DbHelper.GetModel<Member.MemberModel.CardUpgrade>("select * from CardUpgrade where ID=@ID", new SqlParameter("@ID", ID));
         }
 
-        public void Update(Member.MemberModel.CardUpgrade model)
+        /// <summary>
+        /// 获得数据列表
+        /// </summary>
+        public DataSet GetList(string strWhere)
         {
-            throw new NotImplementedException();
+            return DbHelper.Query("select * from CardUpgrade" + (strWhere.Trim() != string.Empty ? " where " + strWhere : string.Empty) + " order by ID");
         }
     }
 }

@@ -4,6 +4,7 @@ namespace Member.MemberModel
 {
     public class CardUpgrade
     {
+        public int ID { get; set; }
         public string CardNo { get; set; }
         public string CustomerName { get; set; }
         public string OldLevel { get; set; }
