@@ -104,7 +104,7 @@ namespace Member.MemberDAL
         /// </summary>
         public bool Exists(string cardNo)
         {
-            return Convert.ToInt32(Scalar("select count(1) from CardInfo where CardNo=@CardNo", cardNo)) > 0;
+            return Any(cardNo, "1=1");
         }
 
         /// <summary>
@@ -128,7 +128,7 @@ namespace Member.MemberDAL
         /// </summary>
         public bool IsLoss(string cardNo)
         {
-            return Convert.ToBoolean(Scalar("select count(1) from CardInfo where CardNo=@CardNo and IsLoss=1", cardNo));
+            return Any(cardNo, "IsLoss=1");
         }
 
         /// <summary>
@@ -136,7 +136,7 @@ namespace Member.MemberDAL
         /// </summary>
         public bool IsUntread(string cardNo)
         {
-            return Convert.ToBoolean(Scalar("select count(1) from CardInfo where CardNo=@CardNo and IsUntread=1", cardNo));
+            return Any(cardNo, "IsUntread=1");
         }
 
         /// <summary>
@@ -144,7 +144,15 @@ namespace Member.MemberDAL
         /// </summary>
         public bool CardState(string cardNo)
         {
-            return Convert.ToBoolean(Scalar("select count(1) from CardInfo where CardNo=@CardNo and (IsLoss=1 or IsPause=1)", cardNo));
+            return Any(cardNo, "(IsLoss=1 or IsPause=1)");
+        }
+
+        /// <summary>
+        /// 该卡是否满足条件
+        /// </summary>
+        private static bool Any(string cardNo, string condition)
+        {
+            return Convert.ToInt32(Scalar("select count(1) from CardInfo where CardNo=@CardNo and " + condition, cardNo)) > 0;
         }
 
         /// <summary>
