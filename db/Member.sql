@@ -1178,20 +1178,6 @@ GO
 -- ==== end 会员、车辆、分组、兴趣、试驾、意见、导入 (issue 4) ====
 
 -- ==== 会员卡 (issue 5) ====
--- 会员卡状态变更记录（挂失、撤销挂失、暂停、止付、补卡、换卡）
-CREATE TABLE CardStateRecord (
-    ID int identity(1,1) PRIMARY KEY,
-    CardNo varchar(50) NOT NULL,
-    OperateType nvarchar(20),
-    Reason nvarchar(500),
-    BalanceMoney money NOT NULL DEFAULT(0),
-    BalanceGiven money NOT NULL DEFAULT(0),
-    CreateDate datetime NOT NULL DEFAULT(getdate()),
-    Creator varchar(50),
-    OID int
-)
-GO
-
 -- 会员卡工本费（NickInsurance 应收，PaidMoney 已收；未收足为欠费）
 CREATE TABLE NickInsurance (
     ID int identity(1,1) PRIMARY KEY,

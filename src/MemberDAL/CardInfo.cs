@@ -312,7 +312,7 @@ namespace Member.MemberDAL
         }
 
         /// <summary>
-        /// 改变卡状态并记下状态变更记录，返回改变的卡数
+        /// 改变卡状态并把操作与原因记入系统日志，返回改变的卡数
         /// </summary>
         private static int SetState(string update, string operateType, string cardNo, string why, decimal balanceMoney = 0, decimal balanceGiven = 0, string after = "", string oldCardNo = null)
         {
@@ -321,8 +321,7 @@ namespace Member.MemberDAL
             strSql.AppendLine(update);
             strSql.AppendLine("set @n=@@ROWCOUNT");
             strSql.AppendLine("if @n>0 begin");
-            strSql.AppendLine("insert into CardStateRecord(CardNo,OperateType,Reason,BalanceMoney,BalanceGiven,Creator,OID)");
-            strSql.AppendLine("    values(@CardNo,@OperateType,@Reason,@BalanceMoney,@BalanceGiven,@Creator,@OID)");
+            strSql.AppendLine("insert into SysLog(Infomation,OperateModule,OperateMan) values(@OperateType+',卡号:'+@CardNo+','+@Reason,'会员卡',@Creator)");
             strSql.AppendLine(after + "end");
             strSql.AppendLine("select @n");
             SqlParameter[] parameters = {
@@ -331,8 +330,7 @@ namespace Member.MemberDAL
                 new SqlParameter("@Reason", why),
                 new SqlParameter("@BalanceMoney", balanceMoney),
                 new SqlParameter("@BalanceGiven", balanceGiven),
-                new SqlParameter("@Creator", CommonFunction.UserID),
-                new SqlParameter("@OID", CommonFunction.OrgID),
+                new SqlParameter("@Creator", Environment.MachineName + ":" + CommonFunction.UserName),
                 new SqlParameter("@OldCardNo", oldCardNo) };
             return Convert.ToInt32(DbHelper.ExecuteScalar(strSql.ToString(), parameters));
         }

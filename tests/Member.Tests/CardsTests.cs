@@ -181,13 +181,12 @@ namespace Member.Tests
             Assert.Equal(1, bll.ReUesCard("F001", false, "恢复"));
             Assert.False(bll.CardState("F001"));
             Assert.Equal(0, bll.SetLoss("F009", "无此卡"));
-            Assert.Equal(4m, Dec("select count(1) from CardStateRecord where CardNo='F001'"));
+            Assert.Equal(4m, Dec("select count(1) from SysLog where Infomation like '%卡号:F001,%'"));
             Card("G001", "乙", "BalanceMoney=300,BalanceGiven=50");
             Assert.False(bll.IsUntread("G001"));
             Assert.Equal("", bll.Untread("G001", "退卡", 300, 50));
             Assert.True(bll.IsUntread("G001"));
             Assert.Equal(0m, bll.GetBalanceMoney("G001"));
-            Assert.Equal(300m, Dec("select BalanceMoney from CardStateRecord where CardNo='G001'"));
         }
 
         [Fact]
@@ -404,6 +403,7 @@ namespace Member.Tests
             Sql("insert into ExtandDays(CardNo,Days,CreateDate) values('Q001',30,'2024-05-10'),('Q001',60,getdate())");
             CardRevisionHistory bll = new CardRevisionHistory();
             Assert.Equal(2, bll.GetAllCardRevisionHistoryList().Rows.Count);
+            UseIsoShortDate();
             DataTable may = bll.GetCardRevisionHistoryList(new DateTime(2024, 5, 1), new DateTime(2024, 5, 31));
             Assert.Single(may.Rows);
             Assert.Equal(30, Convert.ToInt32(may.Rows[0]["Days"]));

@@ -1,8 +1,6 @@
 using System;
 using System.Data;
-using System.Globalization;
 using System.Linq;
-using System.Threading;
 using Member.MemberBLL;
 using Xunit;
 using AdjustModel = Member.MemberModel.CardIntegralAdjust;
@@ -79,10 +77,7 @@ namespace Member.Tests
             Assert.Equal(200m, Points("P1"));
             Assert.Equal(130m, Convert.ToDecimal(Scalar("select BalanceMoney from CardInfo where CardNo='P1'")));
 
-            // 按日期查询把 ToShortDateString() 与 convert(...,120) 的文本比较：如用户把区域短日期设为 yyyy-MM-dd
-            CultureInfo culture = (CultureInfo)CultureInfo.CurrentCulture.Clone();
-            culture.DateTimeFormat.ShortDatePattern = "yyyy-MM-dd";
-            Thread.CurrentThread.CurrentCulture = culture;
+            UseIsoShortDate();
             DataTable list = bll.GetIntegralToMoney(DateTime.Today, DateTime.Today);
             Assert.Single(list.Rows);
             Assert.Equal("甲", list.Rows[0]["MemberName"]);
