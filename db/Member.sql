@@ -1248,7 +1248,6 @@ BEGIN
     SET @Integral = 0
     IF @IsAdd = 1
     BEGIN
-        IF EXISTS (SELECT 1 FROM CardIntro WHERE ReIntroCard = @ReIntroCard) RETURN
         SELECT @Integral = cast(Value as decimal(18,2)) FROM SysSeting WHERE KeyWord = 'IntroIntegral'
         INSERT INTO CardIntro (IntroName, IntroCard, ReIntroCard, IsAdd, Integral, Creator, OID)
         VALUES (@IntroName, @IntroCard, @ReIntroCard, 1, @Integral, @Creator, @OID)
