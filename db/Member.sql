@@ -26,6 +26,7 @@ CREATE TABLE Member (
     HomeTel varchar(50),
     LinkManTel varchar(50),
     LinkManMobile varchar(50),
+    DrivingLicenseAnnualDate datetime,
     Fax varchar(50),
     Email varchar(100),
     QQ varchar(50),
@@ -1191,4 +1192,81 @@ GO
 -- ==== end 积分与抽奖 (issue 8) ====
 
 -- ==== 提醒、预约、活动、违章、备份 (issue 9) ====
+-- 各提醒的提前天数（售后回访、销售回访、考勤为事后天数）
+CREATE TABLE RemindSet (
+    Model nvarchar(50) NOT NULL PRIMARY KEY,
+    Days int NOT NULL
+)
+GO
+
+INSERT INTO RemindSet (Model, Days) VALUES
+(N'生日提醒', 7), (N'预约提醒', 1), (N'赠送到期提醒', 30), (N'保单到期提醒', 30), (N'保修到期提醒', 30),
+(N'考勤提醒', 7), (N'保养提醒', 7), (N'年检提醒', 30), (N'会员卡套餐到期提醒', 30), (N'首保提醒', 7),
+(N'售后回访提醒', 3), (N'销售回访提醒', 3), (N'回访日期提醒', 1), (N'驾驶证年审提醒', 30), (N'积分到期提醒', 30)
+GO
+
+-- 短信模版（SmsID 为模版名）
+CREATE TABLE SmsTemplate (
+    SmsID nvarchar(50) NOT NULL PRIMARY KEY,
+    Content nvarchar(500) NOT NULL
+)
+GO
+
+INSERT INTO SmsTemplate (SmsID, Content) VALUES
+(N'违章提醒', N'尊敬的[会员姓名]：您的爱车[车牌号码]于[违章时间]在[违章地点]有违章记录，罚款[罚款]元，扣[扣分]分。')
+GO
+
+-- 提醒时登记的会员意见
+CREATE TABLE RemindOpinion (
+    Model nvarchar(50) NOT NULL,
+    MemberID int NOT NULL,
+    ActualDate datetime,
+    OpinionID int NOT NULL,
+    Creator varchar(50),
+    CreateDate datetime DEFAULT(getdate())
+)
+GO
+
+-- 提醒时登记的会员预约
+CREATE TABLE RemindReserve (
+    Model nvarchar(50) NOT NULL,
+    MemberID int NOT NULL,
+    ActualDate datetime,
+    ReserveID int NOT NULL,
+    Creator varchar(50),
+    CreateDate datetime DEFAULT(getdate())
+)
+GO
+
+-- 会员活动（TeachingMaterialFee 为报名费）
+CREATE TABLE MemberActivity (
+    ActivityID int identity(1,1) PRIMARY KEY,
+    ActivityName nvarchar(100) NOT NULL,
+    ActivityDate datetime,
+    Place nvarchar(200),
+    Content nvarchar(max),
+    TeachingMaterialFee money NOT NULL DEFAULT(0),
+    OID int,
+    Creator varchar(50),
+    CreateDate datetime DEFAULT(getdate())
+)
+GO
+
+-- 添加模块提醒的意见
+CREATE PROCEDURE AddRemindOpinion
+    @Model nvarchar(50), @MemberID int, @ActualDate datetime, @Creator varchar(50), @OpinionID int
+AS
+    INSERT INTO RemindOpinion (Model, MemberID, ActualDate, OpinionID, Creator)
+    VALUES (@Model, @MemberID, @ActualDate, @OpinionID, @Creator)
+GO
+
+-- 修正下次保养日期，并记下该提醒已处理
+CREATE PROCEDURE ReviseNextMaintenanceDate
+    @Model nvarchar(50), @MemberID int, @ActualDate datetime, @Creator varchar(50), @NextMaintenanceDate datetime
+AS
+BEGIN
+    UPDATE CarInfo SET NextMaintenanceDate = @NextMaintenanceDate WHERE MemberID = @MemberID
+    INSERT INTO RemindedRecord (Model, MemberID, ActualDate, Creator) VALUES (@Model, @MemberID, @ActualDate, @Creator)
+END
+GO
 -- ==== end 提醒、预约、活动、违章、备份 (issue 9) ====

@@ -1,26 +1,45 @@
 using System;
-using System.Collections;
-using System.Collections.Generic;
 using System.Data;
+using System.Data.SqlClient;
 using System.Text;
+using Member.Common;
 
 namespace Member.MemberDAL
 {
+    /// <summary>
+    /// 数据访问类:违章记录
+    /// </summary>
     public class BreakTheRules
     {
+        /// <summary>
+        /// 违章记录（A）及车辆（B）、车主、会员卡（C）；strWhere 为条件
+        /// </summary>
         public DataTable GetBreakTheRulesList(string strWhere)
         {
-            throw new NotImplementedException();
+            StringBuilder strSql = new StringBuilder();
+            strSql.AppendLine("select A.*,B.MemberID,MemberName=M.FirstName,M.Mobile,C.CardNo from BreakTheRules A");
+            strSql.AppendLine("left join CarInfo B on A.CarNo=B.CarNo left join Member M on B.MemberID=M.MemberID left join CardInfo C on C.MemberID=B.MemberID");
+            strSql.AppendLine((strWhere.Trim() != string.Empty ? "where " + strWhere : string.Empty) + " order by A.IllegalDate desc");
+            return DbHelper.Query(strSql.ToString()).Tables[0];
         }
 
+        /// <summary>
+        /// 违章提醒的短信模版（无模版时为空串）
+        /// </summary>
         public string GetMessageContent()
         {
-            throw new NotImplementedException();
+            return Convert.ToString(DbHelper.ExecuteScalar("select Content from SmsTemplate where SmsID=N'违章提醒'"));
         }
 
+        /// <summary>
+        /// 记下这些违章记录已发短信
+        /// </summary>
         public void SetSendMessageRemark(DataRow[] drs)
         {
-            throw new NotImplementedException();
+            foreach (DataRow dr in drs)
+            {
+                DbHelper.ExecuteSql("update BreakTheRules set SendMessageRemark=N'已发短信 '+convert(varchar(16),getdate(),120) where ID=@ID", new SqlParameter("@ID", dr["ID"]));
+            }
         }
     }
 }
