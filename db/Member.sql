@@ -1216,23 +1216,13 @@ INSERT INTO SmsTemplate (SmsID, Content) VALUES
 (N'违章提醒', N'尊敬的[会员姓名]：您的爱车[车牌号码]于[违章时间]在[违章地点]有违章记录，罚款[罚款]元，扣[扣分]分。')
 GO
 
--- 提醒时登记的会员意见
-CREATE TABLE RemindOpinion (
+-- 提醒时登记的会员预约（ReserveID）或意见（OpinionID）
+CREATE TABLE RemindRegister (
     Model nvarchar(50) NOT NULL,
     MemberID int NOT NULL,
     ActualDate datetime,
-    OpinionID int NOT NULL,
-    Creator varchar(50),
-    CreateDate datetime DEFAULT(getdate())
-)
-GO
-
--- 提醒时登记的会员预约
-CREATE TABLE RemindReserve (
-    Model nvarchar(50) NOT NULL,
-    MemberID int NOT NULL,
-    ActualDate datetime,
-    ReserveID int NOT NULL,
+    ReserveID int,
+    OpinionID int,
     Creator varchar(50),
     CreateDate datetime DEFAULT(getdate())
 )
@@ -1256,7 +1246,7 @@ GO
 CREATE PROCEDURE AddRemindOpinion
     @Model nvarchar(50), @MemberID int, @ActualDate datetime, @Creator varchar(50), @OpinionID int
 AS
-    INSERT INTO RemindOpinion (Model, MemberID, ActualDate, OpinionID, Creator)
+    INSERT INTO RemindRegister (Model, MemberID, ActualDate, OpinionID, Creator)
     VALUES (@Model, @MemberID, @ActualDate, @OpinionID, @Creator)
 GO
 

@@ -45,7 +45,7 @@ namespace Member.MemberDAL
             SqlParameter[] parameters = {
                 new SqlParameter("@Model", modelName), new SqlParameter("@MemberID", memberID), new SqlParameter("@ActualDate", actualDate),
                 new SqlParameter("@ReserveID", reserveID), new SqlParameter("@Creator", CommonFunction.UserID) };
-            DbHelper.ExecuteSql("insert into RemindReserve(Model,MemberID,ActualDate,ReserveID,Creator) values(@Model,@MemberID,@ActualDate,@ReserveID,@Creator)", parameters);
+            DbHelper.ExecuteSql("insert into RemindRegister(Model,MemberID,ActualDate,ReserveID,Creator) values(@Model,@MemberID,@ActualDate,@ReserveID,@Creator)", parameters);
         }
 
         /// <summary>

@@ -255,8 +255,8 @@ namespace Member.MemberDAL
         {
             string where = " where L.Model=@Model and L.MemberID=@MemberID and datediff(day,L.ActualDate,@ActualDate)=0";
             StringBuilder strSql = new StringBuilder();
-            strSql.AppendLine("select A.* from MemberReserve A inner join RemindReserve L on A.ReserveID=L.ReserveID" + where);
-            strSql.AppendLine("select A.* from MemberOpinion A inner join RemindOpinion L on A.OpinionID=L.OpinionID" + where);
+            strSql.AppendLine("select A.* from MemberReserve A inner join RemindRegister L on A.ReserveID=L.ReserveID" + where);
+            strSql.AppendLine("select A.* from MemberOpinion A inner join RemindRegister L on A.OpinionID=L.OpinionID" + where);
             return DbHelper.Query(strSql.ToString(), new SqlParameter("@Model", model), new SqlParameter("@MemberID", memberID), new SqlParameter("@ActualDate", actualDate));
         }
 
