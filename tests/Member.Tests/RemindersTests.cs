@@ -261,6 +261,7 @@ namespace Member.Tests
             Sql("insert into BreakTheRules(CarNo,IllegalDate,Place,CreateDate) values('京D2',getdate(),'二环',dateadd(day,-10,getdate()))");
             BreakTheRules bll = new BreakTheRules();
             Assert.Equal(2, bll.GetBreakTheRulesList().Rows.Count);
+            UseIsoShortDate();
             DataTable dt = bll.GetBreakTheRulesList(DateTime.Today.AddDays(-1), DateTime.Today);
             Assert.Single(dt.Rows);
             Assert.Equal("BR1", dt.Rows[0]["CardNo"]);
