@@ -600,6 +600,7 @@ CREATE TABLE Reception (
     IsHandOver bit NOT NULL DEFAULT(0),
     ConsumeID varchar(50),
     Remark nvarchar(500),
+    MachineName varchar(50),
     OID int,
     Creator varchar(50),
     CreateDate datetime NOT NULL DEFAULT(getdate())
@@ -1275,6 +1276,246 @@ GO
 -- ==== end 消费结算 (issue 7) ====
 
 -- ==== 充值、赠送、接车、前台、交班、寄存 (issue 7) ====
+-- 开卡赠送（赠送金及其余额、介绍人卡号、各部门签字与审批状态）
+CREATE TABLE IniPresent (
+    ID int identity(1,1) PRIMARY KEY,
+    MemberID int NOT NULL,
+    CardNo varchar(50),
+    CardTypeCode int,
+    IntroCardNo varchar(50),
+    GivenMoney money NOT NULL DEFAULT(0),
+    BalanceGivenMoney money NOT NULL DEFAULT(0),
+    PresentContent nvarchar(500),
+    Remark nvarchar(500),
+    AfterSaleServiceDepartment nvarchar(50),
+    MarketingDepartment nvarchar(50),
+    AdministratingOffice nvarchar(50),
+    FinanceDepartment nvarchar(50),
+    Status nvarchar(20),
+    Operator varchar(50),
+    OperateTime datetime NOT NULL DEFAULT(getdate()),
+    OID int
+)
+GO
+
+-- 批量赠送（GivenType：积分、赠送金，其它为赠品，GivenValue 为积分、金额或次数）
+CREATE TABLE BatchPresent (
+    ID int identity(1,1) PRIMARY KEY,
+    GivenType nvarchar(20) NOT NULL,
+    GivenValue decimal(18,2) NOT NULL DEFAULT(0),
+    PresentProject nvarchar(100),
+    ValidityDate datetime,
+    CardCount int NOT NULL DEFAULT(0),
+    Remark nvarchar(500),
+    Creator varchar(50),
+    CreateDate datetime NOT NULL DEFAULT(getdate()),
+    OID int
+)
+GO
+
+-- 批量赠送的会员卡
+CREATE TABLE BatchPresentDetail (
+    BatchPresentID int NOT NULL,
+    CardNo varchar(50) NOT NULL
+)
+GO
+
+-- 物品寄存（EndTime 为取回时间）
+CREATE TABLE GoodsStorage (
+    ID int identity(1,1) PRIMARY KEY,
+    CardNo varchar(50),
+    CertificateNo varchar(50) NOT NULL,
+    GoodsName nvarchar(100),
+    Amount int NOT NULL DEFAULT(1),
+    BeginTime datetime NOT NULL DEFAULT(getdate()),
+    EndTime datetime,
+    Remark nvarchar(500),
+    Creator varchar(50),
+    OID int
+)
+GO
+
+-- 交接班记录
+CREATE TABLE HandOver (
+    ID int identity(1,1) PRIMARY KEY,
+    Cashier nvarchar(50) NOT NULL,
+    WorkTimeFrom datetime,
+    WorkTimeTo datetime,
+    TotalConsumeCash money NOT NULL DEFAULT(0),
+    TotalConsumeCredit money NOT NULL DEFAULT(0),
+    TotalConsumeCheck money NOT NULL DEFAULT(0),
+    TotalConsumeCard money NOT NULL DEFAULT(0),
+    TotalInMoneyCash money NOT NULL DEFAULT(0),
+    TotalInMoneyCredit money NOT NULL DEFAULT(0),
+    TotalInMoneyCheck money NOT NULL DEFAULT(0),
+    Creator varchar(50),
+    CreateDate datetime NOT NULL DEFAULT(getdate()),
+    OID int
+)
+GO
+
+-- 接车：单号为 JC+日期+当日 4 位流水
+CREATE PROCEDURE P_Reception_Add @CardNo varchar(50), @ServiceType nvarchar(50), @CurrentCourse decimal(18,2), @Creator varchar(50),
+    @Remark nvarchar(500), @OID int, @IsReserve bit, @SA nvarchar(50), @MachineName varchar(50), @CarID uniqueidentifier
+AS
+    DECLARE @Prefix varchar(20), @BillNo varchar(50)
+    SET @Prefix = 'JC' + convert(varchar(8), getdate(), 112)
+    SELECT @BillNo = @Prefix + right('0000' + cast(isnull(max(cast(right(BillNo, 4) as int)), 0) + 1 as varchar(10)), 4)
+    FROM Reception WHERE BillNo LIKE @Prefix + '%' OR BillNo LIKE '-' + @Prefix + '%'
+    INSERT INTO Reception (BillNo, CardNo, CarID, ServiceType, CurrentCourse, SA, IsReserve, Remark, OID, Creator, MachineName)
+    VALUES (@BillNo, @CardNo, @CarID, @ServiceType, @CurrentCourse, @SA, @IsReserve, @Remark, @OID, @Creator, @MachineName)
+GO
+
+-- 前台：会员资料（@Type 4 按卡号，6 按会员编号）
+CREATE PROCEDURE Member_Sel @Type int, @Value varchar(50)
+AS
+    SELECT * FROM Member WHERE (@Type = 4 AND MemberID IN (SELECT MemberID FROM CardInfo WHERE CardNo = @Value)) OR (@Type = 6 AND MemberID = @Value)
+GO
+
+-- 前台：会员卡（含卡类型）
+CREATE PROCEDURE CardInfo_Sel @CardNo varchar(50)
+AS
+    SELECT A.*, B.CardTypeName, B.CardLevel FROM CardInfo A LEFT JOIN CardType B ON A.CardTypeCode = B.TypeCode WHERE A.CardNo = @CardNo
+GO
+
+-- 前台：会员的全部会员卡
+CREATE PROCEDURE CardInfo_Sel2 @MemberID int
+AS
+    SELECT A.*, B.CardTypeName, B.CardLevel FROM CardInfo A LEFT JOIN CardType B ON A.CardTypeCode = B.TypeCode WHERE A.MemberID = @MemberID
+GO
+
+-- 前台：会员意见（@Type 1、3）或投诉（2、4）；1、2 时 @Value 为卡号，3、4 时为会员编号
+CREATE PROCEDURE MemberOpinion_SelByCardNo @Value varchar(50), @Type int
+AS
+    DECLARE @MemberID int
+    IF @Type < 3
+        SELECT @MemberID = MemberID FROM CardInfo WHERE CardNo = @Value
+    ELSE
+        SET @MemberID = @Value
+    IF @Type IN (1, 3)
+        SELECT * FROM MemberOpinion WHERE MemberID = @MemberID ORDER BY OpinionDate DESC
+    ELSE
+        SELECT * FROM CustomerComplain WHERE MemberID = @MemberID ORDER BY CreateDate DESC
+GO
+
+-- 前台：会员预约（按卡号）
+CREATE PROCEDURE MemberReserve_SelByCardNo @CardNo varchar(50)
+AS
+    SELECT * FROM MemberReserve WHERE MemberID IN (SELECT MemberID FROM CardInfo WHERE CardNo = @CardNo) ORDER BY ReserveTime DESC
+GO
+
+-- 前台：会员预约（按会员）
+CREATE PROCEDURE MemberReserve_SelByMemberID @MemberID int
+AS
+    SELECT * FROM MemberReserve WHERE MemberID = @MemberID ORDER BY ReserveTime DESC
+GO
+
+-- 前台：消费记录（按卡号）
+CREATE PROCEDURE CardConsume_Sel @CardNo varchar(50)
+AS
+    SELECT * FROM CardConsume WHERE CardNo = @CardNo ORDER BY CreateDate DESC
+GO
+
+-- 前台：消费记录（会员的全部卡）
+CREATE PROCEDURE CardConsume_Sel2 @MemberID int
+AS
+    SELECT * FROM CardConsume WHERE CardNo IN (SELECT CardNo FROM CardInfo WHERE MemberID = @MemberID) ORDER BY CreateDate DESC
+GO
+
+-- 前台：积分调整记录（按卡号）
+CREATE PROCEDURE CardIntegralAdjust_SelByCardNo @CardNo varchar(50)
+AS
+    SELECT * FROM CardIntegralAdjust WHERE CardNo = @CardNo ORDER BY CreateDate DESC
+GO
+
+-- 前台：积分调整记录（会员的全部卡）
+CREATE PROCEDURE CardIntegralAdjust_SelByMemberID @MemberID int
+AS
+    SELECT * FROM CardIntegralAdjust WHERE CardNo IN (SELECT CardNo FROM CardInfo WHERE MemberID = @MemberID) ORDER BY CreateDate DESC
+GO
+
+-- 前台：充值记录（按卡号）
+CREATE PROCEDURE CardInMoney_SelByCardNo @CardNo varchar(50)
+AS
+    SELECT * FROM CardInMoney WHERE CardNo = @CardNo ORDER BY CreateDate DESC
+GO
+
+-- 前台：充值记录（会员的全部卡）
+CREATE PROCEDURE CardInMoney_SelByMemberID @MemberID int
+AS
+    SELECT * FROM CardInMoney WHERE CardNo IN (SELECT CardNo FROM CardInfo WHERE MemberID = @MemberID) ORDER BY CreateDate DESC
+GO
+
+-- 前台：参加的活动（按卡号）
+CREATE PROCEDURE MemberActivity_SelByCardNo @CardNo varchar(50)
+AS
+    SELECT * FROM ActivityList WHERE CardNo = @CardNo
+GO
+
+-- 前台：参加的活动（按会员）
+CREATE PROCEDURE MemberActivity_SelByMemberID @MemberID int
+AS
+    SELECT * FROM ActivityList WHERE MemberID = @MemberID
+GO
+
+-- 前台：礼品发放记录（按卡号）
+CREATE PROCEDURE GiftSendRecord_SelByCardNo @CardNo varchar(50)
+AS
+    SELECT * FROM GiftSendRecord WHERE CardNo = @CardNo ORDER BY CreateDate DESC
+GO
+
+-- 前台：礼品发放记录（按会员）
+CREATE PROCEDURE GiftSendRecord_SelByMemberID @MemberID int
+AS
+    SELECT * FROM GiftSendRecord WHERE MemberID = @MemberID ORDER BY CreateDate DESC
+GO
+
+-- 前台：电话回访记录（按卡号）
+CREATE PROCEDURE CallRecord_SelByCardNo @CardNo varchar(50)
+AS
+    SELECT * FROM CallRecord WHERE CardNo = @CardNo ORDER BY CallDate DESC
+GO
+
+-- 前台：电话回访记录（按会员）
+CREATE PROCEDURE CallRecord_SelByMemberID @MemberID int
+AS
+    SELECT * FROM CallRecord WHERE MemberID = @MemberID ORDER BY CallDate DESC
+GO
+
+-- 前台：会员的提醒消息（按卡号）
+CREATE PROCEDURE Message_Sel @CardNo varchar(50)
+AS
+    SELECT * FROM RemindedRecord WHERE MemberID IN (SELECT MemberID FROM CardInfo WHERE CardNo = @CardNo) ORDER BY CreateDate DESC
+GO
+
+-- 前台：会员的提醒消息（按会员）
+CREATE PROCEDURE Message_Sel2 @MemberID int
+AS
+    SELECT * FROM RemindedRecord WHERE MemberID = @MemberID ORDER BY CreateDate DESC
+GO
+
+-- 违章记录列表：A 违章，B 车辆，C 会员卡，M 会员；@strWhere 为筛选条件
+CREATE PROCEDURE USP_BreakTheRules_GetList @strWhere nvarchar(max) = ''
+AS
+    DECLARE @sql nvarchar(max)
+    SET @sql = 'SELECT A.*, B.CarVinNo, C.CardNo, M.MemberID, M.FirstName + M.LastName AS MemberName, M.Mobile FROM BreakTheRules A'
+        + ' LEFT JOIN CarInfo B ON A.CarNo = B.CarNo LEFT JOIN CardInfo C ON B.MemberID = C.MemberID LEFT JOIN Member M ON B.MemberID = M.MemberID'
+    IF @strWhere <> ''
+        SET @sql = @sql + ' WHERE ' + @strWhere
+    EXEC(@sql + ' ORDER BY A.IllegalDate DESC')
+GO
+
+-- 前台：会员卡所属会员的车辆
+CREATE PROCEDURE USP_CarInfo_GetByCardNo @CardNo varchar(50)
+AS
+    SELECT * FROM CarInfo WHERE MemberID IN (SELECT MemberID FROM CardInfo WHERE CardNo = @CardNo)
+GO
+
+-- 前台：会员的车辆
+CREATE PROCEDURE USP_CarInfo_GetByMemberID @MemberID int
+AS
+    SELECT * FROM CarInfo WHERE MemberID = @MemberID
+GO
 -- ==== end 充值、赠送、接车、前台、交班、寄存 (issue 7) ====
 
 -- ==== 积分与抽奖 (issue 8) ====
