@@ -1449,13 +1449,13 @@ GO
 -- 前台：参加的活动（按卡号）
 CREATE PROCEDURE MemberActivity_SelByCardNo @CardNo varchar(50)
 AS
-    SELECT * FROM ActivityList WHERE CardNo = @CardNo
+    SELECT B.ActivityName, B.ActivityDate, B.Place, A.* FROM ActivityList A LEFT JOIN MemberActivity B ON A.ActivityID = B.ActivityID WHERE A.CardNo = @CardNo
 GO
 
 -- 前台：参加的活动（按会员）
 CREATE PROCEDURE MemberActivity_SelByMemberID @MemberID int
 AS
-    SELECT * FROM ActivityList WHERE MemberID = @MemberID
+    SELECT B.ActivityName, B.ActivityDate, B.Place, A.* FROM ActivityList A LEFT JOIN MemberActivity B ON A.ActivityID = B.ActivityID WHERE A.MemberID = @MemberID
 GO
 
 -- 前台：礼品发放记录（按卡号）

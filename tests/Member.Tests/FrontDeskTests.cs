@@ -171,6 +171,7 @@ namespace Member.Tests
             Sql("insert into CardConsume(BillNo,CardNo,SumFee) values('XF1','C1000001',88)");
             Sql("insert into CardInMoney(CardNo,InMoney) values('C1000001',500)");
             Sql("insert into CardIntegralAdjust(ID,CardNo,Integral) values(1,'C1000001',5)");
+            Sql("insert into MemberActivity(ActivityName) values('自驾游')");
             Sql("insert into ActivityList(ActivityID,MemberID,CardNo) values(1,1,'C1000001')");
             Sql("insert into GiftSendRecord(MemberID,CardNo,GiftName) values(1,'C1000001','雨伞')");
             Sql("insert into CallRecord(MemberID,CardNo,Content) values(1,'C1000001','回访')");
@@ -189,6 +190,7 @@ namespace Member.Tests
                 Assert.Equal("等太久", ds.Tables[3].Rows[0]["Content"]);
                 Assert.Equal(88m, ds.Tables[5].Rows[0]["SumFee"]);
                 Assert.Equal(500m, ds.Tables[7].Rows[0]["InMoney"]);
+                Assert.Equal("自驾游", ds.Tables[8].Rows[0]["ActivityName"]);
                 Assert.Equal("雨伞", ds.Tables[9].Rows[0]["GiftName"]);
                 Assert.Equal("生日提醒", ds.Tables[11].Rows[0]["Model"]);
                 Assert.Equal(true, ds.Tables[12].Rows[0]["IsReserve"]);
@@ -196,7 +198,7 @@ namespace Member.Tests
                 Assert.Single(ds.Tables[13].Rows);
                 Assert.Equal("京B1", ds.Tables[14].Rows[0]["CarNo"]);
                 Assert.Equal("B", ds.Tables[15].Rows[0]["NewLevel"]);
-                foreach (int i in new[] { 4, 6, 8, 10 })
+                foreach (int i in new[] { 4, 6, 10 })
                     Assert.Single(ds.Tables[i].Rows);
             }
             Assert.Empty(bll.DataSel("C9").Tables[1].Rows);
