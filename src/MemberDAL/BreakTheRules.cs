@@ -1,7 +1,6 @@
 using System;
 using System.Data;
 using System.Data.SqlClient;
-using System.Text;
 using Member.Common;
 
 namespace Member.MemberDAL
@@ -12,15 +11,11 @@ namespace Member.MemberDAL
     public class BreakTheRules
     {
         /// <summary>
-        /// 违章记录（A）及车辆（B）、车主、会员卡（C）；strWhere 为条件
+        /// 违章记录（A）及车辆（B）、会员卡（C）、车主，经 USP_BreakTheRules_GetList；strWhere 为条件
         /// </summary>
         public DataTable GetBreakTheRulesList(string strWhere)
         {
-            StringBuilder strSql = new StringBuilder();
-            strSql.AppendLine("select A.*,B.MemberID,MemberName=M.FirstName,M.Mobile,C.CardNo from BreakTheRules A");
-            strSql.AppendLine("left join CarInfo B on A.CarNo=B.CarNo left join Member M on B.MemberID=M.MemberID left join CardInfo C on C.MemberID=B.MemberID");
-            strSql.AppendLine((strWhere.Trim() != string.Empty ? "where " + strWhere : string.Empty) + " order by A.IllegalDate desc");
-            return DbHelper.Query(strSql.ToString()).Tables[0];
+            return DbHelper.RunProcedureDaSet("USP_BreakTheRules_GetList", new IDataParameter[] { new SqlParameter("@strWhere", strWhere) }, "ds").Tables[0];
         }
 
         /// <summary>
