@@ -1182,6 +1182,160 @@ GO
 -- ==== end 卡类型、服务项目、套餐 (issue 6) ====
 
 -- ==== 消费结算 (issue 7) ====
+-- 结算：写入一条消费单（CarID 为空串时存 NULL）
+CREATE PROCEDURE UP_CardConsume_ADD
+    @CardNo varchar(50), @BillNo varchar(50), @IsIntegral bit, @Integral decimal(18,2), @SumFee money, @DiscountFee money,
+    @Remark nvarchar(500), @Creator varchar(50), @OID int, @SaleMan nvarchar(50), @PayType nvarchar(20), @GivenPart money,
+    @IsUndo bit, @ServiceType nvarchar(50), @CurrentCourse decimal(18,2), @BalanceMoney money, @BalanceIntegral decimal(18,2),
+    @MaintenanceBillNo varchar(50), @SourceDB varchar(50), @CardTypeCode int, @DiscountPrice money, @NoduleNumber int,
+    @CardConsumeTemporaryID varchar(50), @IniGivenPart money, @CarID varchar(50), @PointsDeductionMoney money,
+    @PointsDeductionIntegral decimal(18,2), @Returnmoney money = 0, @BeforeBalanceMoney money = NULL
+AS
+INSERT INTO CardConsume (BillNo, CardNo, OID, CardTypeCode, IsIntegral, Integral, SumFee, DiscountFee, DiscountPrice, PayType,
+    GivenPart, IniGivenPart, Returnmoney, BeforeBalanceMoney, BalanceMoney, BalanceIntegral, PointsDeductionMoney,
+    PointsDeductionIntegral, ServiceType, CurrentCourse, SaleMan, MaintenanceBillNo, SourceDB, NoduleNumber,
+    CardConsumeTemporaryID, CarID, IsUndo, Remark, Creator)
+VALUES (@BillNo, @CardNo, @OID, @CardTypeCode, @IsIntegral, @Integral, @SumFee, @DiscountFee, @DiscountPrice, @PayType,
+    @GivenPart, @IniGivenPart, isnull(@Returnmoney, 0), @BeforeBalanceMoney, @BalanceMoney, @BalanceIntegral, @PointsDeductionMoney,
+    @PointsDeductionIntegral, @ServiceType, @CurrentCourse, @SaleMan, @MaintenanceBillNo, @SourceDB, @NoduleNumber,
+    @CardConsumeTemporaryID, nullif(@CarID, ''), @IsUndo, @Remark, @Creator)
+GO
+
+-- 挂单：写入一条未结算的临时消费单（CarID 为空串时存 NULL）
+CREATE PROCEDURE UP_CardConsumeTemporary_ADD
+    @CardNo varchar(50), @BillNo varchar(50), @IsIntegral bit, @Integral decimal(18,2), @SumFee money, @DiscountFee money,
+    @Remark nvarchar(500), @Creator varchar(50), @OID int, @SA nvarchar(50), @IsUndo bit, @ServiceType nvarchar(50),
+    @CurrentCourse decimal(18,2), @DiscountPrice money, @IniGivenPart money, @CarID varchar(50), @PointsDeductionMoney money,
+    @PointsDeductionIntegral decimal(18,2)
+AS
+INSERT INTO CardConsumeTemporary (BillNo, CardNo, OID, IsIntegral, Integral, SumFee, DiscountFee, DiscountPrice, IniGivenPart,
+    PointsDeductionMoney, PointsDeductionIntegral, ServiceType, CurrentCourse, SA, CarID, IsUndo, Remark, Creator)
+VALUES (@BillNo, @CardNo, @OID, @IsIntegral, @Integral, @SumFee, @DiscountFee, @DiscountPrice, @IniGivenPart,
+    @PointsDeductionMoney, @PointsDeductionIntegral, @ServiceType, @CurrentCourse, @SA, nullif(@CarID, ''), @IsUndo, @Remark, @Creator)
+GO
+
+-- 结算后把消费单金额计入会员卡的累计消费，消费次数加 1
+CREATE PROCEDURE AlterConsumingCapacity @BillNo varchar(50)
+AS
+UPDATE CardInfo SET TotalConsume = TotalConsume + (SELECT sum(DiscountPrice) FROM CardConsume WHERE BillNo = @BillNo),
+    ConsumeTimes = ConsumeTimes + 1
+WHERE CardNo IN (SELECT CardNo FROM CardConsume WHERE BillNo = @BillNo)
+GO
+
+-- 统计会员卡不宜升卡的情形（挂失、暂停、退卡）：0 为可按升级规则升卡
+CREATE PROCEDURE CardUpStatics @CardNo varchar(50)
+AS
+SELECT count(*) FROM CardInfo WHERE CardNo = @CardNo AND (IsLoss = 1 OR IsPause = 1 OR IsUntread = 1)
+GO
+
+-- 结算时默认积分抵现：扣积分、加余额，记一条积分抵现记录
+CREATE PROCEDURE P_DefaultIntegralToMoney_jdoe
+    @CardNo varchar(50), @IntegralToMoney varchar(50), @Integral decimal(18,2), @Money money,
+    @Creator varchar(50), @OID int, @Machine varchar(50)
+AS
+BEGIN
+    UPDATE CardInfo SET BalanceIntegral = BalanceIntegral - @Integral, BalanceMoney = BalanceMoney + @Money WHERE CardNo = @CardNo
+    INSERT INTO IntegralToMoney (CardNo, IntegralToMoney, Integral, Money, BalanceIntegral, BalanceMoney, Creator, OID)
+    SELECT CardNo, @IntegralToMoney, @Integral, @Money, BalanceIntegral, BalanceMoney, @Creator, @OID FROM CardInfo WHERE CardNo = @CardNo
+END
+GO
+
+-- 结算时购买套餐：按会员卡类型的套餐价记一条套餐销售记录（有效期按套餐的使用期限），返回其编号
+CREATE PROCEDURE USP_RecordSalesPackage_Add_jdoe
+    @BillNo varchar(50), @CardNo varchar(50), @ComboID varchar(50), @Creator varchar(50), @Machine varchar(50),
+    @OID int, @ChooseDate nvarchar(50), @CycleTime int
+AS
+BEGIN
+    DECLARE @Price money, @Life int, @Unit nvarchar(10)
+    SELECT @Price = Price FROM Combo WHERE ID = @ComboID
+    SELECT @Price = T.Price, @Life = T.Usefulllife, @Unit = T.UsefullLifeUnit FROM CardTypeCombo T
+        INNER JOIN CardInfo C ON T.CardTypeCode = C.CardTypeCode WHERE C.CardNo = @CardNo AND T.ComboID = @ComboID
+    INSERT INTO RecordSalesPackage (BillNo, CardNo, ComboID, SalesMoney, TotalMoney, EndDate, Creator, OID)
+    SELECT @BillNo, @CardNo, @ComboID, isnull(@Price, 0), isnull(@Price, 0),
+        CASE WHEN @Life IS NULL THEN NULL WHEN @Unit = N'年' THEN dateadd(yy, @Life, getdate())
+            WHEN @Unit = N'月' THEN dateadd(mm, @Life, getdate()) ELSE dateadd(dd, @Life, getdate()) END, @Creator, @OID
+    SELECT cast(SCOPE_IDENTITY() as int)
+END
+GO
+
+-- 充值申请（State 0 待审批、1 已审批、2 已取消；CardInMoneyID 为审批时生成的充值记录）
+CREATE TABLE CardInMoneyTemporary (
+    ID uniqueidentifier NOT NULL PRIMARY KEY,
+    CardNo varchar(50) NOT NULL,
+    InType nvarchar(20),
+    InMoney money NOT NULL DEFAULT(0),
+    Given money NOT NULL DEFAULT(0),
+    ProposalID int,
+    Remark nvarchar(500),
+    State int NOT NULL DEFAULT(0),
+    CardInMoneyID int,
+    Creator varchar(50),
+    CreateDate datetime NOT NULL DEFAULT(getdate()),
+    Approver varchar(50),
+    ApprovalDate datetime,
+    OID int
+)
+GO
+
+-- 预存赠送申请（某会员卡预存 Prestore 可得赠送 Given）
+CREATE TABLE PrestoreGivenProposal (
+    ID int identity(1,1) PRIMARY KEY,
+    CardNo varchar(50) NOT NULL,
+    Prestore money NOT NULL DEFAULT(0),
+    Given money NOT NULL DEFAULT(0),
+    Remark nvarchar(500),
+    Creator varchar(50),
+    CreateDate datetime NOT NULL DEFAULT(getdate()),
+    OID int
+)
+GO
+
+-- 预存赠送申请的使用记录（充值时用了申请）
+CREATE TABLE PrestoreGivenDetail (
+    ID int identity(1,1) PRIMARY KEY,
+    ProposalID int NOT NULL,
+    CardNo varchar(50) NOT NULL,
+    CardInMoneyID int,
+    CreateDate datetime NOT NULL DEFAULT(getdate()),
+    Creator varchar(50)
+)
+GO
+
+-- 充值：记一条充值记录，余额与赠送金记入会员卡，用了预存赠送申请的记下使用；@ID 返回充值编号
+CREATE PROCEDURE UP_CardInMoney_ADD
+    @CardNo varchar(50), @InType nvarchar(20), @InMoney money, @Given money, @ProposalID int,
+    @Remark nvarchar(500), @Creator varchar(50), @OID int, @ID int OUTPUT
+AS
+BEGIN
+    INSERT INTO CardInMoney (CardNo, InType, InMoney, Given, ProposalID, Remark, Creator, OID)
+    VALUES (@CardNo, @InType, @InMoney, @Given, @ProposalID, @Remark, @Creator, @OID)
+    SET @ID = SCOPE_IDENTITY()
+    UPDATE CardInfo SET SumInMoney = SumInMoney + @InMoney, BalanceMoney = BalanceMoney + @InMoney,
+        SumGiven = SumGiven + @Given, BalanceGiven = BalanceGiven + @Given WHERE CardNo = @CardNo
+    IF @ProposalID IS NOT NULL
+        INSERT INTO PrestoreGivenDetail (ProposalID, CardNo, CardInMoneyID, Creator) VALUES (@ProposalID, @CardNo, @ID, @Creator)
+END
+GO
+
+-- 作废一条充值（假删）：退回会员卡的余额与赠送金，删去其预存赠送使用记录
+CREATE PROCEDURE UP_CardInMoney_Undo @ID int
+AS
+BEGIN
+    DECLARE @CardNo varchar(50), @InMoney money, @Given money
+    SELECT @CardNo = CardNo, @InMoney = InMoney, @Given = Given FROM CardInMoney WHERE ID = @ID AND IsUndo = 0
+    IF @CardNo IS NOT NULL
+    BEGIN
+        UPDATE CardInMoney SET IsUndo = 1 WHERE ID = @ID
+        UPDATE CardInfo SET SumInMoney = SumInMoney - @InMoney, BalanceMoney = BalanceMoney - @InMoney,
+            SumGiven = SumGiven - @Given, BalanceGiven = BalanceGiven - @Given WHERE CardNo = @CardNo
+        DELETE FROM PrestoreGivenDetail WHERE CardInMoneyID = @ID
+    END
+END
+GO
+
+-- 参考数据：赠送金额占本金的比例
+INSERT INTO SysSeting (KeyWord, Value) VALUES ('GivenPrincipal', '0')
+GO
 -- ==== end 消费结算 (issue 7) ====
 
 -- ==== 充值、赠送、接车、前台、交班、寄存 (issue 7) ====

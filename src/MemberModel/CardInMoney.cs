@@ -4,6 +4,7 @@ namespace Member.MemberModel
 {
     public class CardInMoney
     {
+        public int ID { get; set; }
         public string CardNo { get; set; }
         public string CustomerName { get; set; }
         public string CardLevel { get; set; }
@@ -11,5 +12,8 @@ namespace Member.MemberModel
         public string InType { get; set; }
         public decimal InMoney { get; set; }
         public decimal Given { get; set; }
+        public int? ProposalID { get; set; }
+        public string Remark { get; set; }
+        public string Creator { get; set; }
     }
 }
