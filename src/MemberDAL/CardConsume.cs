@@ -133,12 +133,13 @@ namespace Member.MemberDAL
         }
 
         /// <summary>
-        /// 该维修单（主从库）是否已生成过未作废的消费单
+        /// 该维修单（主从库）是否已生成过未作废的临时消费单或消费单
         /// </summary>
         public bool IsHasConsume(string maintenanceBillNo, string sourceDB)
         {
             SqlParameter[] parameters = { new SqlParameter("@MaintenanceBillNo", maintenanceBillNo), new SqlParameter("@SourceDB", sourceDB) };
-            return Convert.ToInt32(DbHelper.ExecuteScalar("select count(1) from CardConsumeTemporary where MaintenanceBillNo=@MaintenanceBillNo and SourceDB=@SourceDB and IsUndo=0", parameters)) > 0;
+            return Convert.ToInt32(DbHelper.ExecuteScalar("select (select count(1) from CardConsumeTemporary where MaintenanceBillNo=@MaintenanceBillNo and SourceDB=@SourceDB and IsUndo=0)"
+                + "+(select count(1) from CardConsume where MaintenanceBillNo=@MaintenanceBillNo and SourceDB=@SourceDB and IsUndo=0)", parameters)) > 0;
         }
 
         /// <summary>
