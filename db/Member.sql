@@ -26,6 +26,7 @@ CREATE TABLE Member (
     HomeTel varchar(50),
     LinkManTel varchar(50),
     LinkManMobile varchar(50),
+    DrivingLicenseAnnualDate datetime,
     Fax varchar(50),
     Email varchar(100),
     QQ varchar(50),
@@ -134,7 +135,8 @@ CREATE TABLE CardInfo (
     EndDate datetime,
     DateOfPayment datetime,
     Remark nvarchar(500) NOT NULL DEFAULT(''),
-    Creator varchar(50)
+    Creator varchar(50),
+    KeepLevelDate datetime
 )
 GO
 
@@ -142,6 +144,7 @@ GO
 CREATE TABLE CardInfoJoin (
     MainCard varchar(50) NOT NULL,
     JoinCard varchar(50) NOT NULL,
+    IsLoss bit NOT NULL DEFAULT(0),
     CreateDate datetime DEFAULT(getdate()),
     Creator varchar(50)
 )
@@ -1176,6 +1179,93 @@ GO
 -- ==== end 会员、车辆、分组、兴趣、试驾、意见、导入 (issue 4) ====
 
 -- ==== 会员卡 (issue 5) ====
+-- 会员卡工本费（NickInsurance 应收，PaidMoney 已收；未收足为欠费）
+CREATE TABLE NickInsurance (
+    ID int identity(1,1) PRIMARY KEY,
+    CardNo varchar(50) NOT NULL,
+    NickInsurance money NOT NULL DEFAULT(0),
+    PaidMoney money NOT NULL DEFAULT(0),
+    Remark nvarchar(200),
+    CreateDate datetime NOT NULL DEFAULT(getdate()),
+    Creator varchar(50),
+    OID int
+)
+GO
+
+-- 保级：各卡类型（等级）的保级积分与升级积分
+CREATE TABLE KeepLevelPoints (
+    CardTypeCode int NOT NULL PRIMARY KEY,
+    KeepPoints decimal(18,2) NOT NULL DEFAULT(0),
+    UpPoints decimal(18,2) NOT NULL DEFAULT(0)
+)
+GO
+
+-- 保级升降级记录（KeepLevel_flag 为批次标识，Flag 为建行卡管理中的处理标识）
+CREATE TABLE RecordKeepLevel (
+    ID int identity(1,1) PRIMARY KEY,
+    CardNo varchar(50) NOT NULL,
+    OldLevel nvarchar(50),
+    NewLevel nvarchar(50),
+    Points decimal(18,2) NOT NULL DEFAULT(0),
+    KeepPoints decimal(18,2) NOT NULL DEFAULT(0),
+    BeginDate datetime,
+    EndDate datetime,
+    KeepLevel_flag varchar(50),
+    Flag int NOT NULL DEFAULT(0),
+    Remark nvarchar(500),
+    Creator varchar(50),
+    CreateDate datetime NOT NULL DEFAULT(getdate())
+)
+GO
+
+-- 保级：每张卡的处理标识
+CREATE TABLE KeepLevelFlag (
+    CardNo varchar(50) NOT NULL PRIMARY KEY,
+    Flag int NOT NULL DEFAULT(0),
+    UpdateDate datetime NOT NULL DEFAULT(getdate())
+)
+GO
+
+-- 参考数据：介绍会员赠送积分、保级周期（月）、升降级时是否重设等级生效时间
+INSERT INTO SysSeting (KeyWord, Value) VALUES
+('IntroIntegral', '0'),
+('KeepLevel_Months', '12'),
+('KeepLevel_ResetDate', '1')
+GO
+
+-- 介绍人积分：@IsAdd=1 记下介绍关系并给介绍人卡加 IntroIntegral 积分；2 去除该关系并扣回所加积分
+-- @Points 为介绍人卡的当前剩余积分（积分明细累计积分的基数）
+CREATE PROCEDURE IntroAddIntegral
+    @IntroCard varchar(50),
+    @ReIntroCard varchar(50),
+    @Creator varchar(50),
+    @IntroName nvarchar(50),
+    @IsAdd int,
+    @OID int,
+    @Points decimal(18,2)
+AS
+BEGIN
+    DECLARE @Integral decimal(18,2)
+    SET @Integral = 0
+    IF @IsAdd = 1
+    BEGIN
+        SELECT @Integral = cast(Value as decimal(18,2)) FROM SysSeting WHERE KeyWord = 'IntroIntegral'
+        INSERT INTO CardIntro (IntroName, IntroCard, ReIntroCard, IsAdd, Integral, Creator, OID)
+        VALUES (@IntroName, @IntroCard, @ReIntroCard, 1, @Integral, @Creator, @OID)
+    END
+    ELSE
+    BEGIN
+        SELECT @IntroCard = IntroCard, @Integral = -Integral FROM CardIntro WHERE ReIntroCard = @ReIntroCard
+        DELETE FROM CardIntro WHERE ReIntroCard = @ReIntroCard
+    END
+    IF @Integral <> 0
+    BEGIN
+        UPDATE CardInfo SET SumIntegral = SumIntegral + @Integral, BalanceIntegral = BalanceIntegral + @Integral WHERE CardNo = @IntroCard
+        INSERT INTO New_PointsDetail (CardNo, ItemName, CreateTime, Points, Operator, OID, PointsType, TotalScore)
+        VALUES (@IntroCard, N'介绍会员', getdate(), @Integral, @Creator, @OID, 6, @Points + @Integral)
+    END
+END
+GO
 -- ==== end 会员卡 (issue 5) ====
 
 -- ==== 卡类型、服务项目、套餐 (issue 6) ====
@@ -1342,7 +1432,181 @@ GO
 -- ==== end 充值、赠送、接车、前台、交班、寄存 (issue 7) ====
 
 -- ==== 积分与抽奖 (issue 8) ====
+-- 积分调整类型
+CREATE TABLE IntegralAdjustType (
+    ID int identity(1,1) PRIMARY KEY,
+    AdjustTypeName nvarchar(20) NOT NULL
+)
+GO
+
+-- 积分清零记录（EndDate 为清零截止日期，IsRollback 为已回滚）
+CREATE TABLE IntegralClearedRecord (
+    ID varchar(50) NOT NULL PRIMARY KEY,
+    EndDate datetime NOT NULL,
+    CardCount int NOT NULL DEFAULT(0),
+    Integral decimal(18,2) NOT NULL DEFAULT(0),
+    IsRollback bit NOT NULL DEFAULT(0),
+    CreateDate datetime NOT NULL DEFAULT(getdate()),
+    Creator varchar(50),
+    OID int
+)
+GO
+
+-- 积分清零备份：每张卡清零前的剩余积分与清掉的积分
+CREATE TABLE IntegralClearedBackup (
+    ID int identity(1,1) PRIMARY KEY,
+    IntegralClearedRecordID varchar(50) NOT NULL,
+    CardNo varchar(50) NOT NULL,
+    BalanceIntegral decimal(18,2) NOT NULL,
+    ClearedIntegral decimal(18,2) NOT NULL
+)
+GO
+
+-- 抽奖活动参与的卡类型名称，以逗号分隔
+CREATE FUNCTION fn_GetCardTypes(@LuckyDrawID varchar(50))
+RETURNS nvarchar(1000)
+AS
+BEGIN
+    DECLARE @Result nvarchar(1000), @TypeCode int
+    SET @Result = ''
+    SELECT @TypeCode = min(CardTypeID) FROM LuckyDrawCardType WHERE LuckyDrawID = @LuckyDrawID
+    WHILE @TypeCode IS NOT NULL
+    BEGIN
+        SET @Result = @Result + (CASE WHEN @Result = '' THEN '' ELSE ',' END) + isnull((SELECT CardTypeName FROM CardType WHERE TypeCode = @TypeCode), '')
+        SELECT @TypeCode = min(CardTypeID) FROM LuckyDrawCardType WHERE LuckyDrawID = @LuckyDrawID AND CardTypeID > @TypeCode
+    END
+    RETURN @Result
+END
+GO
+
+-- 积分兑换现金：扣卡的剩余积分、加卡的余额，记下兑换记录与日志；返回“成功”或出错信息
+CREATE PROCEDURE P_IntegralToMoney_zhongxy
+    @CardNo varchar(50), @IntegralToMoney varchar(50), @Integral decimal(18,2), @Money money,
+    @Creator varchar(50), @OID int, @MachineName varchar(50)
+AS
+BEGIN
+    BEGIN TRANSACTION
+    BEGIN TRY
+        UPDATE CardInfo SET BalanceIntegral = BalanceIntegral - @Integral, BalanceMoney = BalanceMoney + @Money WHERE CardNo = @CardNo
+        INSERT INTO IntegralToMoney (CardNo, IntegralToMoney, Integral, Money, BalanceIntegral, BalanceMoney, Creator, OID)
+        SELECT CardNo, @IntegralToMoney, @Integral, @Money, BalanceIntegral, BalanceMoney, @Creator, @OID FROM CardInfo WHERE CardNo = @CardNo
+        INSERT INTO SysLog (Infomation, OperateModule, OperateMan)
+        VALUES ('积分兑换现金,卡号:' + @CardNo + ',积分:' + cast(@Integral as varchar(20)) + ',金额:' + cast(@Money as varchar(20)), '积分管理', @MachineName + ':' + @Creator)
+        COMMIT TRANSACTION
+        SELECT '成功'
+    END TRY
+    BEGIN CATCH
+        IF @@TRANCOUNT > 0 ROLLBACK TRANSACTION
+        SELECT ERROR_MESSAGE()
+    END CATCH
+END
+GO
+
+-- 撤销积分兑换现金：退回卡的积分、扣回余额，标记撤销并记日志；返回“成功”或出错信息
+CREATE PROCEDURE USP_CancelIntegralToMoney_IntegralToMoney
+    @ID int, @Creator varchar(50), @OID int, @MachineName varchar(50)
+AS
+BEGIN
+    DECLARE @CardNo varchar(50), @Integral decimal(18,2), @Money money
+    SELECT @CardNo = CardNo, @Integral = Integral, @Money = Money FROM IntegralToMoney WHERE ID = @ID
+    BEGIN TRANSACTION
+    BEGIN TRY
+        UPDATE CardInfo SET BalanceIntegral = BalanceIntegral + @Integral, BalanceMoney = BalanceMoney - @Money WHERE CardNo = @CardNo
+        UPDATE IntegralToMoney SET IsCancel = 1 WHERE ID = @ID
+        INSERT INTO SysLog (Infomation, OperateModule, OperateMan)
+        VALUES ('撤销积分兑换现金,编号:' + cast(@ID as varchar(20)) + ',卡号:' + @CardNo + ',门店编号:' + cast(@OID as varchar(10)), '积分管理', @MachineName + ':' + @Creator)
+        COMMIT TRANSACTION
+        SELECT '成功'
+    END TRY
+    BEGIN CATCH
+        IF @@TRANCOUNT > 0 ROLLBACK TRANSACTION
+        SELECT ERROR_MESSAGE()
+    END CATCH
+END
+GO
+
+-- 积分调整：记下调整记录（编号为 0 时取 fn_GetMaxNum6），并把积分加到卡上（正数同时计入累计积分）
+CREATE PROCEDURE UP_CardIntegralAdjust_ADD
+    @ID int, @CardNo varchar(50), @Integral decimal(18,2), @AdjustType nvarchar(20), @Reason nvarchar(500),
+    @CreateDate datetime, @CreatorId varchar(50), @Remark nvarchar(500), @OID int
+AS
+BEGIN
+    IF @ID = 0 SET @ID = dbo.fn_GetMaxNum6('CardIntegralAdjust', @OID)
+    INSERT INTO CardIntegralAdjust (ID, CardNo, Integral, AdjustType, Reason, CreateDate, CreatorId, Remark, OID)
+    VALUES (@ID, @CardNo, @Integral, @AdjustType, @Reason, @CreateDate, @CreatorId, @Remark, @OID)
+    UPDATE CardInfo SET BalanceIntegral = BalanceIntegral + @Integral,
+        SumIntegral = SumIntegral + (CASE WHEN @Integral > 0 THEN @Integral ELSE 0 END)
+    WHERE CardNo = @CardNo
+END
+GO
 -- ==== end 积分与抽奖 (issue 8) ====
 
 -- ==== 提醒、预约、活动、违章、备份 (issue 9) ====
+-- 各提醒的提前天数（售后回访、销售回访、考勤为事后天数）
+CREATE TABLE RemindSet (
+    Model nvarchar(50) NOT NULL PRIMARY KEY,
+    Days int NOT NULL
+)
+GO
+
+INSERT INTO RemindSet (Model, Days) VALUES
+(N'生日提醒', 7), (N'预约提醒', 1), (N'赠送到期提醒', 30), (N'保单到期提醒', 30), (N'保修到期提醒', 30),
+(N'考勤提醒', 7), (N'保养提醒', 7), (N'年检提醒', 30), (N'会员卡套餐到期提醒', 30), (N'首保提醒', 7),
+(N'售后回访提醒', 3), (N'销售回访提醒', 3), (N'回访日期提醒', 1), (N'驾驶证年审提醒', 30), (N'积分到期提醒', 30)
+GO
+
+-- 短信模版（SmsID 为模版名）
+CREATE TABLE SmsTemplate (
+    SmsID nvarchar(50) NOT NULL PRIMARY KEY,
+    Content nvarchar(500) NOT NULL
+)
+GO
+
+INSERT INTO SmsTemplate (SmsID, Content) VALUES
+(N'违章提醒', N'尊敬的[会员姓名]：您的爱车[车牌号码]于[违章时间]在[违章地点]有违章记录，罚款[罚款]元，扣[扣分]分。')
+GO
+
+-- 提醒时登记的会员预约（ReserveID）或意见（OpinionID）
+CREATE TABLE RemindRegister (
+    Model nvarchar(50) NOT NULL,
+    MemberID int NOT NULL,
+    ActualDate datetime,
+    ReserveID int,
+    OpinionID int,
+    Creator varchar(50),
+    CreateDate datetime DEFAULT(getdate())
+)
+GO
+
+-- 会员活动（TeachingMaterialFee 为报名费）
+CREATE TABLE MemberActivity (
+    ActivityID int identity(1,1) PRIMARY KEY,
+    ActivityName nvarchar(100) NOT NULL,
+    ActivityDate datetime,
+    Place nvarchar(200),
+    Content nvarchar(max),
+    TeachingMaterialFee money NOT NULL DEFAULT(0),
+    OID int,
+    Creator varchar(50),
+    CreateDate datetime DEFAULT(getdate())
+)
+GO
+
+-- 添加模块提醒的意见
+CREATE PROCEDURE AddRemindOpinion
+    @Model nvarchar(50), @MemberID int, @ActualDate datetime, @Creator varchar(50), @OpinionID int
+AS
+    INSERT INTO RemindRegister (Model, MemberID, ActualDate, OpinionID, Creator)
+    VALUES (@Model, @MemberID, @ActualDate, @OpinionID, @Creator)
+GO
+
+-- 修正下次保养日期，并记下该提醒已处理
+CREATE PROCEDURE ReviseNextMaintenanceDate
+    @Model nvarchar(50), @MemberID int, @ActualDate datetime, @Creator varchar(50), @NextMaintenanceDate datetime
+AS
+BEGIN
+    UPDATE CarInfo SET NextMaintenanceDate = @NextMaintenanceDate WHERE MemberID = @MemberID
+    INSERT INTO RemindedRecord (Model, MemberID, ActualDate, Creator) VALUES (@Model, @MemberID, @ActualDate, @Creator)
+END
+GO
 -- ==== end 提醒、预约、活动、违章、备份 (issue 9) ====
