@@ -196,6 +196,9 @@ namespace Member.Tests
             Assert.Equal("张三", list.Rows[0]["CustomerName"]);
             Assert.Equal("JC001", list.Rows[0]["ReceptionBillNo"]);
             Assert.Empty(temp.GetCardConsumeTemporaryList("A.CardNo='C002'").Rows);
+            UseIsoShortDate();
+            Assert.Single(temp.GetCardConsumeTemporaryList(DateTime.Today, DateTime.Today).Rows);
+            Assert.Empty(temp.GetCardConsumeTemporaryList(DateTime.Today.AddDays(1), DateTime.Today.AddDays(2)).Rows);
             DataSet detail = temp.GetCardConsumeTemporaryDetailList("SA001");
             Assert.Equal(3, detail.Tables.Count);
             Assert.Equal("S001", detail.Tables[1].Rows[0]["ItemCode"]);
