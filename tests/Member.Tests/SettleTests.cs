@@ -46,10 +46,10 @@ namespace Member.Tests
             return dt;
         }
 
-        private static string Settle(CardConsumeModel model, string combo, string present, string reception)
+        private static string Settle(CardConsumeModel model, string combo, string present, string reception, bool toMoney = false)
         {
             return new CardConsume().AddCardConsume(model, combo, false, "1", 0, DateTime.Today, null, new Member.MemberModel.CustomerInfo { MemberID = 1, BirthDate = DateTime.Today },
-                present, reception, "SA001", Items(), true, new Member.MemberModel.CarInfo(), "", false, false);
+                present, reception, "SA001", Items(), true, new Member.MemberModel.CarInfo(), "1/100", toMoney, false);
         }
 
         [Fact]
@@ -94,6 +94,12 @@ namespace Member.Tests
             Assert.Equal(1000m, Card("BalanceMoney"));
             Assert.Equal(80m, Card("BalanceGiven"));
             Assert.Equal(250m, Card("SumIntegral"));
+
+            // 默认积分抵现：本单 200 分按每 100 分抵 1 元
+            Settle(Bill("XF2", "现金"), "", "", "", true);
+            Assert.Equal(1002m, Card("BalanceMoney"));
+            Assert.Equal(250m, Card("BalanceIntegral"));
+            Assert.Equal(2m, Convert.ToDecimal(Scalar("select Money from IntegralToMoney where CardNo='C001'")));
         }
 
         [Fact]
@@ -114,7 +120,7 @@ namespace Member.Tests
         [Fact]
         public void AddCardConsume_FailingBatchChangesNothing()
         {
-            // 保养单未给下次保养里程，语句不成立：整单不执行
+            // 保养单未给下次保养里程，语句出错：整单回滚，不返回结果
             CardConsumeModel model = Bill("XF1", "会员卡");
             model.ServiceType = "保养";
             Assert.ThrowsAny<Exception>(() => Settle(model, "", "", ""));
