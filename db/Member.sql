@@ -26,6 +26,7 @@ CREATE TABLE Member (
     HomeTel varchar(50),
     LinkManTel varchar(50),
     LinkManMobile varchar(50),
+    DrivingLicenseAnnualDate datetime,
     Fax varchar(50),
     Email varchar(100),
     QQ varchar(50),
@@ -134,7 +135,8 @@ CREATE TABLE CardInfo (
     EndDate datetime,
     DateOfPayment datetime,
     Remark nvarchar(500) NOT NULL DEFAULT(''),
-    Creator varchar(50)
+    Creator varchar(50),
+    KeepLevelDate datetime
 )
 GO
 
@@ -142,6 +144,7 @@ GO
 CREATE TABLE CardInfoJoin (
     MainCard varchar(50) NOT NULL,
     JoinCard varchar(50) NOT NULL,
+    IsLoss bit NOT NULL DEFAULT(0),
     CreateDate datetime DEFAULT(getdate()),
     Creator varchar(50)
 )
@@ -597,6 +600,7 @@ CREATE TABLE Reception (
     IsHandOver bit NOT NULL DEFAULT(0),
     ConsumeID varchar(50),
     Remark nvarchar(500),
+    MachineName varchar(50),
     OID int,
     Creator varchar(50),
     CreateDate datetime NOT NULL DEFAULT(getdate())
@@ -1263,19 +1267,674 @@ GO
 -- ==== end 会员、车辆、分组、兴趣、试驾、意见、导入 (issue 4) ====
 
 -- ==== 会员卡 (issue 5) ====
+-- 会员卡工本费（NickInsurance 应收，PaidMoney 已收；未收足为欠费）
+CREATE TABLE NickInsurance (
+    ID int identity(1,1) PRIMARY KEY,
+    CardNo varchar(50) NOT NULL,
+    NickInsurance money NOT NULL DEFAULT(0),
+    PaidMoney money NOT NULL DEFAULT(0),
+    Remark nvarchar(200),
+    CreateDate datetime NOT NULL DEFAULT(getdate()),
+    Creator varchar(50),
+    OID int
+)
+GO
+
+-- 保级：各卡类型（等级）的保级积分与升级积分
+CREATE TABLE KeepLevelPoints (
+    CardTypeCode int NOT NULL PRIMARY KEY,
+    KeepPoints decimal(18,2) NOT NULL DEFAULT(0),
+    UpPoints decimal(18,2) NOT NULL DEFAULT(0)
+)
+GO
+
+-- 保级升降级记录（KeepLevel_flag 为批次标识，Flag 为建行卡管理中的处理标识）
+CREATE TABLE RecordKeepLevel (
+    ID int identity(1,1) PRIMARY KEY,
+    CardNo varchar(50) NOT NULL,
+    OldLevel nvarchar(50),
+    NewLevel nvarchar(50),
+    Points decimal(18,2) NOT NULL DEFAULT(0),
+    KeepPoints decimal(18,2) NOT NULL DEFAULT(0),
+    BeginDate datetime,
+    EndDate datetime,
+    KeepLevel_flag varchar(50),
+    Flag int NOT NULL DEFAULT(0),
+    Remark nvarchar(500),
+    Creator varchar(50),
+    CreateDate datetime NOT NULL DEFAULT(getdate())
+)
+GO
+
+-- 保级：每张卡的处理标识
+CREATE TABLE KeepLevelFlag (
+    CardNo varchar(50) NOT NULL PRIMARY KEY,
+    Flag int NOT NULL DEFAULT(0),
+    UpdateDate datetime NOT NULL DEFAULT(getdate())
+)
+GO
+
+-- 参考数据：介绍会员赠送积分、保级周期（月）、升降级时是否重设等级生效时间
+INSERT INTO SysSeting (KeyWord, Value) VALUES
+('IntroIntegral', '0'),
+('KeepLevel_Months', '12'),
+('KeepLevel_ResetDate', '1')
+GO
+
+-- 介绍人积分：@IsAdd=1 记下介绍关系并给介绍人卡加 IntroIntegral 积分；2 去除该关系并扣回所加积分
+-- @Points 为介绍人卡的当前剩余积分（积分明细累计积分的基数）
+CREATE PROCEDURE IntroAddIntegral
+    @IntroCard varchar(50),
+    @ReIntroCard varchar(50),
+    @Creator varchar(50),
+    @IntroName nvarchar(50),
+    @IsAdd int,
+    @OID int,
+    @Points decimal(18,2)
+AS
+BEGIN
+    DECLARE @Integral decimal(18,2)
+    SET @Integral = 0
+    IF @IsAdd = 1
+    BEGIN
+        SELECT @Integral = cast(Value as decimal(18,2)) FROM SysSeting WHERE KeyWord = 'IntroIntegral'
+        INSERT INTO CardIntro (IntroName, IntroCard, ReIntroCard, IsAdd, Integral, Creator, OID)
+        VALUES (@IntroName, @IntroCard, @ReIntroCard, 1, @Integral, @Creator, @OID)
+    END
+    ELSE
+    BEGIN
+        SELECT @IntroCard = IntroCard, @Integral = -Integral FROM CardIntro WHERE ReIntroCard = @ReIntroCard
+        DELETE FROM CardIntro WHERE ReIntroCard = @ReIntroCard
+    END
+    IF @Integral <> 0
+    BEGIN
+        UPDATE CardInfo SET SumIntegral = SumIntegral + @Integral, BalanceIntegral = BalanceIntegral + @Integral WHERE CardNo = @IntroCard
+        INSERT INTO New_PointsDetail (CardNo, ItemName, CreateTime, Points, Operator, OID, PointsType, TotalScore)
+        VALUES (@IntroCard, N'介绍会员', getdate(), @Integral, @Creator, @OID, 6, @Points + @Integral)
+    END
+END
+GO
 -- ==== end 会员卡 (issue 5) ====
 
 -- ==== 卡类型、服务项目、套餐 (issue 6) ====
 -- ==== end 卡类型、服务项目、套餐 (issue 6) ====
 
 -- ==== 消费结算 (issue 7) ====
+-- 结算：写入一条消费单（CarID 为空串时存 NULL）
+CREATE PROCEDURE UP_CardConsume_ADD
+    @CardNo varchar(50), @BillNo varchar(50), @IsIntegral bit, @Integral decimal(18,2), @SumFee money, @DiscountFee money,
+    @Remark nvarchar(500), @Creator varchar(50), @OID int, @SaleMan nvarchar(50), @PayType nvarchar(20), @GivenPart money,
+    @IsUndo bit, @ServiceType nvarchar(50), @CurrentCourse decimal(18,2), @BalanceMoney money, @BalanceIntegral decimal(18,2),
+    @MaintenanceBillNo varchar(50), @SourceDB varchar(50), @CardTypeCode int, @DiscountPrice money, @NoduleNumber int,
+    @CardConsumeTemporaryID varchar(50), @IniGivenPart money, @CarID varchar(50), @PointsDeductionMoney money,
+    @PointsDeductionIntegral decimal(18,2), @Returnmoney money = 0, @BeforeBalanceMoney money = NULL
+AS
+INSERT INTO CardConsume (BillNo, CardNo, OID, CardTypeCode, IsIntegral, Integral, SumFee, DiscountFee, DiscountPrice, PayType,
+    GivenPart, IniGivenPart, Returnmoney, BeforeBalanceMoney, BalanceMoney, BalanceIntegral, PointsDeductionMoney,
+    PointsDeductionIntegral, ServiceType, CurrentCourse, SaleMan, MaintenanceBillNo, SourceDB, NoduleNumber,
+    CardConsumeTemporaryID, CarID, IsUndo, Remark, Creator)
+VALUES (@BillNo, @CardNo, @OID, @CardTypeCode, @IsIntegral, @Integral, @SumFee, @DiscountFee, @DiscountPrice, @PayType,
+    @GivenPart, @IniGivenPart, isnull(@Returnmoney, 0), @BeforeBalanceMoney, @BalanceMoney, @BalanceIntegral, @PointsDeductionMoney,
+    @PointsDeductionIntegral, @ServiceType, @CurrentCourse, @SaleMan, @MaintenanceBillNo, @SourceDB, @NoduleNumber,
+    @CardConsumeTemporaryID, nullif(@CarID, ''), @IsUndo, @Remark, @Creator)
+GO
+
+-- 挂单：写入一条未结算的临时消费单（CarID 为空串时存 NULL）
+CREATE PROCEDURE UP_CardConsumeTemporary_ADD
+    @CardNo varchar(50), @BillNo varchar(50), @IsIntegral bit, @Integral decimal(18,2), @SumFee money, @DiscountFee money,
+    @Remark nvarchar(500), @Creator varchar(50), @OID int, @SA nvarchar(50), @IsUndo bit, @ServiceType nvarchar(50),
+    @CurrentCourse decimal(18,2), @DiscountPrice money, @IniGivenPart money, @CarID varchar(50), @PointsDeductionMoney money,
+    @PointsDeductionIntegral decimal(18,2)
+AS
+INSERT INTO CardConsumeTemporary (BillNo, CardNo, OID, IsIntegral, Integral, SumFee, DiscountFee, DiscountPrice, IniGivenPart,
+    PointsDeductionMoney, PointsDeductionIntegral, ServiceType, CurrentCourse, SA, CarID, IsUndo, Remark, Creator)
+VALUES (@BillNo, @CardNo, @OID, @IsIntegral, @Integral, @SumFee, @DiscountFee, @DiscountPrice, @IniGivenPart,
+    @PointsDeductionMoney, @PointsDeductionIntegral, @ServiceType, @CurrentCourse, @SA, nullif(@CarID, ''), @IsUndo, @Remark, @Creator)
+GO
+
+-- 结算后把消费单金额计入会员卡的累计消费，消费次数加 1
+CREATE PROCEDURE AlterConsumingCapacity @BillNo varchar(50)
+AS
+UPDATE CardInfo SET TotalConsume = TotalConsume + (SELECT sum(DiscountPrice) FROM CardConsume WHERE BillNo = @BillNo),
+    ConsumeTimes = ConsumeTimes + 1
+WHERE CardNo IN (SELECT CardNo FROM CardConsume WHERE BillNo = @BillNo)
+GO
+
+-- 统计会员卡不宜升卡的情形（挂失、暂停、退卡）：0 为可按升级规则升卡
+CREATE PROCEDURE CardUpStatics @CardNo varchar(50)
+AS
+SELECT count(*) FROM CardInfo WHERE CardNo = @CardNo AND (IsLoss = 1 OR IsPause = 1 OR IsUntread = 1)
+GO
+
+-- 结算时默认积分抵现：扣积分、加余额，记一条积分抵现记录
+CREATE PROCEDURE P_DefaultIntegralToMoney_jdoe
+    @CardNo varchar(50), @IntegralToMoney varchar(50), @Integral decimal(18,2), @Money money,
+    @Creator varchar(50), @OID int, @Machine varchar(50)
+AS
+BEGIN
+    UPDATE CardInfo SET BalanceIntegral = BalanceIntegral - @Integral, BalanceMoney = BalanceMoney + @Money WHERE CardNo = @CardNo
+    INSERT INTO IntegralToMoney (CardNo, IntegralToMoney, Integral, Money, BalanceIntegral, BalanceMoney, Creator, OID)
+    SELECT CardNo, @IntegralToMoney, @Integral, @Money, BalanceIntegral, BalanceMoney, @Creator, @OID FROM CardInfo WHERE CardNo = @CardNo
+END
+GO
+
+-- 结算时购买套餐：按会员卡类型的套餐价记一条套餐销售记录（有效期按套餐的使用期限），返回其编号
+CREATE PROCEDURE USP_RecordSalesPackage_Add_jdoe
+    @BillNo varchar(50), @CardNo varchar(50), @ComboID varchar(50), @Creator varchar(50), @Machine varchar(50),
+    @OID int, @ChooseDate nvarchar(50), @CycleTime int
+AS
+BEGIN
+    DECLARE @Price money, @Life int, @Unit nvarchar(10)
+    SELECT @Price = Price FROM Combo WHERE ID = @ComboID
+    SELECT @Price = T.Price, @Life = T.Usefulllife, @Unit = T.UsefullLifeUnit FROM CardTypeCombo T
+        INNER JOIN CardInfo C ON T.CardTypeCode = C.CardTypeCode WHERE C.CardNo = @CardNo AND T.ComboID = @ComboID
+    INSERT INTO RecordSalesPackage (BillNo, CardNo, ComboID, SalesMoney, TotalMoney, EndDate, Creator, OID)
+    SELECT @BillNo, @CardNo, @ComboID, isnull(@Price, 0), isnull(@Price, 0),
+        CASE WHEN @Life IS NULL THEN NULL WHEN @Unit = N'年' THEN dateadd(yy, @Life, getdate())
+            WHEN @Unit = N'月' THEN dateadd(mm, @Life, getdate()) ELSE dateadd(dd, @Life, getdate()) END, @Creator, @OID
+    SELECT cast(SCOPE_IDENTITY() as int)
+END
+GO
+
+-- 充值申请（State 0 待审批、1 已审批、2 已取消；CardInMoneyID 为审批时生成的充值记录）
+CREATE TABLE CardInMoneyTemporary (
+    ID uniqueidentifier NOT NULL PRIMARY KEY,
+    CardNo varchar(50) NOT NULL,
+    InType nvarchar(20),
+    InMoney money NOT NULL DEFAULT(0),
+    Given money NOT NULL DEFAULT(0),
+    ProposalID int,
+    Remark nvarchar(500),
+    State int NOT NULL DEFAULT(0),
+    CardInMoneyID int,
+    Creator varchar(50),
+    CreateDate datetime NOT NULL DEFAULT(getdate()),
+    Approver varchar(50),
+    ApprovalDate datetime,
+    OID int
+)
+GO
+
+-- 预存赠送申请（某会员卡预存 Prestore 可得赠送 Given）
+CREATE TABLE PrestoreGivenProposal (
+    ID int identity(1,1) PRIMARY KEY,
+    CardNo varchar(50) NOT NULL,
+    Prestore money NOT NULL DEFAULT(0),
+    Given money NOT NULL DEFAULT(0),
+    Remark nvarchar(500),
+    Creator varchar(50),
+    CreateDate datetime NOT NULL DEFAULT(getdate()),
+    OID int
+)
+GO
+
+-- 预存赠送申请的使用记录（充值时用了申请）
+CREATE TABLE PrestoreGivenDetail (
+    ID int identity(1,1) PRIMARY KEY,
+    ProposalID int NOT NULL,
+    CardNo varchar(50) NOT NULL,
+    CardInMoneyID int,
+    CreateDate datetime NOT NULL DEFAULT(getdate()),
+    Creator varchar(50)
+)
+GO
+
+-- 充值：记一条充值记录，余额与赠送金记入会员卡，用了预存赠送申请的记下使用；@ID 返回充值编号
+CREATE PROCEDURE UP_CardInMoney_ADD
+    @CardNo varchar(50), @InType nvarchar(20), @InMoney money, @Given money, @ProposalID int,
+    @Remark nvarchar(500), @Creator varchar(50), @OID int, @ID int OUTPUT
+AS
+BEGIN
+    INSERT INTO CardInMoney (CardNo, InType, InMoney, Given, ProposalID, Remark, Creator, OID)
+    VALUES (@CardNo, @InType, @InMoney, @Given, @ProposalID, @Remark, @Creator, @OID)
+    SET @ID = SCOPE_IDENTITY()
+    UPDATE CardInfo SET SumInMoney = SumInMoney + @InMoney, BalanceMoney = BalanceMoney + @InMoney,
+        SumGiven = SumGiven + @Given, BalanceGiven = BalanceGiven + @Given WHERE CardNo = @CardNo
+    IF @ProposalID IS NOT NULL
+        INSERT INTO PrestoreGivenDetail (ProposalID, CardNo, CardInMoneyID, Creator) VALUES (@ProposalID, @CardNo, @ID, @Creator)
+END
+GO
+
+-- 作废一条充值（假删）：退回会员卡的余额与赠送金，删去其预存赠送使用记录
+CREATE PROCEDURE UP_CardInMoney_Undo @ID int
+AS
+BEGIN
+    DECLARE @CardNo varchar(50), @InMoney money, @Given money
+    SELECT @CardNo = CardNo, @InMoney = InMoney, @Given = Given FROM CardInMoney WHERE ID = @ID AND IsUndo = 0
+    IF @CardNo IS NOT NULL
+    BEGIN
+        UPDATE CardInMoney SET IsUndo = 1 WHERE ID = @ID
+        UPDATE CardInfo SET SumInMoney = SumInMoney - @InMoney, BalanceMoney = BalanceMoney - @InMoney,
+            SumGiven = SumGiven - @Given, BalanceGiven = BalanceGiven - @Given WHERE CardNo = @CardNo
+        DELETE FROM PrestoreGivenDetail WHERE CardInMoneyID = @ID
+    END
+END
+GO
+
+-- 参考数据：赠送金额占本金的比例
+INSERT INTO SysSeting (KeyWord, Value) VALUES ('GivenPrincipal', '0')
+GO
 -- ==== end 消费结算 (issue 7) ====
 
 -- ==== 充值、赠送、接车、前台、交班、寄存 (issue 7) ====
+-- 开卡赠送（赠送金及其余额、介绍人卡号、各部门签字与审批状态）
+CREATE TABLE IniPresent (
+    ID int identity(1,1) PRIMARY KEY,
+    MemberID int NOT NULL,
+    CardNo varchar(50),
+    CardTypeCode int,
+    IntroCardNo varchar(50),
+    GivenMoney money NOT NULL DEFAULT(0),
+    BalanceGivenMoney money NOT NULL DEFAULT(0),
+    PresentContent nvarchar(500),
+    Remark nvarchar(500),
+    AfterSaleServiceDepartment nvarchar(50),
+    MarketingDepartment nvarchar(50),
+    AdministratingOffice nvarchar(50),
+    FinanceDepartment nvarchar(50),
+    Status nvarchar(20),
+    Operator varchar(50),
+    OperateTime datetime NOT NULL DEFAULT(getdate()),
+    OID int
+)
+GO
+
+-- 批量赠送（GivenType：积分、赠送金，其它为赠品，GivenValue 为积分、金额或次数）
+CREATE TABLE BatchPresent (
+    ID int identity(1,1) PRIMARY KEY,
+    GivenType nvarchar(20) NOT NULL,
+    GivenValue decimal(18,2) NOT NULL DEFAULT(0),
+    PresentProject nvarchar(100),
+    ValidityDate datetime,
+    CardCount int NOT NULL DEFAULT(0),
+    Remark nvarchar(500),
+    Creator varchar(50),
+    CreateDate datetime NOT NULL DEFAULT(getdate()),
+    OID int
+)
+GO
+
+-- 批量赠送的会员卡
+CREATE TABLE BatchPresentDetail (
+    BatchPresentID int NOT NULL,
+    CardNo varchar(50) NOT NULL
+)
+GO
+
+-- 物品寄存（EndTime 为取回时间）
+CREATE TABLE GoodsStorage (
+    ID int identity(1,1) PRIMARY KEY,
+    CardNo varchar(50),
+    CertificateNo varchar(50) NOT NULL,
+    GoodsName nvarchar(100),
+    Amount int NOT NULL DEFAULT(1),
+    BeginTime datetime NOT NULL DEFAULT(getdate()),
+    EndTime datetime,
+    Remark nvarchar(500),
+    Creator varchar(50),
+    OID int
+)
+GO
+
+-- 交接班记录
+CREATE TABLE HandOver (
+    ID int identity(1,1) PRIMARY KEY,
+    Cashier nvarchar(50) NOT NULL,
+    WorkTimeFrom datetime,
+    WorkTimeTo datetime,
+    TotalConsumeCash money NOT NULL DEFAULT(0),
+    TotalConsumeCredit money NOT NULL DEFAULT(0),
+    TotalConsumeCheck money NOT NULL DEFAULT(0),
+    TotalConsumeCard money NOT NULL DEFAULT(0),
+    TotalInMoneyCash money NOT NULL DEFAULT(0),
+    TotalInMoneyCredit money NOT NULL DEFAULT(0),
+    TotalInMoneyCheck money NOT NULL DEFAULT(0),
+    Creator varchar(50),
+    CreateDate datetime NOT NULL DEFAULT(getdate()),
+    OID int
+)
+GO
+
+-- 接车：单号为 JC+日期+当日 4 位流水
+CREATE PROCEDURE P_Reception_Add @CardNo varchar(50), @ServiceType nvarchar(50), @CurrentCourse decimal(18,2), @Creator varchar(50),
+    @Remark nvarchar(500), @OID int, @IsReserve bit, @SA nvarchar(50), @MachineName varchar(50), @CarID uniqueidentifier
+AS
+    DECLARE @Prefix varchar(20), @BillNo varchar(50)
+    SET @Prefix = 'JC' + convert(varchar(8), getdate(), 112)
+    SELECT @BillNo = @Prefix + right('0000' + cast(isnull(max(cast(right(BillNo, 4) as int)), 0) + 1 as varchar(10)), 4)
+    FROM Reception WHERE BillNo LIKE @Prefix + '%' OR BillNo LIKE '-' + @Prefix + '%'
+    INSERT INTO Reception (BillNo, CardNo, CarID, ServiceType, CurrentCourse, SA, IsReserve, Remark, OID, Creator, MachineName)
+    VALUES (@BillNo, @CardNo, @CarID, @ServiceType, @CurrentCourse, @SA, @IsReserve, @Remark, @OID, @Creator, @MachineName)
+GO
+
+-- 前台：会员资料（@Type 4 按卡号，6 按会员编号）
+CREATE PROCEDURE Member_Sel @Type int, @Value varchar(50)
+AS
+    SELECT * FROM Member WHERE (@Type = 4 AND MemberID IN (SELECT MemberID FROM CardInfo WHERE CardNo = @Value)) OR (@Type = 6 AND MemberID = @Value)
+GO
+
+-- 前台：会员卡（含卡类型）
+CREATE PROCEDURE CardInfo_Sel @CardNo varchar(50)
+AS
+    SELECT A.*, B.CardTypeName, B.CardLevel FROM CardInfo A LEFT JOIN CardType B ON A.CardTypeCode = B.TypeCode WHERE A.CardNo = @CardNo
+GO
+
+-- 前台：会员的全部会员卡
+CREATE PROCEDURE CardInfo_Sel2 @MemberID int
+AS
+    SELECT A.*, B.CardTypeName, B.CardLevel FROM CardInfo A LEFT JOIN CardType B ON A.CardTypeCode = B.TypeCode WHERE A.MemberID = @MemberID
+GO
+
+-- 前台：会员意见（@Type 1、3）或投诉（2、4）；1、2 时 @Value 为卡号，3、4 时为会员编号
+CREATE PROCEDURE MemberOpinion_SelByCardNo @Value varchar(50), @Type int
+AS
+    DECLARE @MemberID int
+    IF @Type < 3
+        SELECT @MemberID = MemberID FROM CardInfo WHERE CardNo = @Value
+    ELSE
+        SET @MemberID = @Value
+    IF @Type IN (1, 3)
+        SELECT * FROM MemberOpinion WHERE MemberID = @MemberID ORDER BY OpinionDate DESC
+    ELSE
+        SELECT * FROM CustomerComplain WHERE MemberID = @MemberID ORDER BY CreateDate DESC
+GO
+
+-- 前台：会员预约（按卡号）
+CREATE PROCEDURE MemberReserve_SelByCardNo @CardNo varchar(50)
+AS
+    SELECT * FROM MemberReserve WHERE MemberID IN (SELECT MemberID FROM CardInfo WHERE CardNo = @CardNo) ORDER BY ReserveTime DESC
+GO
+
+-- 前台：会员预约（按会员）
+CREATE PROCEDURE MemberReserve_SelByMemberID @MemberID int
+AS
+    SELECT * FROM MemberReserve WHERE MemberID = @MemberID ORDER BY ReserveTime DESC
+GO
+
+-- 前台：消费记录（按卡号）
+CREATE PROCEDURE CardConsume_Sel @CardNo varchar(50)
+AS
+    SELECT * FROM CardConsume WHERE CardNo = @CardNo ORDER BY CreateDate DESC
+GO
+
+-- 前台：消费记录（会员的全部卡）
+CREATE PROCEDURE CardConsume_Sel2 @MemberID int
+AS
+    SELECT * FROM CardConsume WHERE CardNo IN (SELECT CardNo FROM CardInfo WHERE MemberID = @MemberID) ORDER BY CreateDate DESC
+GO
+
+-- 前台：积分调整记录（按卡号）
+CREATE PROCEDURE CardIntegralAdjust_SelByCardNo @CardNo varchar(50)
+AS
+    SELECT * FROM CardIntegralAdjust WHERE CardNo = @CardNo ORDER BY CreateDate DESC
+GO
+
+-- 前台：积分调整记录（会员的全部卡）
+CREATE PROCEDURE CardIntegralAdjust_SelByMemberID @MemberID int
+AS
+    SELECT * FROM CardIntegralAdjust WHERE CardNo IN (SELECT CardNo FROM CardInfo WHERE MemberID = @MemberID) ORDER BY CreateDate DESC
+GO
+
+-- 前台：充值记录（按卡号）
+CREATE PROCEDURE CardInMoney_SelByCardNo @CardNo varchar(50)
+AS
+    SELECT * FROM CardInMoney WHERE CardNo = @CardNo ORDER BY CreateDate DESC
+GO
+
+-- 前台：充值记录（会员的全部卡）
+CREATE PROCEDURE CardInMoney_SelByMemberID @MemberID int
+AS
+    SELECT * FROM CardInMoney WHERE CardNo IN (SELECT CardNo FROM CardInfo WHERE MemberID = @MemberID) ORDER BY CreateDate DESC
+GO
+
+-- 前台：参加的活动（按卡号）
+CREATE PROCEDURE MemberActivity_SelByCardNo @CardNo varchar(50)
+AS
+    SELECT B.ActivityName, B.ActivityDate, B.Place, A.* FROM ActivityList A LEFT JOIN MemberActivity B ON A.ActivityID = B.ActivityID WHERE A.CardNo = @CardNo
+GO
+
+-- 前台：参加的活动（按会员）
+CREATE PROCEDURE MemberActivity_SelByMemberID @MemberID int
+AS
+    SELECT B.ActivityName, B.ActivityDate, B.Place, A.* FROM ActivityList A LEFT JOIN MemberActivity B ON A.ActivityID = B.ActivityID WHERE A.MemberID = @MemberID
+GO
+
+-- 前台：礼品发放记录（按卡号）
+CREATE PROCEDURE GiftSendRecord_SelByCardNo @CardNo varchar(50)
+AS
+    SELECT * FROM GiftSendRecord WHERE CardNo = @CardNo ORDER BY CreateDate DESC
+GO
+
+-- 前台：礼品发放记录（按会员）
+CREATE PROCEDURE GiftSendRecord_SelByMemberID @MemberID int
+AS
+    SELECT * FROM GiftSendRecord WHERE MemberID = @MemberID ORDER BY CreateDate DESC
+GO
+
+-- 前台：电话回访记录（按卡号）
+CREATE PROCEDURE CallRecord_SelByCardNo @CardNo varchar(50)
+AS
+    SELECT * FROM CallRecord WHERE CardNo = @CardNo ORDER BY CallDate DESC
+GO
+
+-- 前台：电话回访记录（按会员）
+CREATE PROCEDURE CallRecord_SelByMemberID @MemberID int
+AS
+    SELECT * FROM CallRecord WHERE MemberID = @MemberID ORDER BY CallDate DESC
+GO
+
+-- 前台：会员的提醒消息（按卡号）
+CREATE PROCEDURE Message_Sel @CardNo varchar(50)
+AS
+    SELECT * FROM RemindedRecord WHERE MemberID IN (SELECT MemberID FROM CardInfo WHERE CardNo = @CardNo) ORDER BY CreateDate DESC
+GO
+
+-- 前台：会员的提醒消息（按会员）
+CREATE PROCEDURE Message_Sel2 @MemberID int
+AS
+    SELECT * FROM RemindedRecord WHERE MemberID = @MemberID ORDER BY CreateDate DESC
+GO
+
+-- 违章记录列表：A 违章，B 车辆，C 会员卡，M 会员；@strWhere 为筛选条件
+CREATE PROCEDURE USP_BreakTheRules_GetList @strWhere nvarchar(max) = ''
+AS
+    DECLARE @sql nvarchar(max)
+    SET @sql = 'SELECT A.*, B.CarVinNo, C.CardNo, M.MemberID, M.FirstName + M.LastName AS MemberName, M.Mobile FROM BreakTheRules A'
+        + ' LEFT JOIN CarInfo B ON A.CarNo = B.CarNo LEFT JOIN CardInfo C ON B.MemberID = C.MemberID LEFT JOIN Member M ON B.MemberID = M.MemberID'
+    IF @strWhere <> ''
+        SET @sql = @sql + ' WHERE ' + @strWhere
+    EXEC(@sql + ' ORDER BY A.IllegalDate DESC')
+GO
+
+-- 前台：会员卡所属会员的车辆
+CREATE PROCEDURE USP_CarInfo_GetByCardNo @CardNo varchar(50)
+AS
+    SELECT * FROM CarInfo WHERE MemberID IN (SELECT MemberID FROM CardInfo WHERE CardNo = @CardNo)
+GO
+
+-- 前台：会员的车辆
+CREATE PROCEDURE USP_CarInfo_GetByMemberID @MemberID int
+AS
+    SELECT * FROM CarInfo WHERE MemberID = @MemberID
+GO
 -- ==== end 充值、赠送、接车、前台、交班、寄存 (issue 7) ====
 
 -- ==== 积分与抽奖 (issue 8) ====
+-- 积分调整类型
+CREATE TABLE IntegralAdjustType (
+    ID int identity(1,1) PRIMARY KEY,
+    AdjustTypeName nvarchar(20) NOT NULL
+)
+GO
+
+-- 积分清零记录（EndDate 为清零截止日期，IsRollback 为已回滚）
+CREATE TABLE IntegralClearedRecord (
+    ID varchar(50) NOT NULL PRIMARY KEY,
+    EndDate datetime NOT NULL,
+    CardCount int NOT NULL DEFAULT(0),
+    Integral decimal(18,2) NOT NULL DEFAULT(0),
+    IsRollback bit NOT NULL DEFAULT(0),
+    CreateDate datetime NOT NULL DEFAULT(getdate()),
+    Creator varchar(50),
+    OID int
+)
+GO
+
+-- 积分清零备份：每张卡清零前的剩余积分与清掉的积分
+CREATE TABLE IntegralClearedBackup (
+    ID int identity(1,1) PRIMARY KEY,
+    IntegralClearedRecordID varchar(50) NOT NULL,
+    CardNo varchar(50) NOT NULL,
+    BalanceIntegral decimal(18,2) NOT NULL,
+    ClearedIntegral decimal(18,2) NOT NULL
+)
+GO
+
+-- 抽奖活动参与的卡类型名称，以逗号分隔
+CREATE FUNCTION fn_GetCardTypes(@LuckyDrawID varchar(50))
+RETURNS nvarchar(1000)
+AS
+BEGIN
+    DECLARE @Result nvarchar(1000), @TypeCode int
+    SET @Result = ''
+    SELECT @TypeCode = min(CardTypeID) FROM LuckyDrawCardType WHERE LuckyDrawID = @LuckyDrawID
+    WHILE @TypeCode IS NOT NULL
+    BEGIN
+        SET @Result = @Result + (CASE WHEN @Result = '' THEN '' ELSE ',' END) + isnull((SELECT CardTypeName FROM CardType WHERE TypeCode = @TypeCode), '')
+        SELECT @TypeCode = min(CardTypeID) FROM LuckyDrawCardType WHERE LuckyDrawID = @LuckyDrawID AND CardTypeID > @TypeCode
+    END
+    RETURN @Result
+END
+GO
+
+-- 积分兑换现金：扣卡的剩余积分、加卡的余额，记下兑换记录与日志；返回“成功”或出错信息
+CREATE PROCEDURE P_IntegralToMoney_zhongxy
+    @CardNo varchar(50), @IntegralToMoney varchar(50), @Integral decimal(18,2), @Money money,
+    @Creator varchar(50), @OID int, @MachineName varchar(50)
+AS
+BEGIN
+    BEGIN TRANSACTION
+    BEGIN TRY
+        UPDATE CardInfo SET BalanceIntegral = BalanceIntegral - @Integral, BalanceMoney = BalanceMoney + @Money WHERE CardNo = @CardNo
+        INSERT INTO IntegralToMoney (CardNo, IntegralToMoney, Integral, Money, BalanceIntegral, BalanceMoney, Creator, OID)
+        SELECT CardNo, @IntegralToMoney, @Integral, @Money, BalanceIntegral, BalanceMoney, @Creator, @OID FROM CardInfo WHERE CardNo = @CardNo
+        INSERT INTO SysLog (Infomation, OperateModule, OperateMan)
+        VALUES ('积分兑换现金,卡号:' + @CardNo + ',积分:' + cast(@Integral as varchar(20)) + ',金额:' + cast(@Money as varchar(20)), '积分管理', @MachineName + ':' + @Creator)
+        COMMIT TRANSACTION
+        SELECT '成功'
+    END TRY
+    BEGIN CATCH
+        IF @@TRANCOUNT > 0 ROLLBACK TRANSACTION
+        SELECT ERROR_MESSAGE()
+    END CATCH
+END
+GO
+
+-- 撤销积分兑换现金：退回卡的积分、扣回余额，标记撤销并记日志；返回“成功”或出错信息
+CREATE PROCEDURE USP_CancelIntegralToMoney_IntegralToMoney
+    @ID int, @Creator varchar(50), @OID int, @MachineName varchar(50)
+AS
+BEGIN
+    DECLARE @CardNo varchar(50), @Integral decimal(18,2), @Money money
+    SELECT @CardNo = CardNo, @Integral = Integral, @Money = Money FROM IntegralToMoney WHERE ID = @ID
+    BEGIN TRANSACTION
+    BEGIN TRY
+        UPDATE CardInfo SET BalanceIntegral = BalanceIntegral + @Integral, BalanceMoney = BalanceMoney - @Money WHERE CardNo = @CardNo
+        UPDATE IntegralToMoney SET IsCancel = 1 WHERE ID = @ID
+        INSERT INTO SysLog (Infomation, OperateModule, OperateMan)
+        VALUES ('撤销积分兑换现金,编号:' + cast(@ID as varchar(20)) + ',卡号:' + @CardNo + ',门店编号:' + cast(@OID as varchar(10)), '积分管理', @MachineName + ':' + @Creator)
+        COMMIT TRANSACTION
+        SELECT '成功'
+    END TRY
+    BEGIN CATCH
+        IF @@TRANCOUNT > 0 ROLLBACK TRANSACTION
+        SELECT ERROR_MESSAGE()
+    END CATCH
+END
+GO
+
+-- 积分调整：记下调整记录（编号为 0 时取 fn_GetMaxNum6），并把积分加到卡上（正数同时计入累计积分）
+CREATE PROCEDURE UP_CardIntegralAdjust_ADD
+    @ID int, @CardNo varchar(50), @Integral decimal(18,2), @AdjustType nvarchar(20), @Reason nvarchar(500),
+    @CreateDate datetime, @CreatorId varchar(50), @Remark nvarchar(500), @OID int
+AS
+BEGIN
+    IF @ID = 0 SET @ID = dbo.fn_GetMaxNum6('CardIntegralAdjust', @OID)
+    INSERT INTO CardIntegralAdjust (ID, CardNo, Integral, AdjustType, Reason, CreateDate, CreatorId, Remark, OID)
+    VALUES (@ID, @CardNo, @Integral, @AdjustType, @Reason, @CreateDate, @CreatorId, @Remark, @OID)
+    UPDATE CardInfo SET BalanceIntegral = BalanceIntegral + @Integral,
+        SumIntegral = SumIntegral + (CASE WHEN @Integral > 0 THEN @Integral ELSE 0 END)
+    WHERE CardNo = @CardNo
+END
+GO
 -- ==== end 积分与抽奖 (issue 8) ====
 
 -- ==== 提醒、预约、活动、违章、备份 (issue 9) ====
+-- 各提醒的提前天数（售后回访、销售回访、考勤为事后天数）
+CREATE TABLE RemindSet (
+    Model nvarchar(50) NOT NULL PRIMARY KEY,
+    Days int NOT NULL
+)
+GO
+
+INSERT INTO RemindSet (Model, Days) VALUES
+(N'生日提醒', 7), (N'预约提醒', 1), (N'赠送到期提醒', 30), (N'保单到期提醒', 30), (N'保修到期提醒', 30),
+(N'考勤提醒', 7), (N'保养提醒', 7), (N'年检提醒', 30), (N'会员卡套餐到期提醒', 30), (N'首保提醒', 7),
+(N'售后回访提醒', 3), (N'销售回访提醒', 3), (N'回访日期提醒', 1), (N'驾驶证年审提醒', 30), (N'积分到期提醒', 30)
+GO
+
+-- 短信模版（SmsID 为模版名）
+CREATE TABLE SmsTemplate (
+    SmsID nvarchar(50) NOT NULL PRIMARY KEY,
+    Content nvarchar(500) NOT NULL
+)
+GO
+
+INSERT INTO SmsTemplate (SmsID, Content) VALUES
+(N'违章提醒', N'尊敬的[会员姓名]：您的爱车[车牌号码]于[违章时间]在[违章地点]有违章记录，罚款[罚款]元，扣[扣分]分。')
+GO
+
+-- 提醒时登记的会员预约（ReserveID）或意见（OpinionID）
+CREATE TABLE RemindRegister (
+    Model nvarchar(50) NOT NULL,
+    MemberID int NOT NULL,
+    ActualDate datetime,
+    ReserveID int,
+    OpinionID int,
+    Creator varchar(50),
+    CreateDate datetime DEFAULT(getdate())
+)
+GO
+
+-- 会员活动（TeachingMaterialFee 为报名费）
+CREATE TABLE MemberActivity (
+    ActivityID int identity(1,1) PRIMARY KEY,
+    ActivityName nvarchar(100) NOT NULL,
+    ActivityDate datetime,
+    Place nvarchar(200),
+    Content nvarchar(max),
+    TeachingMaterialFee money NOT NULL DEFAULT(0),
+    OID int,
+    Creator varchar(50),
+    CreateDate datetime DEFAULT(getdate())
+)
+GO
+
+-- 添加模块提醒的意见
+CREATE PROCEDURE AddRemindOpinion
+    @Model nvarchar(50), @MemberID int, @ActualDate datetime, @Creator varchar(50), @OpinionID int
+AS
+    INSERT INTO RemindRegister (Model, MemberID, ActualDate, OpinionID, Creator)
+    VALUES (@Model, @MemberID, @ActualDate, @OpinionID, @Creator)
+GO
+
+-- 修正下次保养日期，并记下该提醒已处理
+CREATE PROCEDURE ReviseNextMaintenanceDate
+    @Model nvarchar(50), @MemberID int, @ActualDate datetime, @Creator varchar(50), @NextMaintenanceDate datetime
+AS
+BEGIN
+    UPDATE CarInfo SET NextMaintenanceDate = @NextMaintenanceDate WHERE MemberID = @MemberID
+    INSERT INTO RemindedRecord (Model, MemberID, ActualDate, Creator) VALUES (@Model, @MemberID, @ActualDate, @Creator)
+END
+GO
 -- ==== end 提醒、预约、活动、违章、备份 (issue 9) ====
