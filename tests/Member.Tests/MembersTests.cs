@@ -317,6 +317,7 @@ namespace Member.Tests
             Assert.Equal("C7", mine.Rows[0]["CardNo"]);
             Assert.Equal(2, bll.MemberOpinionSel(2, 0).Rows.Count);
             Assert.Equal("服务好", bll.MemberOpinionSel(4, int.Parse(opinion)).Rows[0]["Opinion"]);
+            UseIsoShortDate();
             Assert.Single(bll.MemberOpinionSel(new DateTime(2026, 3, 1), new DateTime(2026, 3, 31)).Rows);
 
             Assert.Equal(1, bll.MemberOpinionDel(opinion));
