@@ -1254,7 +1254,7 @@ CREATE PROCEDURE MemberInfo_Sel
 AS
     SELECT * FROM View_MemberCardInfo
     WHERE (@Operate = 1 AND 会员姓名 LIKE '%' + @Parameter + '%') OR (@Operate = 2 AND 手机号码 = @Parameter)
-        OR (@Operate = 4 AND CardNo = @Parameter) OR (@Operate = 6 AND MemberID = @Parameter)
+        OR (@Operate = 4 AND CardNo = @Parameter) OR (@Operate = 6 AND CAST(MemberID AS varchar(20)) = @Parameter)
         OR @Operate NOT IN (1, 2, 4, 6)
 GO
 

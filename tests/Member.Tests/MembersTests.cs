@@ -175,6 +175,7 @@ namespace Member.Tests
             Assert.Equal("吴九", byCard.Rows[0]["会员姓名"]);
             Assert.Single(bll.MemberInfoSel("MemberInfo_Sel", 1, "周").Rows);
             Assert.Equal(2, bll.MemberInfoSel("MemberInfo_Sel", 0, "").Rows.Count);
+            Assert.Equal("C5", bll.MemberInfoSel("MemberInfo_Sel", 6, id.ToString()).Rows[0]["CardNo"]);
             DataTable selected = bll.MemberInfoSel("where 会员卡号='C5'");
             Assert.True((bool)selected.Rows[0]["Selected"]);
             Sql("insert into ActivityList(ActivityID,MemberID,CardNo) values(7," + id + ",'C5')");
