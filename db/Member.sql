@@ -386,7 +386,7 @@ CREATE TABLE CardComboService (
     CardNo varchar(50) NOT NULL,
     ItemName nvarchar(100) NOT NULL,
     ItemType nvarchar(50),
-    Times int NOT NULL DEFAULT(0),
+    Times int NOT NULL DEFAULT(0) CONSTRAINT CK_CardComboService_Times CHECK (Times >= 0),
     SumTimes int NOT NULL DEFAULT(0),
     BeginDate datetime,
     EndDate datetime,
@@ -1269,6 +1269,64 @@ GO
 -- ==== end 会员卡 (issue 5) ====
 
 -- ==== 卡类型、服务项目、套餐 (issue 6) ====
+-- 套餐包含的服务项目及次数
+CREATE TABLE ComboService (
+    ComboID varchar(50) NOT NULL,
+    ItemCode varchar(50) NOT NULL,
+    Times int NOT NULL DEFAULT(0)
+)
+GO
+
+-- 全部会员卡类型及其对某服务项目的折扣（未设为 10，不打折）
+CREATE PROCEDURE CardTypeServiceItem_zhongxy @ItemCode varchar(50)
+AS
+SELECT T.TypeCode, T.CardTypeName, T.CardLevel, Discount = isnull(D.Discount, 10)
+FROM CardType T LEFT JOIN ServiceItemDiscount D ON D.CardTypeCode = T.TypeCode AND D.ItemCode = @ItemCode
+ORDER BY T.TypeCode
+GO
+
+-- 购买套餐：写入一条消费单（消费前余额取自会员卡；CarID 为空串时存 NULL）
+CREATE PROCEDURE UP_CardConsume_ADD_BY_PACKAGE
+    @CardNo varchar(50), @BillNo varchar(50), @IsIntegral bit, @Integral decimal(18,2), @SumFee money, @DiscountFee money,
+    @Remark nvarchar(500), @Creator varchar(50), @OID int, @SaleMan nvarchar(50), @PayType nvarchar(20), @GivenPart money,
+    @IsUndo bit, @ServiceType nvarchar(50), @CurrentCourse decimal(18,2), @BalanceMoney money, @BalanceIntegral decimal(18,2),
+    @MaintenanceBillNo varchar(50), @SourceDB varchar(50), @CardTypeCode int, @DiscountPrice money, @NoduleNumber int,
+    @CardConsumeTemporaryID varchar(50), @IniGivenPart money, @CarID varchar(50), @PointsDeductionMoney money,
+    @PointsDeductionIntegral decimal(18,2), @Returnmoney money = 0
+AS
+INSERT INTO CardConsume (BillNo, CardNo, OID, CardTypeCode, IsIntegral, Integral, SumFee, DiscountFee, DiscountPrice, PayType,
+    GivenPart, IniGivenPart, Returnmoney, BeforeBalanceMoney, BalanceMoney, BalanceIntegral, PointsDeductionMoney,
+    PointsDeductionIntegral, ServiceType, CurrentCourse, SaleMan, MaintenanceBillNo, SourceDB, NoduleNumber,
+    CardConsumeTemporaryID, CarID, IsUndo, Remark, Creator)
+VALUES (@BillNo, @CardNo, @OID, @CardTypeCode, @IsIntegral, @Integral, @SumFee, @DiscountFee, @DiscountPrice, @PayType,
+    @GivenPart, @IniGivenPart, isnull(@Returnmoney, 0), (SELECT BalanceMoney FROM CardInfo WHERE CardNo = @CardNo), @BalanceMoney,
+    @BalanceIntegral, @PointsDeductionMoney, @PointsDeductionIntegral, @ServiceType, @CurrentCourse, @SaleMan, @MaintenanceBillNo,
+    @SourceDB, @NoduleNumber, @CardConsumeTemporaryID, nullif(@CarID, ''), @IsUndo, @Remark, @Creator)
+GO
+
+-- 会员卡购买套餐：按卡类型的套餐价记一条销售记录（有效期按卡类型为套餐设的期限），
+-- 套餐的服务项目及次数记入会员卡套餐服务，并记日志；不返回结果集
+CREATE PROCEDURE USP_RecordSalesPackage_Add_zhongxy
+    @BillNo varchar(50), @CardNo varchar(50), @ComboID varchar(50), @Creator varchar(50), @Machine varchar(50),
+    @OID int, @ChooseDate nvarchar(50), @CycleTime int
+AS
+BEGIN
+    DECLARE @Price money, @Total money, @Life int, @Unit nvarchar(10), @EndDate datetime, @ID int
+    SELECT @Price = Price, @Total = Price FROM Combo WHERE ID = @ComboID
+    SELECT @Price = T.Price, @Life = T.Usefulllife, @Unit = T.UsefullLifeUnit FROM CardTypeCombo T
+        INNER JOIN CardInfo C ON T.CardTypeCode = C.CardTypeCode WHERE C.CardNo = @CardNo AND T.ComboID = @ComboID
+    SET @EndDate = CASE WHEN @Life IS NULL THEN NULL WHEN @Unit = N'年' THEN dateadd(yy, @Life, getdate())
+        WHEN @Unit = N'月' THEN dateadd(mm, @Life, getdate()) ELSE dateadd(dd, @Life, getdate()) END
+    INSERT INTO RecordSalesPackage (BillNo, CardNo, ComboID, SalesMoney, TotalMoney, EndDate, Creator, OID)
+    VALUES (@BillNo, @CardNo, @ComboID, isnull(@Price, 0), isnull(@Total, 0), @EndDate, @Creator, @OID)
+    SET @ID = SCOPE_IDENTITY()
+    INSERT INTO CardComboService (SalesPackageID, CardNo, ItemName, ItemType, Times, SumTimes, BeginDate, EndDate, ChooseDate, CycleTime)
+    SELECT @ID, @CardNo, I.ItemName, I.ItemType, S.Times, S.Times, getdate(), @EndDate, @ChooseDate, @CycleTime
+    FROM ComboService S INNER JOIN ServiceItem I ON S.ItemCode = I.ItemCode WHERE S.ComboID = @ComboID
+    INSERT INTO SysLog (Infomation, OperateModule, OperateMan)
+    VALUES (N'购买套餐,卡号:' + @CardNo + N',套餐:' + @ComboID + N',单号:' + @BillNo, N'会员管理', @Machine + ':' + @Creator)
+END
+GO
 -- ==== end 卡类型、服务项目、套餐 (issue 6) ====
 
 -- ==== 消费结算 (issue 7) ====
