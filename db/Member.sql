@@ -600,6 +600,7 @@ CREATE TABLE Reception (
     IsHandOver bit NOT NULL DEFAULT(0),
     ConsumeID varchar(50),
     Remark nvarchar(500),
+    MachineName varchar(50),
     OID int,
     Creator varchar(50),
     CreateDate datetime NOT NULL DEFAULT(getdate())
@@ -1330,9 +1331,403 @@ GO
 -- ==== end 卡类型、服务项目、套餐 (issue 6) ====
 
 -- ==== 消费结算 (issue 7) ====
+-- 结算：写入一条消费单（CarID 为空串时存 NULL）
+CREATE PROCEDURE UP_CardConsume_ADD
+    @CardNo varchar(50), @BillNo varchar(50), @IsIntegral bit, @Integral decimal(18,2), @SumFee money, @DiscountFee money,
+    @Remark nvarchar(500), @Creator varchar(50), @OID int, @SaleMan nvarchar(50), @PayType nvarchar(20), @GivenPart money,
+    @IsUndo bit, @ServiceType nvarchar(50), @CurrentCourse decimal(18,2), @BalanceMoney money, @BalanceIntegral decimal(18,2),
+    @MaintenanceBillNo varchar(50), @SourceDB varchar(50), @CardTypeCode int, @DiscountPrice money, @NoduleNumber int,
+    @CardConsumeTemporaryID varchar(50), @IniGivenPart money, @CarID varchar(50), @PointsDeductionMoney money,
+    @PointsDeductionIntegral decimal(18,2), @Returnmoney money = 0, @BeforeBalanceMoney money = NULL
+AS
+INSERT INTO CardConsume (BillNo, CardNo, OID, CardTypeCode, IsIntegral, Integral, SumFee, DiscountFee, DiscountPrice, PayType,
+    GivenPart, IniGivenPart, Returnmoney, BeforeBalanceMoney, BalanceMoney, BalanceIntegral, PointsDeductionMoney,
+    PointsDeductionIntegral, ServiceType, CurrentCourse, SaleMan, MaintenanceBillNo, SourceDB, NoduleNumber,
+    CardConsumeTemporaryID, CarID, IsUndo, Remark, Creator)
+VALUES (@BillNo, @CardNo, @OID, @CardTypeCode, @IsIntegral, @Integral, @SumFee, @DiscountFee, @DiscountPrice, @PayType,
+    @GivenPart, @IniGivenPart, isnull(@Returnmoney, 0), @BeforeBalanceMoney, @BalanceMoney, @BalanceIntegral, @PointsDeductionMoney,
+    @PointsDeductionIntegral, @ServiceType, @CurrentCourse, @SaleMan, @MaintenanceBillNo, @SourceDB, @NoduleNumber,
+    @CardConsumeTemporaryID, nullif(@CarID, ''), @IsUndo, @Remark, @Creator)
+GO
+
+-- 挂单：写入一条未结算的临时消费单（CarID 为空串时存 NULL）
+CREATE PROCEDURE UP_CardConsumeTemporary_ADD
+    @CardNo varchar(50), @BillNo varchar(50), @IsIntegral bit, @Integral decimal(18,2), @SumFee money, @DiscountFee money,
+    @Remark nvarchar(500), @Creator varchar(50), @OID int, @SA nvarchar(50), @IsUndo bit, @ServiceType nvarchar(50),
+    @CurrentCourse decimal(18,2), @DiscountPrice money, @IniGivenPart money, @CarID varchar(50), @PointsDeductionMoney money,
+    @PointsDeductionIntegral decimal(18,2)
+AS
+INSERT INTO CardConsumeTemporary (BillNo, CardNo, OID, IsIntegral, Integral, SumFee, DiscountFee, DiscountPrice, IniGivenPart,
+    PointsDeductionMoney, PointsDeductionIntegral, ServiceType, CurrentCourse, SA, CarID, IsUndo, Remark, Creator)
+VALUES (@BillNo, @CardNo, @OID, @IsIntegral, @Integral, @SumFee, @DiscountFee, @DiscountPrice, @IniGivenPart,
+    @PointsDeductionMoney, @PointsDeductionIntegral, @ServiceType, @CurrentCourse, @SA, nullif(@CarID, ''), @IsUndo, @Remark, @Creator)
+GO
+
+-- 结算后把消费单金额计入会员卡的累计消费，消费次数加 1
+CREATE PROCEDURE AlterConsumingCapacity @BillNo varchar(50)
+AS
+UPDATE CardInfo SET TotalConsume = TotalConsume + (SELECT sum(DiscountPrice) FROM CardConsume WHERE BillNo = @BillNo),
+    ConsumeTimes = ConsumeTimes + 1
+WHERE CardNo IN (SELECT CardNo FROM CardConsume WHERE BillNo = @BillNo)
+GO
+
+-- 统计会员卡不宜升卡的情形（挂失、暂停、退卡）：0 为可按升级规则升卡
+CREATE PROCEDURE CardUpStatics @CardNo varchar(50)
+AS
+SELECT count(*) FROM CardInfo WHERE CardNo = @CardNo AND (IsLoss = 1 OR IsPause = 1 OR IsUntread = 1)
+GO
+
+-- 结算时默认积分抵现：扣积分、加余额，记一条积分抵现记录
+CREATE PROCEDURE P_DefaultIntegralToMoney_jdoe
+    @CardNo varchar(50), @IntegralToMoney varchar(50), @Integral decimal(18,2), @Money money,
+    @Creator varchar(50), @OID int, @Machine varchar(50)
+AS
+BEGIN
+    UPDATE CardInfo SET BalanceIntegral = BalanceIntegral - @Integral, BalanceMoney = BalanceMoney + @Money WHERE CardNo = @CardNo
+    INSERT INTO IntegralToMoney (CardNo, IntegralToMoney, Integral, Money, BalanceIntegral, BalanceMoney, Creator, OID)
+    SELECT CardNo, @IntegralToMoney, @Integral, @Money, BalanceIntegral, BalanceMoney, @Creator, @OID FROM CardInfo WHERE CardNo = @CardNo
+END
+GO
+
+-- 结算时购买套餐：按会员卡类型的套餐价记一条套餐销售记录（有效期按套餐的使用期限），返回其编号
+CREATE PROCEDURE USP_RecordSalesPackage_Add_jdoe
+    @BillNo varchar(50), @CardNo varchar(50), @ComboID varchar(50), @Creator varchar(50), @Machine varchar(50),
+    @OID int, @ChooseDate nvarchar(50), @CycleTime int
+AS
+BEGIN
+    DECLARE @Price money, @Life int, @Unit nvarchar(10)
+    SELECT @Price = Price FROM Combo WHERE ID = @ComboID
+    SELECT @Price = T.Price, @Life = T.Usefulllife, @Unit = T.UsefullLifeUnit FROM CardTypeCombo T
+        INNER JOIN CardInfo C ON T.CardTypeCode = C.CardTypeCode WHERE C.CardNo = @CardNo AND T.ComboID = @ComboID
+    INSERT INTO RecordSalesPackage (BillNo, CardNo, ComboID, SalesMoney, TotalMoney, EndDate, Creator, OID)
+    SELECT @BillNo, @CardNo, @ComboID, isnull(@Price, 0), isnull(@Price, 0),
+        CASE WHEN @Life IS NULL THEN NULL WHEN @Unit = N'年' THEN dateadd(yy, @Life, getdate())
+            WHEN @Unit = N'月' THEN dateadd(mm, @Life, getdate()) ELSE dateadd(dd, @Life, getdate()) END, @Creator, @OID
+    SELECT cast(SCOPE_IDENTITY() as int)
+END
+GO
+
+-- 充值申请（State 0 待审批、1 已审批、2 已取消；CardInMoneyID 为审批时生成的充值记录）
+CREATE TABLE CardInMoneyTemporary (
+    ID uniqueidentifier NOT NULL PRIMARY KEY,
+    CardNo varchar(50) NOT NULL,
+    InType nvarchar(20),
+    InMoney money NOT NULL DEFAULT(0),
+    Given money NOT NULL DEFAULT(0),
+    ProposalID int,
+    Remark nvarchar(500),
+    State int NOT NULL DEFAULT(0),
+    CardInMoneyID int,
+    Creator varchar(50),
+    CreateDate datetime NOT NULL DEFAULT(getdate()),
+    Approver varchar(50),
+    ApprovalDate datetime,
+    OID int
+)
+GO
+
+-- 预存赠送申请（某会员卡预存 Prestore 可得赠送 Given）
+CREATE TABLE PrestoreGivenProposal (
+    ID int identity(1,1) PRIMARY KEY,
+    CardNo varchar(50) NOT NULL,
+    Prestore money NOT NULL DEFAULT(0),
+    Given money NOT NULL DEFAULT(0),
+    Remark nvarchar(500),
+    Creator varchar(50),
+    CreateDate datetime NOT NULL DEFAULT(getdate()),
+    OID int
+)
+GO
+
+-- 预存赠送申请的使用记录（充值时用了申请）
+CREATE TABLE PrestoreGivenDetail (
+    ID int identity(1,1) PRIMARY KEY,
+    ProposalID int NOT NULL,
+    CardNo varchar(50) NOT NULL,
+    CardInMoneyID int,
+    CreateDate datetime NOT NULL DEFAULT(getdate()),
+    Creator varchar(50)
+)
+GO
+
+-- 充值：记一条充值记录，余额与赠送金记入会员卡，用了预存赠送申请的记下使用；@ID 返回充值编号
+CREATE PROCEDURE UP_CardInMoney_ADD
+    @CardNo varchar(50), @InType nvarchar(20), @InMoney money, @Given money, @ProposalID int,
+    @Remark nvarchar(500), @Creator varchar(50), @OID int, @ID int OUTPUT
+AS
+BEGIN
+    INSERT INTO CardInMoney (CardNo, InType, InMoney, Given, ProposalID, Remark, Creator, OID)
+    VALUES (@CardNo, @InType, @InMoney, @Given, @ProposalID, @Remark, @Creator, @OID)
+    SET @ID = SCOPE_IDENTITY()
+    UPDATE CardInfo SET SumInMoney = SumInMoney + @InMoney, BalanceMoney = BalanceMoney + @InMoney,
+        SumGiven = SumGiven + @Given, BalanceGiven = BalanceGiven + @Given WHERE CardNo = @CardNo
+    IF @ProposalID IS NOT NULL
+        INSERT INTO PrestoreGivenDetail (ProposalID, CardNo, CardInMoneyID, Creator) VALUES (@ProposalID, @CardNo, @ID, @Creator)
+END
+GO
+
+-- 作废一条充值（假删）：退回会员卡的余额与赠送金，删去其预存赠送使用记录
+CREATE PROCEDURE UP_CardInMoney_Undo @ID int
+AS
+BEGIN
+    DECLARE @CardNo varchar(50), @InMoney money, @Given money
+    SELECT @CardNo = CardNo, @InMoney = InMoney, @Given = Given FROM CardInMoney WHERE ID = @ID AND IsUndo = 0
+    IF @CardNo IS NOT NULL
+    BEGIN
+        UPDATE CardInMoney SET IsUndo = 1 WHERE ID = @ID
+        UPDATE CardInfo SET SumInMoney = SumInMoney - @InMoney, BalanceMoney = BalanceMoney - @InMoney,
+            SumGiven = SumGiven - @Given, BalanceGiven = BalanceGiven - @Given WHERE CardNo = @CardNo
+        DELETE FROM PrestoreGivenDetail WHERE CardInMoneyID = @ID
+    END
+END
+GO
+
+-- 参考数据：赠送金额占本金的比例
+INSERT INTO SysSeting (KeyWord, Value) VALUES ('GivenPrincipal', '0')
+GO
 -- ==== end 消费结算 (issue 7) ====
 
 -- ==== 充值、赠送、接车、前台、交班、寄存 (issue 7) ====
+-- 开卡赠送（赠送金及其余额、介绍人卡号、各部门签字与审批状态）
+CREATE TABLE IniPresent (
+    ID int identity(1,1) PRIMARY KEY,
+    MemberID int NOT NULL,
+    CardNo varchar(50),
+    CardTypeCode int,
+    IntroCardNo varchar(50),
+    GivenMoney money NOT NULL DEFAULT(0),
+    BalanceGivenMoney money NOT NULL DEFAULT(0),
+    PresentContent nvarchar(500),
+    Remark nvarchar(500),
+    AfterSaleServiceDepartment nvarchar(50),
+    MarketingDepartment nvarchar(50),
+    AdministratingOffice nvarchar(50),
+    FinanceDepartment nvarchar(50),
+    Status nvarchar(20),
+    Operator varchar(50),
+    OperateTime datetime NOT NULL DEFAULT(getdate()),
+    OID int
+)
+GO
+
+-- 批量赠送（GivenType：积分、赠送金，其它为赠品，GivenValue 为积分、金额或次数）
+CREATE TABLE BatchPresent (
+    ID int identity(1,1) PRIMARY KEY,
+    GivenType nvarchar(20) NOT NULL,
+    GivenValue decimal(18,2) NOT NULL DEFAULT(0),
+    PresentProject nvarchar(100),
+    ValidityDate datetime,
+    CardCount int NOT NULL DEFAULT(0),
+    Remark nvarchar(500),
+    Creator varchar(50),
+    CreateDate datetime NOT NULL DEFAULT(getdate()),
+    OID int
+)
+GO
+
+-- 批量赠送的会员卡
+CREATE TABLE BatchPresentDetail (
+    BatchPresentID int NOT NULL,
+    CardNo varchar(50) NOT NULL
+)
+GO
+
+-- 物品寄存（EndTime 为取回时间）
+CREATE TABLE GoodsStorage (
+    ID int identity(1,1) PRIMARY KEY,
+    CardNo varchar(50),
+    CertificateNo varchar(50) NOT NULL,
+    GoodsName nvarchar(100),
+    Amount int NOT NULL DEFAULT(1),
+    BeginTime datetime NOT NULL DEFAULT(getdate()),
+    EndTime datetime,
+    Remark nvarchar(500),
+    Creator varchar(50),
+    OID int
+)
+GO
+
+-- 交接班记录
+CREATE TABLE HandOver (
+    ID int identity(1,1) PRIMARY KEY,
+    Cashier nvarchar(50) NOT NULL,
+    WorkTimeFrom datetime,
+    WorkTimeTo datetime,
+    TotalConsumeCash money NOT NULL DEFAULT(0),
+    TotalConsumeCredit money NOT NULL DEFAULT(0),
+    TotalConsumeCheck money NOT NULL DEFAULT(0),
+    TotalConsumeCard money NOT NULL DEFAULT(0),
+    TotalInMoneyCash money NOT NULL DEFAULT(0),
+    TotalInMoneyCredit money NOT NULL DEFAULT(0),
+    TotalInMoneyCheck money NOT NULL DEFAULT(0),
+    Creator varchar(50),
+    CreateDate datetime NOT NULL DEFAULT(getdate()),
+    OID int
+)
+GO
+
+-- 接车：单号为 JC+日期+当日 4 位流水
+CREATE PROCEDURE P_Reception_Add @CardNo varchar(50), @ServiceType nvarchar(50), @CurrentCourse decimal(18,2), @Creator varchar(50),
+    @Remark nvarchar(500), @OID int, @IsReserve bit, @SA nvarchar(50), @MachineName varchar(50), @CarID uniqueidentifier
+AS
+    DECLARE @Prefix varchar(20), @BillNo varchar(50)
+    SET @Prefix = 'JC' + convert(varchar(8), getdate(), 112)
+    SELECT @BillNo = @Prefix + right('0000' + cast(isnull(max(cast(right(BillNo, 4) as int)), 0) + 1 as varchar(10)), 4)
+    FROM Reception WHERE BillNo LIKE @Prefix + '%' OR BillNo LIKE '-' + @Prefix + '%'
+    INSERT INTO Reception (BillNo, CardNo, CarID, ServiceType, CurrentCourse, SA, IsReserve, Remark, OID, Creator, MachineName)
+    VALUES (@BillNo, @CardNo, @CarID, @ServiceType, @CurrentCourse, @SA, @IsReserve, @Remark, @OID, @Creator, @MachineName)
+GO
+
+-- 前台：会员资料（@Type 4 按卡号，6 按会员编号）
+CREATE PROCEDURE Member_Sel @Type int, @Value varchar(50)
+AS
+    SELECT * FROM Member WHERE (@Type = 4 AND MemberID IN (SELECT MemberID FROM CardInfo WHERE CardNo = @Value)) OR (@Type = 6 AND MemberID = @Value)
+GO
+
+-- 前台：会员卡（含卡类型）
+CREATE PROCEDURE CardInfo_Sel @CardNo varchar(50)
+AS
+    SELECT A.*, B.CardTypeName, B.CardLevel FROM CardInfo A LEFT JOIN CardType B ON A.CardTypeCode = B.TypeCode WHERE A.CardNo = @CardNo
+GO
+
+-- 前台：会员的全部会员卡
+CREATE PROCEDURE CardInfo_Sel2 @MemberID int
+AS
+    SELECT A.*, B.CardTypeName, B.CardLevel FROM CardInfo A LEFT JOIN CardType B ON A.CardTypeCode = B.TypeCode WHERE A.MemberID = @MemberID
+GO
+
+-- 前台：会员意见（@Type 1、3）或投诉（2、4）；1、2 时 @Value 为卡号，3、4 时为会员编号
+CREATE PROCEDURE MemberOpinion_SelByCardNo @Value varchar(50), @Type int
+AS
+    DECLARE @MemberID int
+    IF @Type < 3
+        SELECT @MemberID = MemberID FROM CardInfo WHERE CardNo = @Value
+    ELSE
+        SET @MemberID = @Value
+    IF @Type IN (1, 3)
+        SELECT * FROM MemberOpinion WHERE MemberID = @MemberID ORDER BY OpinionDate DESC
+    ELSE
+        SELECT * FROM CustomerComplain WHERE MemberID = @MemberID ORDER BY CreateDate DESC
+GO
+
+-- 前台：会员预约（按卡号）
+CREATE PROCEDURE MemberReserve_SelByCardNo @CardNo varchar(50)
+AS
+    SELECT * FROM MemberReserve WHERE MemberID IN (SELECT MemberID FROM CardInfo WHERE CardNo = @CardNo) ORDER BY ReserveTime DESC
+GO
+
+-- 前台：会员预约（按会员）
+CREATE PROCEDURE MemberReserve_SelByMemberID @MemberID int
+AS
+    SELECT * FROM MemberReserve WHERE MemberID = @MemberID ORDER BY ReserveTime DESC
+GO
+
+-- 前台：消费记录（按卡号）
+CREATE PROCEDURE CardConsume_Sel @CardNo varchar(50)
+AS
+    SELECT * FROM CardConsume WHERE CardNo = @CardNo ORDER BY CreateDate DESC
+GO
+
+-- 前台：消费记录（会员的全部卡）
+CREATE PROCEDURE CardConsume_Sel2 @MemberID int
+AS
+    SELECT * FROM CardConsume WHERE CardNo IN (SELECT CardNo FROM CardInfo WHERE MemberID = @MemberID) ORDER BY CreateDate DESC
+GO
+
+-- 前台：积分调整记录（按卡号）
+CREATE PROCEDURE CardIntegralAdjust_SelByCardNo @CardNo varchar(50)
+AS
+    SELECT * FROM CardIntegralAdjust WHERE CardNo = @CardNo ORDER BY CreateDate DESC
+GO
+
+-- 前台：积分调整记录（会员的全部卡）
+CREATE PROCEDURE CardIntegralAdjust_SelByMemberID @MemberID int
+AS
+    SELECT * FROM CardIntegralAdjust WHERE CardNo IN (SELECT CardNo FROM CardInfo WHERE MemberID = @MemberID) ORDER BY CreateDate DESC
+GO
+
+-- 前台：充值记录（按卡号）
+CREATE PROCEDURE CardInMoney_SelByCardNo @CardNo varchar(50)
+AS
+    SELECT * FROM CardInMoney WHERE CardNo = @CardNo ORDER BY CreateDate DESC
+GO
+
+-- 前台：充值记录（会员的全部卡）
+CREATE PROCEDURE CardInMoney_SelByMemberID @MemberID int
+AS
+    SELECT * FROM CardInMoney WHERE CardNo IN (SELECT CardNo FROM CardInfo WHERE MemberID = @MemberID) ORDER BY CreateDate DESC
+GO
+
+-- 前台：参加的活动（按卡号）
+CREATE PROCEDURE MemberActivity_SelByCardNo @CardNo varchar(50)
+AS
+    SELECT B.ActivityName, B.ActivityDate, B.Place, A.* FROM ActivityList A LEFT JOIN MemberActivity B ON A.ActivityID = B.ActivityID WHERE A.CardNo = @CardNo
+GO
+
+-- 前台：参加的活动（按会员）
+CREATE PROCEDURE MemberActivity_SelByMemberID @MemberID int
+AS
+    SELECT B.ActivityName, B.ActivityDate, B.Place, A.* FROM ActivityList A LEFT JOIN MemberActivity B ON A.ActivityID = B.ActivityID WHERE A.MemberID = @MemberID
+GO
+
+-- 前台：礼品发放记录（按卡号）
+CREATE PROCEDURE GiftSendRecord_SelByCardNo @CardNo varchar(50)
+AS
+    SELECT * FROM GiftSendRecord WHERE CardNo = @CardNo ORDER BY CreateDate DESC
+GO
+
+-- 前台：礼品发放记录（按会员）
+CREATE PROCEDURE GiftSendRecord_SelByMemberID @MemberID int
+AS
+    SELECT * FROM GiftSendRecord WHERE MemberID = @MemberID ORDER BY CreateDate DESC
+GO
+
+-- 前台：电话回访记录（按卡号）
+CREATE PROCEDURE CallRecord_SelByCardNo @CardNo varchar(50)
+AS
+    SELECT * FROM CallRecord WHERE CardNo = @CardNo ORDER BY CallDate DESC
+GO
+
+-- 前台：电话回访记录（按会员）
+CREATE PROCEDURE CallRecord_SelByMemberID @MemberID int
+AS
+    SELECT * FROM CallRecord WHERE MemberID = @MemberID ORDER BY CallDate DESC
+GO
+
+-- 前台：会员的提醒消息（按卡号）
+CREATE PROCEDURE Message_Sel @CardNo varchar(50)
+AS
+    SELECT * FROM RemindedRecord WHERE MemberID IN (SELECT MemberID FROM CardInfo WHERE CardNo = @CardNo) ORDER BY CreateDate DESC
+GO
+
+-- 前台：会员的提醒消息（按会员）
+CREATE PROCEDURE Message_Sel2 @MemberID int
+AS
+    SELECT * FROM RemindedRecord WHERE MemberID = @MemberID ORDER BY CreateDate DESC
+GO
+
+-- 违章记录列表：A 违章，B 车辆，C 会员卡，M 会员；@strWhere 为筛选条件
+CREATE PROCEDURE USP_BreakTheRules_GetList @strWhere nvarchar(max) = ''
+AS
+    DECLARE @sql nvarchar(max)
+    SET @sql = 'SELECT A.*, B.CarVinNo, C.CardNo, M.MemberID, M.FirstName + M.LastName AS MemberName, M.Mobile FROM BreakTheRules A'
+        + ' LEFT JOIN CarInfo B ON A.CarNo = B.CarNo LEFT JOIN CardInfo C ON B.MemberID = C.MemberID LEFT JOIN Member M ON B.MemberID = M.MemberID'
+    IF @strWhere <> ''
+        SET @sql = @sql + ' WHERE ' + @strWhere
+    EXEC(@sql + ' ORDER BY A.IllegalDate DESC')
+GO
+
+-- 前台：会员卡所属会员的车辆
+CREATE PROCEDURE USP_CarInfo_GetByCardNo @CardNo varchar(50)
+AS
+    SELECT * FROM CarInfo WHERE MemberID IN (SELECT MemberID FROM CardInfo WHERE CardNo = @CardNo)
+GO
+
+-- 前台：会员的车辆
+CREATE PROCEDURE USP_CarInfo_GetByMemberID @MemberID int
+AS
+    SELECT * FROM CarInfo WHERE MemberID = @MemberID
+GO
 -- ==== end 充值、赠送、接车、前台、交班、寄存 (issue 7) ====
 
 -- ==== 积分与抽奖 (issue 8) ====
