@@ -1286,7 +1286,7 @@ FROM CardType T LEFT JOIN ServiceItemDiscount D ON D.CardTypeCode = T.TypeCode A
 ORDER BY T.TypeCode
 GO
 
--- 购买套餐：写入一条消费单（消费前余额取自会员卡；CarID 为空串时存 NULL）
+-- 购买套餐：经 UP_CardConsume_ADD 写入一条消费单，消费前余额取自会员卡
 CREATE PROCEDURE UP_CardConsume_ADD_BY_PACKAGE
     @CardNo varchar(50), @BillNo varchar(50), @IsIntegral bit, @Integral decimal(18,2), @SumFee money, @DiscountFee money,
     @Remark nvarchar(500), @Creator varchar(50), @OID int, @SaleMan nvarchar(50), @PayType nvarchar(20), @GivenPart money,
@@ -1295,14 +1295,14 @@ CREATE PROCEDURE UP_CardConsume_ADD_BY_PACKAGE
     @CardConsumeTemporaryID varchar(50), @IniGivenPart money, @CarID varchar(50), @PointsDeductionMoney money,
     @PointsDeductionIntegral decimal(18,2), @Returnmoney money = 0
 AS
-INSERT INTO CardConsume (BillNo, CardNo, OID, CardTypeCode, IsIntegral, Integral, SumFee, DiscountFee, DiscountPrice, PayType,
-    GivenPart, IniGivenPart, Returnmoney, BeforeBalanceMoney, BalanceMoney, BalanceIntegral, PointsDeductionMoney,
-    PointsDeductionIntegral, ServiceType, CurrentCourse, SaleMan, MaintenanceBillNo, SourceDB, NoduleNumber,
-    CardConsumeTemporaryID, CarID, IsUndo, Remark, Creator)
-VALUES (@BillNo, @CardNo, @OID, @CardTypeCode, @IsIntegral, @Integral, @SumFee, @DiscountFee, @DiscountPrice, @PayType,
-    @GivenPart, @IniGivenPart, isnull(@Returnmoney, 0), (SELECT BalanceMoney FROM CardInfo WHERE CardNo = @CardNo), @BalanceMoney,
-    @BalanceIntegral, @PointsDeductionMoney, @PointsDeductionIntegral, @ServiceType, @CurrentCourse, @SaleMan, @MaintenanceBillNo,
-    @SourceDB, @NoduleNumber, @CardConsumeTemporaryID, nullif(@CarID, ''), @IsUndo, @Remark, @Creator)
+BEGIN
+    DECLARE @BeforeBalanceMoney money
+    SELECT @BeforeBalanceMoney = BalanceMoney FROM CardInfo WHERE CardNo = @CardNo
+    EXEC UP_CardConsume_ADD @CardNo, @BillNo, @IsIntegral, @Integral, @SumFee, @DiscountFee, @Remark, @Creator, @OID, @SaleMan, @PayType,
+        @GivenPart, @IsUndo, @ServiceType, @CurrentCourse, @BalanceMoney, @BalanceIntegral, @MaintenanceBillNo, @SourceDB, @CardTypeCode,
+        @DiscountPrice, @NoduleNumber, @CardConsumeTemporaryID, @IniGivenPart, @CarID, @PointsDeductionMoney, @PointsDeductionIntegral,
+        @Returnmoney, @BeforeBalanceMoney
+END
 GO
 
 -- 会员卡购买套餐：按卡类型的套餐价记一条销售记录（有效期按卡类型为套餐设的期限），
