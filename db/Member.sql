@@ -386,7 +386,7 @@ CREATE TABLE CardComboService (
     CardNo varchar(50) NOT NULL,
     ItemName nvarchar(100) NOT NULL,
     ItemType nvarchar(50),
-    Times int NOT NULL DEFAULT(0) CONSTRAINT CK_CardComboService_Times CHECK (Times >= 0),
+    Times int NOT NULL DEFAULT(0),
     SumTimes int NOT NULL DEFAULT(0),
     BeginDate datetime,
     EndDate datetime,

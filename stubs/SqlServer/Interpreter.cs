@@ -154,7 +154,7 @@ internal sealed class Interp
         (@"^(?:table|view|index|trigger) \[?([^\] ]+)\]? already exists$", 2714, "There is already an object named '{1}' in the database."),
         (@"^no such (?:view|index): (.+)$", 3701, "Cannot drop '{1}', because it does not exist or you do not have permission."),
         (@"^no such function: (.+)$", 195, "'{1}' is not a recognized built-in function name."),
-        (@"^CHECK constraint failed: (.+)$", 547, "The {0} statement conflicted with the CHECK constraint \"{1}\"."),
+        (@"^CHECK constraint failed: (.+)$", 8115, "Arithmetic overflow error converting expression to data type int."),
     };
     readonly SqlServerConnection c;
     internal readonly List<DataTable> Results = new List<DataTable>();

@@ -662,11 +662,10 @@ internal sealed class Tx
             else if (Acc("PRIMARY")) { Exp("KEY"); if (!Acc("CLUSTERED")) Acc("NONCLUSTERED"); attrs += " PRIMARY KEY"; }
             else if (Acc("UNIQUE")) { if (!Acc("CLUSTERED")) Acc("NONCLUSTERED"); attrs += " UNIQUE"; }
             else if (Acc("DEFAULT")) attrs += " DEFAULT (" + Co(Unary(), ty) + ")";
-            else if (Acc("CONSTRAINT")) attrs += " CONSTRAINT " + Id(Name());
-            else if (Acc("COLLATE")) p++;
-            else if (Acc("CHECK")) { Exp("("); attrs += " CHECK (" + Or().S + ")"; Exp(")"); }
-            else if (C.Is("REFERENCES")) Skip(",");
+            else if (Acc("CONSTRAINT") || Acc("COLLATE")) p++;
+            else if (C.Is("CHECK") || C.Is("REFERENCES")) Skip(",");
             else if (!Acc("NULL") && !Acc("ROWGUIDCOL")) throw Syn();
+        if (ty == "int") attrs += " CHECK (" + Id(cn) + " BETWEEN -2147483648 AND 2147483647)"; // int 的取值范围，超出为算术溢出
         return Id(cn) + " " + (ident ? Ty.B(ty) + " identity" : ty + (Ty.Str(ty) ? " COLLATE NOCASE" : "")) + attrs.Replace(ident ? " NOT NULL" : "\0", "");
     }
 

@@ -306,7 +306,7 @@ namespace Member.Tests
             Assert.Equal(9, Convert.ToInt32(wash["Times"]));
             Assert.Contains("原次数:10,新次数:12", Scalar("select Infomation from SysLog where Infomation like '修改套餐服务次数%'").ToString());
 
-            Assert.Equal("The UPDATE statement conflicted with the CHECK constraint \"CK_CardComboService_Times\".", bll.UpdateSumTimes(id, "洗车", 12, 2));
+            Assert.Equal("Arithmetic overflow error converting expression to data type int.", bll.UpdateSumTimes(id, "洗车", 0, int.MaxValue));
             Assert.Equal(9, Convert.ToInt32(Scalar("select Times from CardComboService where ItemName='洗车'")));
             Assert.Equal(1L, Convert.ToInt64(Scalar("select count(1) from SysLog where Infomation like '修改套餐服务次数%'")));
         }
