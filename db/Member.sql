@@ -1476,21 +1476,14 @@ BEGIN
 END
 GO
 
--- 结算时购买套餐：按会员卡类型的套餐价记一条套餐销售记录（有效期按套餐的使用期限），返回其编号
+-- 结算时购买套餐：同 USP_RecordSalesPackage_Add_zhongxy 记下套餐销售与卡上的套餐服务次数，返回销售记录编号
 CREATE PROCEDURE USP_RecordSalesPackage_Add_jdoe
     @BillNo varchar(50), @CardNo varchar(50), @ComboID varchar(50), @Creator varchar(50), @Machine varchar(50),
     @OID int, @ChooseDate nvarchar(50), @CycleTime int
 AS
 BEGIN
-    DECLARE @Price money, @Life int, @Unit nvarchar(10)
-    SELECT @Price = Price FROM Combo WHERE ID = @ComboID
-    SELECT @Price = T.Price, @Life = T.Usefulllife, @Unit = T.UsefullLifeUnit FROM CardTypeCombo T
-        INNER JOIN CardInfo C ON T.CardTypeCode = C.CardTypeCode WHERE C.CardNo = @CardNo AND T.ComboID = @ComboID
-    INSERT INTO RecordSalesPackage (BillNo, CardNo, ComboID, SalesMoney, TotalMoney, EndDate, Creator, OID)
-    SELECT @BillNo, @CardNo, @ComboID, isnull(@Price, 0), isnull(@Price, 0),
-        CASE WHEN @Life IS NULL THEN NULL WHEN @Unit = N'年' THEN dateadd(yy, @Life, getdate())
-            WHEN @Unit = N'月' THEN dateadd(mm, @Life, getdate()) ELSE dateadd(dd, @Life, getdate()) END, @Creator, @OID
-    SELECT cast(SCOPE_IDENTITY() as int)
+    EXEC USP_RecordSalesPackage_Add_zhongxy @BillNo, @CardNo, @ComboID, @Creator, @Machine, @OID, @ChooseDate, @CycleTime
+    SELECT max(ID) FROM RecordSalesPackage WHERE BillNo = @BillNo AND CardNo = @CardNo AND ComboID = @ComboID
 END
 GO
 

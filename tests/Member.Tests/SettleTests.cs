@@ -216,10 +216,12 @@ namespace Member.Tests
         }
 
         [Fact]
-        public void BuyPackage_RecordsSaleAtCardTypePrice()
+        public void BuyPackage_RecordsSaleAtCardTypePriceWithItsTimes()
         {
             Sql("insert into Combo(ID,ComboName,Price) values('SP1','保养套餐',1000)");
             Sql("insert into CardTypeCombo(CardTypeCode,ComboID,Price,Usefulllife,UsefullLifeUnit) values(1,'SP1',800,1,'年')");
+            Sql("insert into ServiceItem(ItemCode,ItemName,ItemType) values('S001','机油','保养')");
+            Sql("insert into ComboService(ComboID,ItemCode,Times) values('SP1','S001',4)");
             DataTable combos = new DataTable();
             combos.Columns.Add("ComboID");
             combos.Rows.Add("SP1");
@@ -227,6 +229,7 @@ namespace Member.Tests
             string id = new CardConsume().BuyPackage(Bill("XF1", "会员卡"), combos.Select(), "每周", 1);
             Assert.Equal(800m, Convert.ToDecimal(Scalar("select SalesMoney from RecordSalesPackage where ID=" + id)));
             Assert.Equal(DateTime.Today.AddYears(1), Convert.ToDateTime(Scalar("select EndDate from RecordSalesPackage")).Date);
+            Assert.Equal(4, Convert.ToInt32(Scalar("select Times from CardComboService where CardNo='C001' and ItemName='机油' and SalesPackageID=" + id)));
         }
 
         [Fact]
