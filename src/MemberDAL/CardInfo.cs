@@ -13,7 +13,7 @@ namespace Member.MemberDAL
     public class CardInfo
     {
         /// <summary>
-        /// 增加一张会员卡；给出套餐编号时同时记下该卡的套餐销售记录
+        /// 增加一张会员卡；给出套餐编号时同时记下该卡的套餐销售与套餐服务次数
         /// </summary>
         public int Add(Member.MemberModel.CardInfo model, string comboID)
         {
@@ -24,11 +24,11 @@ namespace Member.MemberDAL
             strSql.AppendLine("@TotalConsume,@ConsumeTimes,@IsLoss,@IsPause,@IsUntread,isnull(@IssueDate,getdate()),@EndDate,@DateOfPayment,isnull(@Remark,''),@Creator)");
             if (!string.IsNullOrEmpty(comboID))
             {
-                strSql.AppendLine("insert into RecordSalesPackage(CardNo,ComboID,SalesMoney,TotalMoney,CreateDate,Creator,OID)");
-                strSql.AppendLine("select @CardNo,ID,isnull((select top 1 Price from CardTypeCombo where CardTypeCode=@CardTypeCode and ComboID=@ComboID),Price),Price,getdate(),@Creator,@OID from Combo where ID=@ComboID");
+                strSql.AppendLine("exec USP_RecordSalesPackage_Add_zhongxy '',@CardNo,@ComboID,@Creator,@Machine,@OID,'',0");
             }
             List<SqlParameter> parameters = new List<SqlParameter>(Parameters(model));
             parameters.Add(new SqlParameter("@ComboID", comboID));
+            parameters.Add(new SqlParameter("@Machine", Environment.MachineName));
             return DbHelper.ExecuteSql(strSql.ToString(), parameters.ToArray()) > 0 ? 1 : 0;
         }
 
