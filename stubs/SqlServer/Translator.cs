@@ -665,7 +665,7 @@ internal sealed class Tx
             else if (Acc("CONSTRAINT") || Acc("COLLATE")) p++;
             else if (C.Is("CHECK") || C.Is("REFERENCES")) Skip(",");
             else if (!Acc("NULL") && !Acc("ROWGUIDCOL")) throw Syn();
-        if (ty == "int") attrs += " CHECK (" + Id(cn) + " BETWEEN -2147483648 AND 2147483647)"; // int 的取值范围，超出为算术溢出
+        if (ty == "int") attrs += " CHECK (" + Id(cn) + " BETWEEN -2147483648 AND 2147483647)"; // SQL Server 的 int 取值范围，超出为算术溢出（8115）
         return Id(cn) + " " + (ident ? Ty.B(ty) + " identity" : ty + (Ty.Str(ty) ? " COLLATE NOCASE" : "")) + attrs.Replace(ident ? " NOT NULL" : "\0", "");
     }
 
