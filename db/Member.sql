@@ -1418,7 +1418,8 @@ GO
 -- ==== end 卡类型、服务项目、套餐 (issue 6) ====
 
 -- ==== 消费结算 (issue 7) ====
--- 结算：写入一条消费单（CarID 为空串时存 NULL）
+-- 结算：写入一条消费单（CarID 为空串时存 NULL），所得积分记为本单剩余积分，按 IntegralPeriod_Months 设置给出到期日；
+-- 用开卡赠送金支付的部分从该卡的开卡赠送金余额中扣除
 CREATE PROCEDURE UP_CardConsume_ADD
     @CardNo varchar(50), @BillNo varchar(50), @IsIntegral bit, @Integral decimal(18,2), @SumFee money, @DiscountFee money,
     @Remark nvarchar(500), @Creator varchar(50), @OID int, @SaleMan nvarchar(50), @PayType nvarchar(20), @GivenPart money,
@@ -1427,14 +1428,19 @@ CREATE PROCEDURE UP_CardConsume_ADD
     @CardConsumeTemporaryID varchar(50), @IniGivenPart money, @CarID varchar(50), @PointsDeductionMoney money,
     @PointsDeductionIntegral decimal(18,2), @Returnmoney money = 0, @BeforeBalanceMoney money = NULL
 AS
+DECLARE @Months int
+SELECT @Months = cast(Value as int) FROM SysSeting WHERE KeyWord = 'IntegralPeriod_Months'
 INSERT INTO CardConsume (BillNo, CardNo, OID, CardTypeCode, IsIntegral, Integral, SumFee, DiscountFee, DiscountPrice, PayType,
     GivenPart, IniGivenPart, Returnmoney, BeforeBalanceMoney, BalanceMoney, BalanceIntegral, PointsDeductionMoney,
     PointsDeductionIntegral, ServiceType, CurrentCourse, SaleMan, MaintenanceBillNo, SourceDB, NoduleNumber,
-    CardConsumeTemporaryID, CarID, IsUndo, Remark, Creator)
+    CardConsumeTemporaryID, CarID, IsUndo, Remark, Creator, IntegralRemain, integralPeriod)
 VALUES (@BillNo, @CardNo, @OID, @CardTypeCode, @IsIntegral, @Integral, @SumFee, @DiscountFee, @DiscountPrice, @PayType,
     @GivenPart, @IniGivenPart, isnull(@Returnmoney, 0), @BeforeBalanceMoney, @BalanceMoney, @BalanceIntegral, @PointsDeductionMoney,
     @PointsDeductionIntegral, @ServiceType, @CurrentCourse, @SaleMan, @MaintenanceBillNo, @SourceDB, @NoduleNumber,
-    @CardConsumeTemporaryID, nullif(@CarID, ''), @IsUndo, @Remark, @Creator)
+    @CardConsumeTemporaryID, nullif(@CarID, ''), @IsUndo, @Remark, @Creator,
+    CASE WHEN @Integral > 0 THEN @Integral END, CASE WHEN @Integral > 0 THEN dateadd(mm, @Months, getdate()) END)
+UPDATE IniPresent SET BalanceGivenMoney = BalanceGivenMoney - @IniGivenPart
+WHERE ID = (SELECT min(ID) FROM IniPresent WHERE CardNo = @CardNo) AND @IniGivenPart > 0
 GO
 
 -- 挂单：写入一条未结算的临时消费单（CarID 为空串时存 NULL）
@@ -1450,12 +1456,13 @@ VALUES (@BillNo, @CardNo, @OID, @IsIntegral, @Integral, @SumFee, @DiscountFee, @
     @PointsDeductionMoney, @PointsDeductionIntegral, @ServiceType, @CurrentCourse, @SA, nullif(@CarID, ''), @IsUndo, @Remark, @Creator)
 GO
 
--- 结算后把消费单金额计入会员卡的累计消费，消费次数加 1
+-- 结算后把消费单金额计入会员卡的累计消费，消费次数加 1；本单用的赠品各减去一次
 CREATE PROCEDURE AlterConsumingCapacity @BillNo varchar(50)
 AS
 UPDATE CardInfo SET TotalConsume = TotalConsume + (SELECT sum(DiscountPrice) FROM CardConsume WHERE BillNo = @BillNo),
     ConsumeTimes = ConsumeTimes + 1
 WHERE CardNo IN (SELECT CardNo FROM CardConsume WHERE BillNo = @BillNo)
+UPDATE PresntService SET BalanceAmount = BalanceAmount - 1 WHERE PresentID IN (SELECT PresntServiceID FROM PresntServiceRecord WHERE BillNo = @BillNo)
 GO
 
 -- 统计会员卡不宜升卡的情形（挂失、暂停、退卡）：0 为可按升级规则升卡
@@ -1562,8 +1569,8 @@ BEGIN
 END
 GO
 
--- 参考数据：赠送金额占本金的比例
-INSERT INTO SysSeting (KeyWord, Value) VALUES ('GivenPrincipal', '0')
+-- 参考数据：赠送金额占本金的比例、消费所得积分的有效月数
+INSERT INTO SysSeting (KeyWord, Value) VALUES ('GivenPrincipal', '0'), ('IntegralPeriod_Months', '12')
 GO
 -- ==== end 消费结算 (issue 7) ====
 

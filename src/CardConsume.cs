@@ -164,8 +164,6 @@ namespace Member.MemberBLL
                 }
             }
 
-            strSql.AppendLine("execute AlterConsumingCapacity '" + SqlText(model.BillNo) + "'");
-
             //卡服务套餐
             while (comboItem.StartsWith(";"))
             {
@@ -230,6 +228,8 @@ namespace Member.MemberBLL
                 }
             }
 
+            strSql.AppendLine("execute AlterConsumingCapacity '" + SqlText(model.BillNo) + "'");
+
             //承办时间
             if (payYearFee)
             {
@@ -291,6 +291,8 @@ namespace Member.MemberBLL
         /// </summary>
         public void GetIntegral(string cardno, string BirthDate)
         {
+            _integralrate = "1";
+            _itemnames = null;
             CardInfo carInfo = new CardInfo();
             Member.MemberModel.CardInfo carInfoModel = new MemberModel.CardInfo();
             carInfoModel = carInfo.GetModel(cardno);

@@ -593,6 +593,10 @@ namespace Member.MemberBLL
             {
                 DbHelper3.Query(strsql, dt);
             }
+            else
+            {
+                dt = DbHelper.Query(strsql).Tables[0];
+            }
             return dt;
         }
 

@@ -38,20 +38,21 @@ namespace Member.MemberDAL
         }
 
         /// <summary>
-        /// 作废消费单：记下原因，退回会员卡扣除的余额、赠送金、积分与累计消费
+        /// 作废消费单：记下原因，退回会员卡扣除的余额（开卡赠送金付的部分退回开卡赠送金）、赠送金、积分与累计消费
         /// </summary>
         public string Delete(int ID, string why)
         {
             StringBuilder strSql = new StringBuilder();
-            strSql.AppendLine("declare @CardNo varchar(50),@PayType nvarchar(20),@Money money,@Given money,@Integral decimal(18,2),@Deduction decimal(18,2)");
-            strSql.AppendLine("select @CardNo=CardNo,@PayType=PayType,@Money=DiscountPrice,@Given=GivenPart,@Integral=Integral,@Deduction=PointsDeductionIntegral");
+            strSql.AppendLine("declare @CardNo varchar(50),@PayType nvarchar(20),@Money money,@Given money,@IniGiven money,@Integral decimal(18,2),@Deduction decimal(18,2)");
+            strSql.AppendLine("select @CardNo=CardNo,@PayType=PayType,@Money=DiscountPrice,@Given=GivenPart,@IniGiven=isnull(IniGivenPart,0),@Integral=Integral,@Deduction=PointsDeductionIntegral");
             strSql.AppendLine("from CardConsume where ID=@ID and IsUndo=0");
             strSql.AppendLine("if @CardNo is null");
             strSql.AppendLine("    select '该消费单不存在或已作废'");
             strSql.AppendLine("else");
             strSql.AppendLine("begin");
-            strSql.AppendLine("    update CardConsume set IsUndo=1,Remark=@Why where ID=@ID");
-            strSql.AppendLine("    update CardInfo set BalanceMoney=BalanceMoney+(case when @PayType in ('会员卡','卡付') then @Money else 0 end),");
+            strSql.AppendLine("    update CardConsume set IsUndo=1,Remark=@Why,IntegralRemain=0 where ID=@ID");
+            strSql.AppendLine("    update IniPresent set BalanceGivenMoney=BalanceGivenMoney+@IniGiven where ID=(select min(ID) from IniPresent where CardNo=@CardNo)");
+            strSql.AppendLine("    update CardInfo set BalanceMoney=BalanceMoney+(case when @PayType in ('会员卡','卡付') then @Money-@IniGiven else 0 end),");
             strSql.AppendLine("        BalanceGiven=BalanceGiven+@Given,SumIntegral=SumIntegral-@Integral,BalanceIntegral=BalanceIntegral-@Integral+@Deduction,");
             strSql.AppendLine("        TotalConsume=TotalConsume-@Money,ConsumeTimes=ConsumeTimes-1 where CardNo=@CardNo");
             strSql.AppendLine("    select '成功'");

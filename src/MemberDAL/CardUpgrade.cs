@@ -12,13 +12,17 @@ namespace Member.MemberDAL
     public class CardUpgrade
     {
         /// <summary>
-        /// 增加一条升降级记录，返回编号
+        /// 增加一条升降级记录，会员卡改为同名卡类型中 NewLevel 级别的卡类型，返回编号
         /// </summary>
         public int Add(Member.MemberModel.CardUpgrade model)
         {
             StringBuilder strSql = new StringBuilder();
             strSql.AppendLine("insert into CardUpgrade(CardNo,CustomerName,OldLevel,NewLevel,UpgradeType,IsUpgrade,Reason,Remark,Creator,CreateDate)");
             strSql.AppendLine("values(@CardNo,@CustomerName,@OldLevel,@NewLevel,@UpgradeType,@IsUpgrade,@Reason,@Remark,@Creator,@CreateDate)");
+            strSql.AppendLine("declare @New int");
+            strSql.AppendLine("select @New=N.TypeCode from CardInfo C inner join CardType T on C.CardTypeCode=T.TypeCode");
+            strSql.AppendLine("    inner join CardType N on N.CardTypeName=T.CardTypeName and N.CardLevel=@NewLevel where C.CardNo=@CardNo");
+            strSql.AppendLine("update CardInfo set CardTypeCode=@New where CardNo=@CardNo and @New is not null");
             strSql.AppendLine("select @@IDENTITY");
             return Convert.ToInt32(DbHelper.ExecuteScalar(strSql.ToString(), Parameters(model)));
         }

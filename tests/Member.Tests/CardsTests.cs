@@ -163,7 +163,7 @@ namespace Member.Tests
 
             Sql("insert into CardConsumeTemporary(BillNo,CardNo,ServiceType) values('T1','E001','保养')");
             Sql("insert into CardConsumeItemTemporary(BillNo,ItemCode,ServiceItem,Number) values('T1','S2','换油',1)");
-            Assert.Empty(bll.GetConsumeItems("T1").Rows);
+            Assert.Equal(200m, Convert.ToDecimal(bll.GetConsumeItems("T1").Rows[0]["ItemPrice"]));
             CommonFunction.DataBaseConnectionType = "2";
             Assert.Equal(200m, Convert.ToDecimal(bll.GetConsumeItems("T1").Rows[0]["ItemPrice"]));
         }

@@ -46,10 +46,10 @@ namespace Member.Tests
             return dt;
         }
 
-        private static string Settle(CardConsumeModel model, string combo, string present, string reception, bool toMoney = false)
+        private static string Settle(CardConsumeModel model, string combo, string present, string reception, bool toMoney = false, bool merged = true, CardConsume bll = null)
         {
-            return new CardConsume().AddCardConsume(model, combo, false, "1", 0, DateTime.Today, null, new Member.MemberModel.CustomerInfo { MemberID = 1, BirthDate = DateTime.Today },
-                present, reception, "SA001", Items(), true, new Member.MemberModel.CarInfo(), "1/100", toMoney, false);
+            return (bll ?? new CardConsume()).AddCardConsume(model, combo, false, "1", 0, DateTime.Today, null, new Member.MemberModel.CustomerInfo { MemberID = 1, BirthDate = DateTime.Today },
+                present, reception, "SA001", Items(), merged, new Member.MemberModel.CarInfo(), "1/100", toMoney, false);
         }
 
         [Fact]
@@ -57,11 +57,20 @@ namespace Member.Tests
         {
             Sql("insert into CardConsumeTemporary(BillNo,CardNo,OID) values('SA001','C001',1)");
             Sql("insert into Reception(BillNo,CardNo) values('JC001','C001')");
+            Sql("insert into IniPresent(MemberID,CardNo,GivenMoney,BalanceGivenMoney) values(1,'C001',100,100)");
             CardConsume bll = new CardConsume();
             string billNo = bll.GetMaxBillNo();
+            CardConsumeModel model = Bill(billNo, "会员卡");
+            model.IniGivenPart = 30;
+            Func<decimal> iniGiven = () => Convert.ToDecimal(new IniPresent().GetIniGinvenMonye(1).Rows[0]["BalanceGivenMoney"]);
 
-            Assert.Equal("成功", Settle(Bill(billNo, "会员卡"), "", "", "JC001"));
-            Assert.Equal(800m, Card("BalanceMoney"));
+            // 开卡赠送金不并入余额：赠送金付 30，余额付 170
+            Assert.Equal("成功", Settle(model, "", "", "JC001", merged: false));
+            Assert.Equal(830m, Card("BalanceMoney"));
+            Assert.Equal(70m, iniGiven());
+            DataRow points = new CardInfo().GetCardConsume("C001").Rows[0];
+            Assert.Equal(200m, Convert.ToDecimal(points["IntegralRemain"]));
+            Assert.Equal(DateTime.Today.AddYears(1), Convert.ToDateTime(points["integralPeriod"]).Date);
             Assert.Equal(80m, Card("BalanceGiven"));
             Assert.Equal(250m, Card("BalanceIntegral"));
             Assert.Equal(200m, Card("TotalConsume"));
@@ -80,8 +89,10 @@ namespace Member.Tests
             Assert.Equal("成功", bll.Delete(id, "录错"));
             Assert.True(bll.GetModel(id).IsUndo);
             Assert.Equal(1000m, Card("BalanceMoney"));
+            Assert.Equal(100m, iniGiven());
             Assert.Equal(100m, Card("BalanceGiven"));
             Assert.Equal(50m, Card("BalanceIntegral"));
+            Assert.Empty(new CardInfo().GetCardConsume("C001").Rows);
             Assert.Empty(bll.GetLastConsumeRecord("C001").Rows);
             Assert.False(bll.IsHasConsume("WX001", "A"));
             Assert.NotEqual("成功", bll.Delete(id, "再次"));
@@ -115,6 +126,7 @@ namespace Member.Tests
             DataTable present = new CardConsume().GetPresentItem("XF1");
             Assert.Equal("1000001", present.Rows[0]["ID"]);
             Assert.Equal(4, Convert.ToInt32(present.Rows[0]["BalanceAmount"]));
+            Assert.Equal(4, Convert.ToInt32(Scalar("select BalanceAmount from PresntService")));
         }
 
         [Fact]
@@ -141,10 +153,16 @@ namespace Member.Tests
             Sql("insert into IntegralRules(RuleType,MemberCycleTime,MemberTime,IntegralPerMoney) values(5,30,'" + DateTime.Now.Day + "','2')");
             Sql("update IntegralRuleOrder set RuleType=2 where [Order]=1");
 
-            Settle(Bill("XF1", "现金"), "", "", "");
+            CardConsume bll = new CardConsume();
+            Settle(Bill("XF1", "现金"), "", "", "", bll: bll);
             Assert.Equal(itemName, Scalar("select ItemName from New_PointsDetail"));
             Assert.Equal(200m, Convert.ToDecimal(Scalar("select Points from New_PointsDetail")));
             Assert.Equal(450m, Card("BalanceIntegral"));
+
+            // 规则不再适用时，同一对象的下一次结算按 1 倍积分
+            Sql("delete from IntegralRules");
+            Settle(Bill("XF2", "现金"), "", "", "", bll: bll);
+            Assert.Equal(650m, Card("BalanceIntegral"));
         }
 
         [Fact]
@@ -174,6 +192,7 @@ namespace Member.Tests
             Sql("update CardInfo set SumIntegral=600");
             bll.CardTypeUpdate("C001", 100);
             Assert.Equal("金卡", Scalar("select NewLevel from CardUpgrade where CardNo='C001'"));
+            Assert.Equal(3m, Card("CardTypeCode"));
 
             Sql("update CardInfo set IsLoss=1; update SysSeting set Value='0' where KeyWord='CardUp'");
             Assert.False(bll.IsCardUp());
