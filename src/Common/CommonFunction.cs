@@ -21,11 +21,12 @@ namespace Member.Common
         public static bool IsICCard;
 
         /// <summary>
-        /// 星期名称转为数字（星期日为0，星期一至星期六为1至6）
+        /// 星期名称转为数字（星期一至星期日为1至7，与积分规则的星期一致）
         /// </summary>
         public int WeekToInt(string week)
         {
-            return (int)Enum.Parse(typeof(DayOfWeek), week, true);
+            int day = (int)Enum.Parse(typeof(DayOfWeek), week, true);
+            return day == 0 ? 7 : day;
         }
 
         /// <summary>

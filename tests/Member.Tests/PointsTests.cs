@@ -41,6 +41,7 @@ namespace Member.Tests
         {
             Sql("insert into ConsumeItem(CardType,ConsumeItem,Integral) values(1,'保养','2/1')");
             Sql("insert into IntegralRules(RuleType,BeginWeek,EndWeek,BeginTime,EndTime,IntegralPerMoney) values(2,1,5,'08:00','18:00','3/1')");
+            Sql("insert into IntegralRules(RuleType,BeginWeek,EndWeek,BeginTime,EndTime,IntegralPerMoney) values(2,5,7,'18:00','22:00','4/1')");
             Sql("insert into IntegralRules(RuleType,BeginDate,EndDate,IntegralPerMoney) values(3,'2024-05-01','2024-05-31','5/2')");
             Sql("update IntegralRuleOrder set RuleType=3 where [Order]=1");
             Sql("update IntegralRuleOrder set RuleType=1 where [Order]=2");
@@ -49,7 +50,7 @@ namespace Member.Tests
             Assert.Equal(2m, Rule("1", "保养", may15, false));
             Assert.Equal(0m, Rule("1", "洗车", may15, false));
             Assert.Equal(3m, Rule("2", "", may15, false));
-            Assert.Equal(0m, Rule("2", "", june16, false));
+            Assert.Equal(4m, Rule("2", "", june16, false));
             Assert.Equal(2.5m, Rule("3", "", may15, false));
             Assert.Equal(0m, Rule("3", "", june16, false));
             Assert.Equal(2.5m, Rule("4", "保养", may15, false));
