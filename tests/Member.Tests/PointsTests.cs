@@ -140,15 +140,20 @@ namespace Member.Tests
             Card("P4", 80, 0);
             Sql("insert into New_PointsDetail(CardNo,ItemName,CreateTime,Points) values('P3','消费积分','2024-06-10',100)");
             Sql("insert into New_PointsDetail(CardNo,ItemName,CreateTime,Points) values('P4','消费积分','2024-05-10',80)");
+            Sql("insert into New_PointsDetail(CardNo,ItemName,CreateTime,Points) values('P3','预约积分','2024-06-12',10)");
+            Sql("insert into CardIntegralAdjust(ID,CardNo,Integral,AdjustType,CreateDate) values(1,'P3',10,'预约积分','2024-06-12')");
+            Sql("insert into CardIntegralAdjust(ID,CardNo,Integral,AdjustType,CreateDate) values(2,'P3',30,'手工','2024-06-12')");
+            Sql("insert into CardConsume(BillNo,CardNo,Integral,CreateDate) values('B1','P3',50,'2024-06-11')");
+            Sql("insert into CardConsume(BillNo,CardNo,Integral,IsUndo,CreateDate) values('B2','P3',20,1,'2024-06-11')");
             IntegralClearedRecord bll = new IntegralClearedRecord();
             Assert.Equal("成功", bll.IntegralCleared("QL001", new DateTime(2024, 5, 31)));
-            Assert.Equal(100m, Points("P3"));
+            Assert.Equal(190m, Points("P3"));
             Assert.Equal(0m, Points("P4"));
             DataRow record = bll.GetIntegralClearedRecordList().Rows[0];
             Assert.Equal(2, Convert.ToInt32(record["CardCount"]));
-            Assert.Equal(280m, Convert.ToDecimal(record["Integral"]));
+            Assert.Equal(190m, Convert.ToDecimal(record["Integral"]));
             DataTable backup = bll.GetIntegralClearedBackupList("QL001");
-            Assert.Equal(200m, Convert.ToDecimal(backup.Rows[0]["ClearedIntegral"]));
+            Assert.Equal(110m, Convert.ToDecimal(backup.Rows[0]["ClearedIntegral"]));
             Assert.Equal(300m, Convert.ToDecimal(backup.Rows[0]["BalanceIntegral"]));
 
             Assert.Equal("成功", bll.IntegralClearedRollback("QL001"));
