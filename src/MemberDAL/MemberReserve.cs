@@ -14,11 +14,11 @@ namespace Member.MemberDAL
         private const string CardReserve = " from MemberReserve A inner join CardInfo B on A.MemberID=B.MemberID where B.CardNo=@CardNo and A.IsFinished=0";
 
         /// <summary>
-        /// 该卡会员尚未处理的预约，最近的三条
+        /// 该卡会员尚未处理的预约，预约时间离现在最近的三条
         /// </summary>
         public DataSet GetMemberReserve(string cardno)
         {
-            return DbHelper.Query("select top 3 A.*" + CardReserve + " and A.ReserviceState=0 order by A.ReserveTime desc", new SqlParameter("@CardNo", cardno));
+            return DbHelper.Query("select top 3 A.*" + CardReserve + " and A.ReserviceState=0 order by abs(datediff(mi,A.ReserveTime,getdate()))", new SqlParameter("@CardNo", cardno));
         }
 
         /// <summary>

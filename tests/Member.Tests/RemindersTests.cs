@@ -206,6 +206,8 @@ namespace Member.Tests
             Assert.False(bll.IsReserveIntegral("MI1"));
             Sql("update SysSeting set Value='1' where KeyWord in ('AccordingToReserve','PrintVoucherInMApplication')");
             Assert.True(bll.IsReserveIntegral("MI1"));
+            bll.ReserveInsert(new ReserveModel { MemberID = a, ReserveTime = DateTime.Now.AddDays(7) });
+            Assert.True(bll.IsReserveIntegral("MI1"));
             Sql("update MemberReserve set ReserveTime=dateadd(hour,-2,getdate())");
             Assert.False(bll.IsReserveIntegral("MI1"));
             Sql("update MemberReserve set ReserveTime=getdate(),ReserviceState=1");
