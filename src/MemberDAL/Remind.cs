@@ -16,7 +16,7 @@ namespace Member.MemberDAL
 
         /// <summary>
         /// 查询提醒：取 sql 结果中关键日期列在该模块提醒天数（RemindSet）内的行（after 为真时为已过去的天数），
-        /// 该会员此日期已有提醒记录的不列出
+        /// 该会员此日期已有提醒记录的、已删除（state=0）的会员不列出
         /// </summary>
         private static DataTable RemindList(string model, string keyColumn, bool after, string sql, params SqlParameter[] parameters)
         {
@@ -25,6 +25,7 @@ namespace Member.MemberDAL
             strSql.AppendLine("select @Days=Days from RemindSet where Model=@Model");
             strSql.AppendLine("select * from (" + sql + ") T");
             strSql.AppendLine("where " + (after ? "datediff(day,T." + keyColumn + ",getdate())" : "datediff(day,getdate(),T." + keyColumn + ")") + " between 0 and @Days");
+            strSql.AppendLine("and exists(select 1 from Member D where D.MemberID=T.MemberID and D.state=1)");
             strSql.AppendLine("and not exists(select 1 from RemindedRecord R where R.Model=@Model and R.MemberID=T.MemberID and datediff(day,R.ActualDate,T." + keyColumn + ")=0)");
             strSql.AppendLine("order by T." + keyColumn);
             SqlParameter[] all = new SqlParameter[parameters.Length + 1];

@@ -79,6 +79,8 @@ namespace Member.Tests
             Assert.Equal(15000m, car.Rows[0]["NextMaintenance"]);
             Assert.Equal(DateTime.Today, car.Rows[0]["LastMaintenanceDate1"]);
             Assert.Equal(2, bll.GetCarInfo().Rows.Count);
+            new CustomerInfo().Delete(near);
+            Assert.Equal(new[] { far }, Ids(bll.DueGuaranteeSlip()));
         }
 
         [Fact]
@@ -100,6 +102,10 @@ namespace Member.Tests
             Assert.Equal(new[] { a }, Ids(bll.DateOfPayment()));
             Assert.Equal(new[] { b }, Ids(bll.IntegralLimitDate()));
             Assert.Equal(new[] { b }, Ids(bll.DrivingLicenseAnnualDate()));
+            new CustomerInfo().Delete(a);
+            Assert.Empty(bll.ReserveRemindSel().Rows);
+            Assert.Empty(bll.GivenRemindSel().Rows);
+            Assert.Empty(bll.DateOfPayment().Rows);
         }
 
         [Fact]
