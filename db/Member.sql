@@ -1786,15 +1786,17 @@ AS
     SELECT * FROM RemindedRecord WHERE MemberID = @MemberID ORDER BY CreateDate DESC
 GO
 
--- 违章记录列表：A 违章，B 车辆，C 会员卡，M 会员；@strWhere 为筛选条件
+-- 违章记录列表：A 违章，B 车辆，C 会员卡，M 会员；@strWhere 为筛选条件；每条违章一行（车主有多张卡时取符合条件的卡号最小的一张）
 CREATE PROCEDURE USP_BreakTheRules_GetList @strWhere nvarchar(max) = ''
 AS
     DECLARE @sql nvarchar(max)
-    SET @sql = 'SELECT A.*, B.CarVinNo, C.CardNo, M.MemberID, M.FirstName + M.LastName AS MemberName, M.Mobile FROM BreakTheRules A'
+    SET @sql = 'SELECT A.ID, B.CarVinNo, C.CardNo, M.MemberID, M.FirstName + M.LastName AS MemberName, M.Mobile,'
+        + ' ROW_NUMBER() OVER (PARTITION BY A.ID ORDER BY C.CardNo) AS RowNo FROM BreakTheRules A'
         + ' LEFT JOIN CarInfo B ON A.CarNo = B.CarNo LEFT JOIN CardInfo C ON B.MemberID = C.MemberID LEFT JOIN Member M ON B.MemberID = M.MemberID'
     IF @strWhere <> ''
         SET @sql = @sql + ' WHERE ' + @strWhere
-    EXEC(@sql + ' ORDER BY A.IllegalDate DESC')
+    EXEC('SELECT A.*, X.CarVinNo, X.CardNo, X.MemberID, X.MemberName, X.Mobile FROM BreakTheRules A INNER JOIN (' + @sql
+        + ') X ON A.ID = X.ID AND X.RowNo = 1 ORDER BY A.IllegalDate DESC')
 GO
 
 -- 前台：会员卡所属会员的车辆

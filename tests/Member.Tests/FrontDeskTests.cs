@@ -165,6 +165,7 @@ namespace Member.Tests
         {
             MemberWithCard();
             Sql("insert into CarInfo(MemberID,CarNo) values(1,'京B1')");
+            Sql("insert into CardInfo(CardNo,MemberID,CardTypeCode,OID) values('C1000002',1,1,1)");
             Sql("insert into MemberOpinion(MemberID,Opinion) values(1,'服务好')");
             Sql("insert into CustomerComplain(MemberID,Content) values(1,'等太久')");
             Sql("insert into MemberReserve(MemberID,ReserveTime) values(1,getdate())");

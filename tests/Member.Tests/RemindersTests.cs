@@ -264,7 +264,7 @@ namespace Member.Tests
         [Fact]
         public void BreakTheRules_ListMessageAndRemark()
         {
-            NewMember("甲", "BR1", "京D1");
+            Sql("insert into CardInfo(CardNo,MemberID,CardTypeCode,OID) values('BR2'," + NewMember("甲", "BR1", "京D1") + ",1,1)");
             Sql("insert into BreakTheRules(CarNo,IllegalDate,Place,Fine,Points) values('京D1',getdate(),'长安街',200,3)");
             Sql("insert into BreakTheRules(CarNo,IllegalDate,Place,CreateDate) values('京D2',getdate(),'二环',dateadd(day,-10,getdate()))");
             BreakTheRules bll = new BreakTheRules();
