@@ -79,6 +79,8 @@ namespace Member.Tests
             Assert.Equal(15000m, car.Rows[0]["NextMaintenance"]);
             Assert.Equal(DateTime.Today, car.Rows[0]["LastMaintenanceDate1"]);
             Assert.Equal(2, bll.GetCarInfo().Rows.Count);
+            new CustomerInfo().Delete(near);
+            Assert.Equal(new[] { far }, Ids(bll.DueGuaranteeSlip()));
         }
 
         [Fact]
@@ -100,6 +102,10 @@ namespace Member.Tests
             Assert.Equal(new[] { a }, Ids(bll.DateOfPayment()));
             Assert.Equal(new[] { b }, Ids(bll.IntegralLimitDate()));
             Assert.Equal(new[] { b }, Ids(bll.DrivingLicenseAnnualDate()));
+            new CustomerInfo().Delete(a);
+            Assert.Empty(bll.ReserveRemindSel().Rows);
+            Assert.Empty(bll.GivenRemindSel().Rows);
+            Assert.Empty(bll.DateOfPayment().Rows);
         }
 
         [Fact]
@@ -206,6 +212,8 @@ namespace Member.Tests
             Assert.False(bll.IsReserveIntegral("MI1"));
             Sql("update SysSeting set Value='1' where KeyWord in ('AccordingToReserve','PrintVoucherInMApplication')");
             Assert.True(bll.IsReserveIntegral("MI1"));
+            bll.ReserveInsert(new ReserveModel { MemberID = a, ReserveTime = DateTime.Now.AddDays(7) });
+            Assert.True(bll.IsReserveIntegral("MI1"));
             Sql("update MemberReserve set ReserveTime=dateadd(hour,-2,getdate())");
             Assert.False(bll.IsReserveIntegral("MI1"));
             Sql("update MemberReserve set ReserveTime=getdate(),ReserviceState=1");
@@ -256,7 +264,7 @@ namespace Member.Tests
         [Fact]
         public void BreakTheRules_ListMessageAndRemark()
         {
-            NewMember("甲", "BR1", "京D1");
+            Sql("insert into CardInfo(CardNo,MemberID,CardTypeCode,OID) values('BR2'," + NewMember("甲", "BR1", "京D1") + ",1,1)");
             Sql("insert into BreakTheRules(CarNo,IllegalDate,Place,Fine,Points) values('京D1',getdate(),'长安街',200,3)");
             Sql("insert into BreakTheRules(CarNo,IllegalDate,Place,CreateDate) values('京D2',getdate(),'二环',dateadd(day,-10,getdate()))");
             BreakTheRules bll = new BreakTheRules();
