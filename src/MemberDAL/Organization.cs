@@ -84,12 +84,12 @@ namespace Member.MemberDAL
         public DataSet GetStatisticalData(string OID)
         {
             StringBuilder strSql = new StringBuilder();
-            strSql.AppendLine("select MemberCount=(select count(1) from Member where OID=@OID),");
+            strSql.AppendLine("select MemberCount=(select count(1) from Member where OID=@OID and state=1),");
             strSql.AppendLine("    CardCount=(select count(1) from CardInfo where OID=@OID),");
             strSql.AppendLine("    BalanceMoney=(select isnull(sum(BalanceMoney),0) from CardInfo where OID=@OID),");
             strSql.AppendLine("    BalanceIntegral=(select isnull(sum(BalanceIntegral),0) from CardInfo where OID=@OID),");
             strSql.AppendLine("    TodayConsume=(select isnull(sum(DiscountPrice),0) from CardConsume where OID=@OID and IsUndo=0 and datediff(day,CreateDate,getdate())=0),");
-            strSql.AppendLine("    TodayInMoney=(select isnull(sum(InMoney),0) from CardInMoney where OID=@OID and datediff(day,CreateDate,getdate())=0)");
+            strSql.AppendLine("    TodayInMoney=(select isnull(sum(InMoney),0) from CardInMoney where OID=@OID and IsUndo=0 and datediff(day,CreateDate,getdate())=0)");
             return DbHelper.Query(strSql.ToString(), new SqlParameter("@OID", OID));
         }
 

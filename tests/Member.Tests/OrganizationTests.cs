@@ -35,9 +35,9 @@ namespace Member.Tests
         [Fact]
         public void Organization_StatisticalDataAndWorkState()
         {
-            Sql("insert into Member(FirstName,OID) values('甲',1)");
+            Sql("insert into Member(FirstName,OID,state) values('甲',1,1),('乙',1,0)");
             Sql("insert into CardInfo(CardNo,MemberID,CardTypeCode,OID,BalanceMoney,BalanceIntegral) values('S1',1,1,1,120.5,30)");
-            Sql("insert into CardInMoney(CardNo,InMoney,OID) values('S1',200,1)");
+            Sql("insert into CardInMoney(CardNo,InMoney,OID,IsUndo) values('S1',200,1,0),('S1',50,1,1)");
             DataRow row = new Organization().GetStatisticalData("1").Tables[0].Rows[0];
             Assert.Equal(1, Convert.ToInt32(row["MemberCount"]));
             Assert.Equal(120.5m, Convert.ToDecimal(row["BalanceMoney"]));
