@@ -932,9 +932,9 @@ CREATE TABLE StoreWine (
 )
 GO
 
--- 存取酒记录（键为 RecordID：与 StoreWine.ID 同查时不重名）
+-- 存取酒记录
 CREATE TABLE StoreWineRecord (
-    RecordID int identity(1,1) PRIMARY KEY,
+    ID int identity(1,1) PRIMARY KEY,
     StoreWineID int NOT NULL,
     StoreType nvarchar(10),
     Amount decimal(18,2) NOT NULL DEFAULT(0),

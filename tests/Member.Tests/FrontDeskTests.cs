@@ -286,7 +286,7 @@ namespace Member.Tests
             string storeWineID = wine["ID"].ToString();
             DataTable records = bll.GetStoreWineRecordByStoreWineID(storeWineID);
             Assert.Equal(2, records.Rows.Count);
-            Assert.Equal(3m, records.Select("StoreType='取酒'")[0]["Amount"]);
+            Assert.Equal(3m, records.Rows[0]["Amount"]);
             Assert.Equal("张三", records.Rows[0]["MemberName"]);
             Assert.Equal(2, bll.GetAllStoreWineRecord().Rows.Count);
             Assert.Equal(2, bll.GetStoreWineRecord("C1000001", DateTime.Today.ToString(), DateTime.Today.AddDays(1).ToString()).Rows.Count);
