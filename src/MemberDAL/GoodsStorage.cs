@@ -53,9 +53,9 @@ namespace Member.MemberDAL
         public DataSet GetAllStorage(string strWhere)
         {
             StringBuilder strSql = new StringBuilder();
-            strSql.AppendLine("select A.*,M.FirstName+M.LastName as MemberName,M.Mobile from GoodsStorage A");
-            strSql.AppendLine("left join CardInfo C on A.CardNo=C.CardNo left join Member M on C.MemberID=M.MemberID");
-            strSql.AppendLine((strWhere.Trim() != string.Empty ? "where " + strWhere : string.Empty) + " order by A.ID desc");
+            strSql.AppendLine("select * from (select A.*,M.FirstName+M.LastName as MemberName,M.Mobile from GoodsStorage A");
+            strSql.AppendLine("left join CardInfo C on A.CardNo=C.CardNo left join Member M on C.MemberID=M.MemberID) V");
+            strSql.AppendLine((strWhere.Trim() != string.Empty ? "where " + strWhere : string.Empty) + " order by ID desc");
             return DbHelper.Query(strSql.ToString());
         }
     }

@@ -260,7 +260,7 @@ namespace Member.Tests
             string id = bll.AddGoodsStorage(new Member.MemberModel.GoodsStorage { CardNo = "C1000001", CertificateNo = "P01", GoodsName = "雨伞", Amount = 1 });
             Assert.True(bll.CertificateNoCheck("P01"));
             Assert.False(bll.CertificateNoCheck("P02"));
-            Assert.Equal("张三", bll.GetGoodsStorage("A.CertificateNo='P01'").Tables[0].Rows[0]["MemberName"]);
+            Assert.Equal("张三", bll.GetGoodsStorage("CardNo='C1000001'").Tables[0].Rows[0]["MemberName"]);
 
             Assert.Equal(1, bll.CancelGoodsStorage(id, DateTime.Now));
             Assert.Equal(0, bll.CancelGoodsStorage(id, DateTime.Now));
