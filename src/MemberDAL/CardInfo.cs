@@ -74,11 +74,12 @@ namespace Member.MemberDAL
         }
 
         /// <summary>
-        /// 删除一张会员卡及其服务次数、附属卡关系；成功返回空串，否则返回错误信息
+        /// 删除一张会员卡及其服务次数、套餐、附属卡关系；成功返回空串，否则返回错误信息
         /// </summary>
         public string Delete(string cardNo)
         {
-            return RunTran("delete from CardServiceTimes where CardNo=@CardNo delete from CardInfoJoin where MainCard=@CardNo delete from CardInfo where CardNo=@CardNo",
+            return RunTran("delete from CardServiceTimes where CardNo=@CardNo delete from CardComboService where CardNo=@CardNo delete from RecordSalesPackage where CardNo=@CardNo"
+                + " delete from CardInfoJoin where MainCard=@CardNo delete from CardInfo where CardNo=@CardNo",
                 new SqlParameter("@CardNo", cardNo));
         }
 

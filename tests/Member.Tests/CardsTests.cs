@@ -66,6 +66,7 @@ namespace Member.Tests
             Assert.Equal("", bll.Delete("A001"));
             Assert.False(bll.Exists("A001"));
             Assert.Null(bll.GetModel("A001"));
+            Assert.Equal(0m, Dec("select count(1) from RecordSalesPackage") + Dec("select count(1) from CardComboService"));
         }
 
         [Fact]
