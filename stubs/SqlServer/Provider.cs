@@ -58,6 +58,7 @@ public sealed class SqlServerConnection : DbConnection
         Db = new SqliteConnection("Data Source=" + DataSource + ";Version=3");
         Db.Open();
         Sql("CREATE TABLE IF NOT EXISTS __tsql_objects(name TEXT PRIMARY KEY COLLATE NOCASE, kind TEXT, definition TEXT)");
+        Sql("CREATE TABLE IF NOT EXISTS __tsql_ident(name TEXT PRIMARY KEY COLLATE NOCASE, value INTEGER)");
     }
 
     public override void Close()

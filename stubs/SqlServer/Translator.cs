@@ -644,7 +644,7 @@ internal sealed class Tx
         return "CREATE " + tmp + "TABLE " + Id(tn) + " (" + string.Join(", ", defs) + ")" + trig;
     }
 
-    /// <summary>IDENTITY 列声明为 "int identity"，插入后由触发器取 max + 增量</summary>
+    /// <summary>IDENTITY 列声明为 "int identity"，插入后由触发器取发出过的最大值 + 增量（记在 __tsql_ident，删去的值不再发出）</summary>
     string Column(string tn, string tmp, StringBuilder trig)
     {
         string cn = Name(), ty = TypeName().Replace("(max)", ""), attrs = "";
@@ -656,7 +656,9 @@ internal sealed class Tx
                 if (Acc("(")) { seed = Unary().S; Exp(","); inc = Unary().S; Exp(")"); }
                 ident = true;
                 trig.Append(";CREATE " + tmp + "TRIGGER " + Id("__id_" + tn) + " AFTER INSERT ON " + Id(tn) + " FOR EACH ROW WHEN NEW." + Id(cn) + " IS NULL BEGIN UPDATE "
-                    + Id(tn) + " SET " + Id(cn) + " = (SELECT ifnull(max(" + Id(cn) + ") + " + inc + ", " + seed + ") FROM " + Id(tn) + ") WHERE rowid = NEW.rowid; END");
+                    + Id(tn) + " SET " + Id(cn) + " = (SELECT ifnull(max(v) + " + inc + ", " + seed + ") FROM (SELECT " + Id(cn) + " AS v FROM " + Id(tn)
+                    + " UNION ALL SELECT value FROM __tsql_ident WHERE name = " + Q(tn) + ")) WHERE rowid = NEW.rowid; INSERT OR REPLACE INTO __tsql_ident SELECT "
+                    + Q(tn) + ", " + Id(cn) + " FROM " + Id(tn) + " WHERE rowid = NEW.rowid; END");
             }
             else if (Acc("NOT")) { Exp("NULL"); attrs += ident ? "" : " NOT NULL"; }
             else if (Acc("PRIMARY")) { Exp("KEY"); if (!Acc("CLUSTERED")) Acc("NONCLUSTERED"); attrs += " PRIMARY KEY"; }

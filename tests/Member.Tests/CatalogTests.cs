@@ -57,6 +57,7 @@ namespace Member.Tests
 
             bll.Delete(code);
             Assert.Null(bll.GetModel(code));
+            Assert.Equal(code + 1, bll.Add(new CardTypeModel { CardTypeName = "银卡" }));
         }
 
         [Fact]
