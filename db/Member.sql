@@ -1392,7 +1392,7 @@ BEGIN
 END
 GO
 
--- 会员卡购买套餐：按卡类型的套餐价记一条销售记录（有效期按卡类型为套餐设的期限），
+-- 会员卡购买套餐：按卡类型的套餐价记一条销售记录（有效期按卡类型为套餐设的期限，空或 0 为不限），
 -- 套餐的服务项目及次数记入会员卡套餐服务，并记日志；不返回结果集
 CREATE PROCEDURE USP_RecordSalesPackage_Add_zhongxy
     @BillNo varchar(50), @CardNo varchar(50), @ComboID varchar(50), @Creator varchar(50), @Machine varchar(50),
@@ -1403,7 +1403,7 @@ BEGIN
     SELECT @Price = Price, @Total = Price FROM Combo WHERE ID = @ComboID
     SELECT @Price = T.Price, @Life = T.Usefulllife, @Unit = T.UsefullLifeUnit FROM CardTypeCombo T
         INNER JOIN CardInfo C ON T.CardTypeCode = C.CardTypeCode WHERE C.CardNo = @CardNo AND T.ComboID = @ComboID
-    SET @EndDate = CASE WHEN @Life IS NULL THEN NULL WHEN @Unit = N'年' THEN dateadd(yy, @Life, getdate())
+    SET @EndDate = CASE WHEN isnull(@Life, 0) = 0 THEN NULL WHEN @Unit = N'年' THEN dateadd(yy, @Life, getdate())
         WHEN @Unit = N'月' THEN dateadd(mm, @Life, getdate()) ELSE dateadd(dd, @Life, getdate()) END
     INSERT INTO RecordSalesPackage (BillNo, CardNo, ComboID, SalesMoney, TotalMoney, EndDate, Creator, OID)
     VALUES (@BillNo, @CardNo, @ComboID, isnull(@Price, 0), isnull(@Total, 0), @EndDate, @Creator, @OID)

@@ -40,7 +40,7 @@ namespace Member.Tests
         {
             Sql("insert into CardType(CardTypeName,CardLevel) values('会员卡','1')");
             Sql("insert into Combo(ID,ComboName,Price) values('TC1','保养套餐',800)");
-            Sql("insert into CardTypeCombo(CardTypeCode,ComboID,Price) values(1,'TC1',600)");
+            Sql("insert into CardTypeCombo(CardTypeCode,ComboID,Price,Usefulllife) values(1,'TC1',600,0)");
             Sql("insert into ServiceItem(ItemCode,ItemName,ItemType) values('S001','洗车','美容')");
             Sql("insert into ComboService(ComboID,ItemCode,Times) values('TC1','S001',6)");
             int memberId = Convert.ToInt32(Scalar("insert into Member(FirstName,LastName,OID) values('李','四',1) select @@IDENTITY"));
@@ -49,7 +49,7 @@ namespace Member.Tests
             Assert.True(bll.Exists("A001"));
             Assert.True(bll.Exists(memberId));
             Assert.Equal("A001", bll.ExistsCard("a001"));
-            Assert.Equal(600m, Dec("select SalesMoney from RecordSalesPackage where CardNo='A001' and ComboID='TC1'"));
+            Assert.Equal(600m, Dec("select SalesMoney from RecordSalesPackage where CardNo='A001' and ComboID='TC1' and EndDate is null"));
             Assert.Equal(6m, Dec("select Times from CardComboService where CardNo='A001' and ItemName='洗车'"));
 
             CardInfoModel model = bll.GetModel("A001");
