@@ -1088,6 +1088,15 @@ GO
 INSERT INTO Organization (OrganizationName) VALUES (N'总店')
 GO
 
+-- 参考数据：民族组（车龄按天比较，-1 为不限）与结算界面的结款项目
+INSERT INTO EthnicGroup (EthnicGroupName, MinMonth, MaxMonth, Average) VALUES
+(N'新车', -1, 365, 50),
+(N'老车', 365, -1, 30)
+INSERT INTO UIForeGround (ItemName) VALUES
+(N'维修结款'),
+(N'保养结款')
+GO
+
 -- 参考数据：积分规则使用顺序（未设置）
 INSERT INTO IntegralRuleOrder ([Order], RuleType) VALUES
 (1, -1),

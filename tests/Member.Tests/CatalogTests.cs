@@ -64,7 +64,6 @@ namespace Member.Tests
         public void CardType_ConsumeItems()
         {
             CardType bll = new CardType();
-            Sql("insert into UIForeGround(ItemName) values('维修结款'),('保养结款'),('备注')");
             DataTable items = bll.GetConsumeItem();
             Assert.Equal(2, items.Rows.Count);
             Assert.Equal("1.00/1.00", items.Rows[0]["Integral"]);

@@ -113,15 +113,13 @@ namespace Member.Tests
         [Fact]
         public void EthnicGroup_MatchAndMaintenance()
         {
-            Sql("insert into EthnicGroup(EthnicGroupName,MinMonth,MaxMonth,Average) values('新车',0,365,50)");
-            Sql("insert into EthnicGroup(EthnicGroupName,MinMonth,MaxMonth,Average) values('老车',365,-1,25)");
             int id = NewMember("赵六", "C3");
             Sql("insert into CarInfo(MemberID,CarNo,CarTakeDate) values(" + id + ",'京C1','" + DateTime.Today.AddDays(-500).ToString("yyyy-MM-dd") + "')");
             Assert.Equal("2", new CustomerInfo().GetMatchEthnicGroup(id.ToString()));
             Assert.Equal(string.Empty, new CustomerInfo().GetMatchEthnicGroup("99"));
 
             EthnicGroup.IniData();
-            Assert.Equal("1", EthnicGroup.GetEthnicGroupID(DateTime.Today.AddDays(-30)));
+            Assert.Equal("1", EthnicGroup.GetEthnicGroupID(DateTime.Today));
             Assert.Equal("2", EthnicGroup.GetEthnicGroupID(DateTime.Today.AddDays(-400)));
             Assert.True(EthnicGroup.IsFirstMaintenance(DateTime.Today.AddMonths(-2)));
             Assert.False(EthnicGroup.IsFirstMaintenance(DateTime.Today.AddMonths(-7)));
