@@ -19,8 +19,8 @@ namespace Member.MemberDAL
         {
             StringBuilder strSql = new StringBuilder();
             strSql.AppendLine("declare @ID int");
-            strSql.AppendLine("insert into Member(FirstName,LastName,Sex,BirthDate,IDCard,Mobile,WorkTel,Province,City,Address,CarVinNo,Remark,OID,Creator)");
-            strSql.AppendLine("values(@FirstName,@LastName,@Sex,@BirthDate,@IDCard,@Mobile,@WorkTel,@Province,@City,@Address,@CarVinNo,@Remark,@OID,@Creator)");
+            strSql.AppendLine("insert into Member(FirstName,LastName,Sex,BirthDate,IDCard,Mobile,WorkTel,DrivingLicenseAnnualDate,Province,City,Address,CarVinNo,Remark,OID,Creator)");
+            strSql.AppendLine("values(@FirstName,@LastName,@Sex,@BirthDate,@IDCard,@Mobile,@WorkTel,@DrivingLicenseAnnualDate,@Province,@City,@Address,@CarVinNo,@Remark,@OID,@Creator)");
             strSql.AppendLine("set @ID=@@IDENTITY");
             if (primaryKey != string.Empty)
                 strSql.AppendLine("insert into CarInfo(CarID,MemberID,CarNo,CarVinNo) values(@CarID,@ID,@CarNo,@CarVinNo)");
@@ -35,7 +35,7 @@ namespace Member.MemberDAL
         {
             StringBuilder strSql = new StringBuilder();
             strSql.AppendLine("update Member set FirstName=@FirstName,LastName=@LastName,Sex=@Sex,BirthDate=@BirthDate,IDCard=@IDCard,Mobile=@Mobile,");
-            strSql.AppendLine("WorkTel=@WorkTel,Province=@Province,City=@City,Address=@Address,CarVinNo=@CarVinNo,Remark=@Remark,OID=@OID where MemberID=@MemberID");
+            strSql.AppendLine("WorkTel=@WorkTel,DrivingLicenseAnnualDate=@DrivingLicenseAnnualDate,Province=@Province,City=@City,Address=@Address,CarVinNo=@CarVinNo,Remark=@Remark,OID=@OID where MemberID=@MemberID");
             if (primaryKey != string.Empty)
                 strSql.AppendLine("update CarInfo set CarNo=@CarNo,CarVinNo=@CarVinNo where CarID=@CarID and MemberID=@MemberID");
             return DbHelper.ExecuteSql(strSql.ToString(), Parameters(model, primaryKey)) > 0 ? model.MemberID.ToString() : string.Empty;
@@ -52,6 +52,7 @@ namespace Member.MemberDAL
                 new SqlParameter("@IDCard", model.IDCard),
                 new SqlParameter("@Mobile", model.Mobile),
                 new SqlParameter("@WorkTel", model.WorkTel),
+                new SqlParameter("@DrivingLicenseAnnualDate", model.DrivingLicenseAnnualDate),
                 new SqlParameter("@Province", model.Province),
                 new SqlParameter("@City", model.City),
                 new SqlParameter("@Address", model.Address),

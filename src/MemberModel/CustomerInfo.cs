@@ -15,6 +15,7 @@ namespace Member.MemberModel
         public string IDCard { get; set; }
         public string Mobile { get; set; }
         public string WorkTel { get; set; }
+        public DateTime? DrivingLicenseAnnualDate { get; set; }
         public string Province { get; set; }
         public string City { get; set; }
         public string Address { get; set; }

@@ -54,16 +54,19 @@ namespace Member.Tests
             CustomerInfo bll = new CustomerInfo();
             Assert.Equal("1", bll.MemberinfoID());
             string carID = Guid.NewGuid().ToString();
-            string id = bll.Add(new M.CustomerInfo { FirstName = "张三", Sex = "男", Mobile = "13900000001", Province = "广东", City = "广州", CarNo = "粤A001", CarVinNo = "VIN1" }, carID);
+            string id = bll.Add(new M.CustomerInfo { FirstName = "张三", Sex = "男", Mobile = "13900000001", Province = "广东", City = "广州", CarNo = "粤A001", CarVinNo = "VIN1", DrivingLicenseAnnualDate = DateTime.Today }, carID);
             Assert.Equal(1, bll.GetMaxMemberID());
             Assert.Equal("粤A001", new CarInfo().GetCarInfoByMemberID(int.Parse(id)).Rows[0]["CarNo"]);
 
             M.CustomerInfo model = bll.GetModel(int.Parse(id));
             Assert.Equal("张三", model.FirstName);
+            Assert.Equal(DateTime.Today, model.DrivingLicenseAnnualDate);
             model.Mobile = "13900000002";
+            model.DrivingLicenseAnnualDate = null;
             model.CarNo = "粤A002";
             Assert.Equal(id, bll.Update(model, carID));
             Assert.Equal("13900000002", bll.GetModel(model.MemberID).Mobile);
+            Assert.Null(bll.GetModel(model.MemberID).DrivingLicenseAnnualDate);
             Assert.Equal("粤A002", Scalar("select CarNo from CarInfo where MemberID=" + id));
             Assert.Equal(string.Empty, bll.Update(new M.CustomerInfo { MemberID = 99, FirstName = "无" }, string.Empty));
 
