@@ -278,7 +278,7 @@ namespace Member.MemberBLL
                         }
                         else
                         {
-                            dataRowS = RuleType2.Select("BeginWeek=" + intWeekSec + " and BeginTime<='" + consumeDate.ToShortTimeString() + "'");
+                            dataRowS = RuleType2.Select("BeginWeek=" + (intWeekSec == 7 ? 0 : intWeekSec) + " and BeginTime<='" + consumeDate.ToShortTimeString() + "'");
                             if (dataRowS.Length > 0)
                             {
                                 result = true;

@@ -26,7 +26,7 @@ namespace Member.MemberDAL
         }
 
         /// <summary>
-        /// 积分清零：清掉各卡截止日期前得到的剩余积分（截止日期后结算、积分调整与积分明细得到的积分保留，
+        /// 积分清零：清掉各卡截止日期前得到的剩余积分（截止日期后结算、积分调整、批量赠送与积分明细得到的积分保留，
         /// 预约积分在调整与明细中各记一次，只算明细），先备份再清零；返回“成功”或错误信息
         /// </summary>
         public string IntegralCleared(string id, DateTime endDate)
@@ -38,6 +38,8 @@ namespace Member.MemberDAL
             strSql.AppendLine("  -isnull((select sum(Integral) from CardConsume S where S.CardNo=C.CardNo and S.Integral>0 and S.IsUndo=0 and S.CreateDate>@EndDate),0)");
             strSql.AppendLine("  -isnull((select sum(Integral) from CardIntegralAdjust A where A.CardNo=C.CardNo and A.Integral>0 and A.CreateDate>@EndDate");
             strSql.AppendLine("  and isnull(A.AdjustType,'')<>N'预约积分'),0)");
+            strSql.AppendLine("  -isnull((select sum(B.GivenValue) from BatchPresentDetail D inner join BatchPresent B on D.BatchPresentID=B.ID");
+            strSql.AppendLine("  where D.CardNo=C.CardNo and B.GivenType=N'积分' and B.GivenValue>0 and B.CreateDate>@EndDate),0)");
             strSql.AppendLine("from CardInfo C where BalanceIntegral>0");
             strSql.AppendLine("delete from IntegralClearedBackup where IntegralClearedRecordID=@ID and ClearedIntegral<=0");
             strSql.AppendLine("update CardInfo set BalanceIntegral=BalanceIntegral-(select ClearedIntegral from IntegralClearedBackup B");

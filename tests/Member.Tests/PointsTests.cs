@@ -55,6 +55,12 @@ namespace Member.Tests
             Assert.Equal(0m, Rule("3", "", june16, false));
             Assert.Equal(2.5m, Rule("4", "保养", may15, false));
             Assert.Equal(2m, Rule("4", "保养", june16, false));
+
+            Sql("delete from IntegralRules where RuleType=2");
+            Sql("insert into IntegralRules(RuleType,BeginWeek,EndWeek,BeginTime,EndTime,IntegralPerMoney) values(2,7,3,'08:00','18:00','3/1')");
+            Sql("update IntegralRuleOrder set RuleType=2 where [Order]=2");
+            Sql("update IntegralRuleOrder set RuleType=1 where [Order]=3");
+            Assert.Equal(3m, Rule("4", "保养", june16, false));
         }
 
         [Fact]
@@ -145,19 +151,20 @@ namespace Member.Tests
             Sql("insert into CardIntegralAdjust(ID,CardNo,Integral,AdjustType,CreateDate) values(2,'P3',30,'手工','2024-06-12')");
             Sql("insert into CardConsume(BillNo,CardNo,Integral,CreateDate) values('B1','P3',50,'2024-06-11')");
             Sql("insert into CardConsume(BillNo,CardNo,Integral,IsUndo,CreateDate) values('B2','P3',20,1,'2024-06-11')");
+            new BatchPresent().AddBatchPresent(new Member.MemberModel.BatchPresent { GivenType = "积分", GivenValue = 40 }, new System.Collections.ArrayList { "P3" });
             IntegralClearedRecord bll = new IntegralClearedRecord();
             Assert.Equal("成功", bll.IntegralCleared("QL001", new DateTime(2024, 5, 31)));
-            Assert.Equal(190m, Points("P3"));
+            Assert.Equal(230m, Points("P3"));
             Assert.Equal(0m, Points("P4"));
             DataRow record = bll.GetIntegralClearedRecordList().Rows[0];
             Assert.Equal(2, Convert.ToInt32(record["CardCount"]));
             Assert.Equal(190m, Convert.ToDecimal(record["Integral"]));
             DataTable backup = bll.GetIntegralClearedBackupList("QL001");
             Assert.Equal(110m, Convert.ToDecimal(backup.Rows[0]["ClearedIntegral"]));
-            Assert.Equal(300m, Convert.ToDecimal(backup.Rows[0]["BalanceIntegral"]));
+            Assert.Equal(340m, Convert.ToDecimal(backup.Rows[0]["BalanceIntegral"]));
 
             Assert.Equal("成功", bll.IntegralClearedRollback("QL001"));
-            Assert.Equal(300m, Points("P3"));
+            Assert.Equal(340m, Points("P3"));
             Assert.Equal(80m, Points("P4"));
         }
 
