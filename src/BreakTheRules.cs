@@ -23,7 +23,7 @@ namespace Member.MemberBLL
         }
         public DataTable GetBreakTheRulesList(DateTime beginDate, DateTime endDate)
         {
-            string whereSql = "Convert(varchar(10),A.CreateDate,120) between '" + beginDate.ToShortDateString() + "' and '" + endDate.ToShortDateString() + "'";
+            string whereSql = "Convert(varchar(10),A.CreateDate,120) between '" + beginDate.ToString("yyyy-MM-dd") + "' and '" + endDate.ToString("yyyy-MM-dd") + "'";
             return breakTheRulesDAL.GetBreakTheRulesList(whereSql);
         }
 

@@ -145,6 +145,7 @@ namespace Member.MemberBLL
             strSql.AppendLine("COMMIT");
             strSql.AppendLine("END TRY");
             strSql.AppendLine("BEGIN CATCH");
+            strSql.AppendLine("select ERROR_MESSAGE()");
             strSql.AppendLine("ROLLBACK;");
             strSql.AppendLine("END CATCH");
             if (CommonFunction.DataBaseConnectionType != "2")

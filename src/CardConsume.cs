@@ -127,8 +127,8 @@ namespace Member.MemberBLL
                 strSql.AppendLine("from CarInfo where MemberID=" + customerModel.MemberID.ToString());
                 strSql.AppendLine("Update CarInfo set LastMaintenanceDate2=LastMaintenanceDate1,LastMaintenance2=LastMaintenance1,");
                 strSql.AppendLine("    LastMaintenanceDate1=getdate(),LastMaintenance1=" + model.CurrentCourse.ToString());
-                strSql.AppendLine(" ,NextMaintenanceDate='" + carInfoModel.NextMaintenanceDate + "',NextMaintenance="
-                    + carInfoModel.NextMaintenance);
+                strSql.AppendLine(" ,NextMaintenanceDate=" + (carInfoModel.NextMaintenanceDate == null ? "Null" : "'" + carInfoModel.NextMaintenanceDate + "'") + ",NextMaintenance="
+                    + (carInfoModel.NextMaintenance == null ? "Null" : carInfoModel.NextMaintenance.ToString()));
                 strSql.AppendLine(" where MemberID=" + customerModel.MemberID.ToString());
             }
 
@@ -275,6 +275,7 @@ namespace Member.MemberBLL
             strSql.AppendLine("COMMIT");
             strSql.AppendLine("END TRY");
             strSql.AppendLine("BEGIN CATCH");
+            strSql.AppendLine("select ERROR_MESSAGE()");
             strSql.AppendLine("ROLLBACK;");
             strSql.AppendLine("END CATCH");
             if (CommonFunction.DataBaseConnectionType == "2") return DbHelper3.ExecuteScalar(strSql.ToString());
@@ -315,7 +316,7 @@ namespace Member.MemberBLL
                                 string timeRuleStartDate = RuleDs.Tables[0].Rows[0]["BeginDate"].ToString().Trim() != string.Empty ? Convert.ToDateTime(RuleDs.Tables[0].Rows[0]["BeginDate"].ToString().Trim()).ToShortDateString() : string.Empty;
                                 string timeRuleEndDate = RuleDs.Tables[0].Rows[0]["EndDate"].ToString().Trim() != string.Empty ? Convert.ToDateTime(RuleDs.Tables[0].Rows[0]["EndDate"].ToString().Trim()).ToShortDateString() : string.Empty;
                                 string curIntegral = RuleDs.Tables[0].Rows[0]["IntegralPerMoney"].ToString().Trim();
-                                if (Convert.ToDateTime(DateTime.Now.ToShortDateString()) >= Convert.ToDateTime(timeRuleStartDate) && Convert.ToDateTime(DateTime.Now.ToShortDateString()) <= Convert.ToDateTime(timeRuleEndDate))
+                                if (timeRuleStartDate != "" && timeRuleEndDate != "" && Convert.ToDateTime(DateTime.Now.ToShortDateString()) >= Convert.ToDateTime(timeRuleStartDate) && Convert.ToDateTime(DateTime.Now.ToShortDateString()) <= Convert.ToDateTime(timeRuleEndDate))
                                 {
                                     if (curIntegral != null)
                                     {
@@ -354,7 +355,7 @@ namespace Member.MemberBLL
                                 }
                                 if (birthdayTime.Trim() == "当天")
                                 {
-                                    if (System.DateTime.Now.Day == Convert.ToDateTime(BirthDate).Day)
+                                    if (System.DateTime.Now.Month == Convert.ToDateTime(BirthDate).Month && System.DateTime.Now.Day == Convert.ToDateTime(BirthDate).Day)
                                     {
                                         if (birthdayIntegral != null)
                                         {
@@ -395,7 +396,7 @@ namespace Member.MemberBLL
                                                 if (int.Parse(stringDate[j].ToString().Trim()) <= 7 && int.Parse(stringDate[j].Trim()) >= 1)
                                                 {
                                                     string nowweekdaystr = ((int)System.DateTime.Now.DayOfWeek).GetHashCode().ToString();
-                                                    if (int.Parse(stringDate[j].Trim()) == int.Parse(nowweekdaystr))
+                                                    if (int.Parse(stringDate[j].Trim()) % 7 == int.Parse(nowweekdaystr))
                                                     {
                                                         _integralrate = membershipIntegral.Trim();
                                                     }
@@ -496,7 +497,7 @@ namespace Member.MemberBLL
                                                     }
                                                     if (birthdayTime.Trim() == "当天")
                                                     {
-                                                        if (System.DateTime.Now.Day == Convert.ToDateTime(BirthDate).Day)
+                                                        if (System.DateTime.Now.Month == Convert.ToDateTime(BirthDate).Month && System.DateTime.Now.Day == Convert.ToDateTime(BirthDate).Day)
                                                         {
                                                             if (birthdayIntegral != null)
                                                             {
@@ -532,7 +533,7 @@ namespace Member.MemberBLL
                                                                     if (int.Parse(timeRuleValue[dayIndex].ToString().Trim()) <= 7 && int.Parse(timeRuleValue[dayIndex].Trim()) >= 1)
                                                                     {
                                                                         string nowWeek = ((int)System.DateTime.Now.DayOfWeek).GetHashCode().ToString();
-                                                                        if (int.Parse(timeRuleValue[dayIndex].Trim()) == int.Parse(nowWeek))
+                                                                        if (int.Parse(timeRuleValue[dayIndex].Trim()) % 7 == int.Parse(nowWeek))
                                                                         {
                                                                             _integralrate = membershipIntegral.Trim();
                                                                         }
@@ -699,6 +700,7 @@ namespace Member.MemberBLL
             strSql.AppendLine("COMMIT");
             strSql.AppendLine("END TRY");
             strSql.AppendLine("BEGIN CATCH");
+            strSql.AppendLine("select ERROR_MESSAGE()");
             strSql.AppendLine("ROLLBACK;");
             strSql.AppendLine("END CATCH");
             if (CommonFunction.DataBaseConnectionType == "2") return DbHelper3.ExecuteScalar(strSql.ToString());
@@ -864,7 +866,7 @@ namespace Member.MemberBLL
                     if (rus[0]["value"].ToString() == "启用累计消费金额规则")
                     {
                         //判断会员卡的累计消费升级规则
-                        rus2 = ctdt.Select("卡升级需累计消费 <=" + cim.TotalConsume.ToString() + " and 卡升级需累计消费 > " + (rucu == null ? "-1.00" : rucu["卡升级需累计消费"].ToString()));
+                        rus2 = ctdt.Select("卡升级需累计消费 <=" + cim.TotalConsume.ToString() + " and 卡升级需累计消费 > " + drs[0]["卡升级需累计消费"].ToString() + " and 卡升级需累计消费 > " + (rucu == null ? "-1.00" : rucu["卡升级需累计消费"].ToString()));
                         if (rus2.Length > 0)
                         {
                             cardLevel = rus2[rus2.Length - 1]["卡级别"].ToString().Trim();

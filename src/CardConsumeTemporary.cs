@@ -50,7 +50,7 @@ namespace Member.MemberBLL
         /// <returns></returns>
         public DataTable GetCardConsumeTemporaryList(DateTime beginDate, DateTime endDate)
         {
-            string whereString = "CONVERT(VARCHAR(10),A.CreateDate,120) BETWEEN '" + beginDate.ToShortDateString() + "' AND '" + endDate.ToShortDateString() + "'";
+            string whereString = "CONVERT(VARCHAR(10),A.CreateDate,120) BETWEEN '" + beginDate.ToString("yyyy-MM-dd") + "' AND '" + endDate.ToString("yyyy-MM-dd") + "'";
             return GetCardConsumeTemporaryList(whereString);
         }
 

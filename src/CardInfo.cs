@@ -64,7 +64,7 @@ namespace Member.MemberBLL
             {
                 obj = DbHelper.ExecuteScalar(sqlstr);
             }
-            if (obj.ToString() == string.Empty)
+            if (obj == null || obj.ToString() == string.Empty)
             {
                 return string.Empty;
             }
@@ -684,7 +684,8 @@ namespace Member.MemberBLL
                 }
                 else
                 {
-                    strSql.AppendLine(" where ");
+                    wherestring = "A.state=1  ";
+                    strSql.AppendLine(" where " + wherestring);
                 }
                 if (CommonFunction.CompanyNature == "汽车4S店")
                 {

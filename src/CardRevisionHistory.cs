@@ -33,7 +33,7 @@ namespace Member.MemberBLL
         {
             string whereSql = string.Empty;
             if (beginDate != null && endDate != null)
-                whereSql = "CONVERT(VARCHAR(10),CreateDate,120) BETWEEN '" + Convert.ToDateTime(beginDate).ToShortDateString() + "' AND '" + Convert.ToDateTime(endDate).ToShortDateString() + "'";
+                whereSql = "CONVERT(VARCHAR(10),CreateDate,120) BETWEEN '" + Convert.ToDateTime(beginDate).ToString("yyyy-MM-dd") + "' AND '" + Convert.ToDateTime(endDate).ToString("yyyy-MM-dd") + "'";
             return CardRevisionHistoryDAL.GetCardRevisionHistoryList(whereSql);
         }
     }

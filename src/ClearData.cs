@@ -61,6 +61,7 @@ namespace Member.MemberBLL
             stb.AppendLine("   End Try");
             stb.AppendLine();
             stb.AppendLine("   BEGIN CATCH");
+            stb.AppendLine("      select ERROR_NUMBER()");
             stb.AppendLine("      ROLLBACK");
             stb.AppendLine("   END CATCH");
             stb.AppendLine("END");
@@ -88,6 +89,7 @@ namespace Member.MemberBLL
             stb.AppendLine("   End Try");
             stb.AppendLine();
             stb.AppendLine("   BEGIN CATCH");
+            stb.AppendLine("      select ERROR_NUMBER()");
             stb.AppendLine("      ROLLBACK");
             stb.AppendLine("   END CATCH");
             stb.AppendLine("END");
@@ -114,6 +116,7 @@ namespace Member.MemberBLL
             stb.AppendLine("   End Try");
             stb.AppendLine();
             stb.AppendLine("   BEGIN CATCH");
+            stb.AppendLine("      select ERROR_NUMBER()");
             stb.AppendLine("      ROLLBACK");
             stb.AppendLine("   END CATCH");
             stb.AppendLine("END");

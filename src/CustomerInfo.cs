@@ -66,8 +66,8 @@ namespace Member.MemberBLL
             conn.Open();
             OleDbDataAdapter oleDbDataAdapter = new OleDbDataAdapter(selectString, conn);
             DataTable dtExcel = new DataTable();
-            oleDbDataAdapter.Fill(dtExcel);
-            conn.Close();
+            try { oleDbDataAdapter.Fill(dtExcel); }
+            finally { conn.Close(); }
             
             return dtExcel;
         }
@@ -171,7 +171,7 @@ namespace Member.MemberBLL
 
                 if (where != string.Empty)
                 {
-                    sbSql.AppendLine("WHERE " + where);
+                    sbSql.AppendLine("WHERE " + (hideOtherRecord && CommonFunction.UserGroup != "超级管理员" ? "Creator='" + CommonFunction.UserID + "' and " : string.Empty) + where);
                 }
                 sbSql.AppendLine(")");
             }

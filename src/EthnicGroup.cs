@@ -58,7 +58,7 @@ namespace Member.MemberBLL
             decimal average = Convert.ToDecimal(rows[0]["Average"]);
             if (average <= 0)
                 return;
-            decimal timing = MaintenanceMileage / average;
+            decimal timing = (isFirstMaintenance ? FirstMaintenanceMileage : MaintenanceMileage) / average;
             if (timing <= 0)
                 return;
             nextMaintenanceDate = addedTime.AddDays(Convert.ToDouble(timing));

@@ -22,8 +22,8 @@ namespace Member.MemberBLL
             OleDbConnection1.Open();
             OleDbDataAdapter OleDbAdapter1 = new OleDbDataAdapter(queryString, OleDbConnection1);
             DataTable dtCardNo = new DataTable();
-            OleDbAdapter1.Fill(dtCardNo);
-            OleDbConnection1.Close();
+            try { OleDbAdapter1.Fill(dtCardNo); }
+            finally { OleDbConnection1.Close(); }
             return dtCardNo;
         }
 

@@ -124,7 +124,7 @@ namespace Member.MemberBLL
             if (!isReserve && AccordingToReserve=="1")
                 return 0.00M;
             decimal resultIntegral = 0.00M;
-            DataRow[] rowIntegral = RuleType1.Select("CardType=" + cardTypeCode + " and ConsumeItem='" + consumeItem + "'");
+            DataRow[] rowIntegral = RuleType1.Select("CardType=" + cardTypeCode + " and ConsumeItem='" + consumeItem.Replace("'", "''") + "'");
             if (rowIntegral.Length <= 0)
             {
                 return resultIntegral;

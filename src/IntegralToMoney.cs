@@ -48,7 +48,7 @@ namespace Member.MemberBLL
 
         public DataTable GetIntegralToMoney(DateTime FromDate, DateTime ToDate)
         {
-            string whereString = "Convert(varchar(10),A.CreateDate,120) between '" + FromDate.ToShortDateString() + "' and '" + ToDate.ToShortDateString() + "'";
+            string whereString = "Convert(varchar(10),A.CreateDate,120) between '" + FromDate.ToString("yyyy-MM-dd") + "' and '" + ToDate.ToString("yyyy-MM-dd") + "'";
             return GetIntegralToMoney(whereString);
         }
 

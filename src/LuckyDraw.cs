@@ -317,7 +317,7 @@ namespace Member.MemberBLL
             strSql.AppendLine("");
             strSql.AppendLine("set @Sql='select count(会员卡号) as BlackName '+");
             strSql.AppendLine("' from View_MemberCardInfo'+");
-            strSql.AppendLine("' where 会员卡号=''" + SqlValue(SqlValue(CardNo)) + "'' and '+@Blacklist");
+            strSql.AppendLine("' where 会员卡号=''" + SqlValue(SqlValue(CardNo)) + "'' and '+isnull(nullif(@Blacklist,''),'1=0')");
             strSql.AppendLine("exec(@Sql)");
             strSql.AppendLine("");
             strSql.AppendLine("declare @Redlist varchar(max)");
@@ -328,7 +328,7 @@ namespace Member.MemberBLL
             strSql.AppendLine("");
             strSql.AppendLine("set @Sql='select count(会员卡号) as RedName '+");
             strSql.AppendLine("' from View_MemberCardInfo'+");
-            strSql.AppendLine("' where 会员卡号=''" + SqlValue(SqlValue(CardNo)) + "'' and '+@Redlist");
+            strSql.AppendLine("' where 会员卡号=''" + SqlValue(SqlValue(CardNo)) + "'' and '+isnull(nullif(@Redlist,''),'1=0')");
             strSql.AppendLine("exec(@Sql)");
             DataSet ds = new DataSet();
             if (CommonFunction.DataBaseConnectionType == "2")
@@ -404,7 +404,7 @@ namespace Member.MemberBLL
                                     + SqlValue(ds.Tables[0].Rows[ki - 1]["Awards"].ToString().Trim()) + "',"
                                     + ds.Tables[0].Rows[ki - 1]["Amount"].ToString().Trim() + ","
                                     + ds.Tables[0].Rows[ki - 1]["OID"].ToString().Trim() + ","
-                                    + (Convert.IsDBNull(ds.Tables[0].Rows[ki - 1]["PeriodOfValidity"]) ? "Null" : "DateAdd(dd," + ds.Tables[0].Rows[ki - 1]["PeriodOfValidity"].ToString().Trim() + ",getdate())")
+                                    + (Convert.IsDBNull(ds.Tables[0].Rows[ki - 1]["PeriodOfValidity"]) || ds.Tables[0].Rows[ki - 1]["PeriodOfValidity"].ToString().Trim() == "-1" ? "Null" : "DateAdd(dd," + ds.Tables[0].Rows[ki - 1]["PeriodOfValidity"].ToString().Trim() + ",getdate())")
                                     + ",0,getdate(),'" + CommonFunction.UserID
                                     + "')");
                     if (CommonFunction.DataBaseConnectionType == "2")

@@ -48,7 +48,7 @@ namespace Member.MemberBLL
         {
             StringBuilder strSql = new StringBuilder();
             strSql.AppendLine("select * from ServiceBill");
-            strSql.AppendLine("where Convert(varchar(10),ReceiveDate,120) between Convert(varchar(10),'" + beginDate.ToShortDateString() + "',120) and Convert(varchar(10),'" + endDate.ToShortDateString() + "',120)");
+            strSql.AppendLine("where Convert(varchar(10),ReceiveDate,120) between Convert(varchar(10),'" + beginDate.ToString("yyyy-MM-dd") + "',120) and Convert(varchar(10),'" + endDate.ToString("yyyy-MM-dd") + "',120)");
             DataTable dt = new DataTable();
             if (CommonFunction.DataBaseConnectionType == "2")
                 DbHelper3.Query(strSql.ToString(), dt);
@@ -101,7 +101,10 @@ namespace Member.MemberBLL
         public bool UpdateServiceList(int id, int Checked)
         {
             string sql = "update ServiceList set Checked='" + Checked + "'" + "where id='" + id + "'";
-            return DbHelper3.ExecuteNonQuery(sql) > 0;
+            if (CommonFunction.DataBaseConnectionType == "2")
+                return DbHelper3.ExecuteNonQuery(sql) > 0;
+            else
+                return DbHelper.ExecuteSql(sql) > 0;
         }
 
         /// <summary>

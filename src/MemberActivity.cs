@@ -84,6 +84,7 @@ namespace Member.MemberBLL
 
             foreach (DataRow row in memberInfoData.Rows)
             {
+                if (row.RowState == DataRowState.Deleted) continue;
                 DataRow newrow = Group.NewRow();
                 newrow[0] = activityID;
                 newrow[1] = row["CardNo"];
@@ -112,12 +113,12 @@ namespace Member.MemberBLL
             //组别（Operate =1, 在原有的基础上新增信息；Operate =2 ，操作结果与现这个页面所显示的一致）              
             if (Operate == 1)
             {
-                // Mode 1 appends only the changed rows. This needs memberInfoData to belong to a
+                // Mode 1 appends only the added rows. This needs memberInfoData to belong to a
                 // DataSet, or the call throws.
-                if (memberInfoData.DataSet.HasChanges())
+                if (memberInfoData.DataSet.HasChanges(DataRowState.Added))
                 {
                     string sqlString = "select * from ActivityListTemporary where 1=0";
-                    ActivityListInsert(memberInfoData.GetChanges(), memberActivity.ActivityID, sqlString);
+                    ActivityListInsert(memberInfoData.GetChanges(DataRowState.Added), memberActivity.ActivityID, sqlString);
                 }
             }
             else

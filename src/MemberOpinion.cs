@@ -30,7 +30,7 @@ namespace Member.MemberBLL
         /// <returns></returns>
         public DataTable MemberOpinionSel(DateTime beginDate, DateTime endDate)
         {
-            string strWhere = "Convert(varchar(10),OpinionTime,120) between Convert(varchar(10),'" + beginDate.ToShortDateString() + "',120) and Convert(varchar(10),'" + endDate.ToShortDateString() + "',120)";
+            string strWhere = "Convert(varchar(10),OpinionTime,120) between Convert(varchar(10),'" + beginDate.ToString("yyyy-MM-dd") + "',120) and Convert(varchar(10),'" + endDate.ToString("yyyy-MM-dd") + "',120)";
             Member.MemberDAL.MemberOpinion memberOpinionDAL = new Member.MemberDAL.MemberOpinion();
             return memberOpinionDAL.MemberOpinionSel(strWhere);
         }

@@ -149,8 +149,8 @@ namespace Member.MemberBLL
         /// <returns></returns>
         public DataTable GetReception(DateTime beginDate, DateTime endDate)
         {
-            string strWhereString = "Convert(varchar(10),A.CreateDate,120) BETWEEN '" + beginDate.ToShortDateString()
-                + "' AND '" + endDate.ToShortDateString() + "'";
+            string strWhereString = "Convert(varchar(10),A.CreateDate,120) BETWEEN '" + beginDate.ToString("yyyy-MM-dd")
+                + "' AND '" + endDate.ToString("yyyy-MM-dd") + "'";
 
             return GetReception(strWhereString);
         }

@@ -114,7 +114,7 @@ namespace Member.MemberBLL
             if (lastMaintenanceDate1 == null || lastMaintenanceDate1.ToString().Trim() == string.Empty) return -1;
             // Two-point example: 3000 km over 100 days gives 30/day, and 600 km over 20 days gives
             // 30/day. With a 5000 km interval, 2*5000/60 = 166 days.
-            if (lastMaintenanceDate2 != null && vmt > lastMaintenance1)
+            if (lastMaintenanceDate2 != null && lastMaintenanceDate2.ToString().Trim() != string.Empty && vmt > lastMaintenance1)
             {
                 DateTime lastDate1 = Convert.ToDateTime(lastMaintenanceDate2);
                 DateTime lastDate2 = Convert.ToDateTime(lastMaintenanceDate1);

@@ -64,9 +64,7 @@ namespace Member.MemberBLL
                     {
                         decUseType1 = strUseType[0].Trim() == string.Empty ? 0.00M : Convert.ToDecimal(strUseType[0]);
                         decUseType2 = strUseType[1].Trim() == string.Empty ? 0.00M : Convert.ToDecimal(strUseType[1]);
-                        if (decUseType2 % itemFee == 0)
-                            useIniGivenMoney += (decUseType1 * Convert.ToDecimal((int)(itemFee / decUseType2)));
-                        else
+                        if (decUseType2 != 0.00M)
                             useIniGivenMoney += (decUseType1 * Convert.ToDecimal((int)(itemFee / decUseType2)));
                     }
                 }

@@ -77,6 +77,7 @@ namespace Member.Tests
             Sql("insert into CarInfo(MemberID,CarNo,CarVinNo) values(" + id + ",'京A12345','VIN001')");
             CardInfo bll = new CardInfo();
             Assert.Equal("京A12345", bll.GetCarNo("B001"));
+            Assert.Equal("", bll.GetCarNo("B002"));
             Assert.Equal("京A12345", bll.GetFirstCarNo("B001"));
             Assert.Equal("VIN001", bll.GetFirstCarVinNo("B001"));
             Assert.Equal("", bll.GetFirstCarVinNo("B002"));
@@ -89,6 +90,9 @@ namespace Member.Tests
             DataSet list = bll.GetMemberCardInfo("", "View_MemberCardInfo", "B.CardNo='B001'");
             Assert.Single(Rows(list));
             Assert.Single(list.Tables[1].Rows);
+            DataSet group = bll.GetMemberCardInfo("GroupAddMember", "", "");
+            Assert.Single(Rows(group));
+            Assert.Single(group.Tables[1].Rows);
         }
 
         [Fact]
@@ -407,7 +411,6 @@ namespace Member.Tests
             Sql("insert into ExtandDays(CardNo,Days,CreateDate) values('Q001',30,'2024-05-10'),('Q001',60,getdate())");
             CardRevisionHistory bll = new CardRevisionHistory();
             Assert.Equal(2, bll.GetAllCardRevisionHistoryList().Rows.Count);
-            UseIsoShortDate();
             DataTable may = bll.GetCardRevisionHistoryList(new DateTime(2024, 5, 1), new DateTime(2024, 5, 31));
             Assert.Single(may.Rows);
             Assert.Equal(30, Convert.ToInt32(may.Rows[0]["Days"]));

@@ -127,7 +127,6 @@ namespace Member.Tests
             Assert.Single(open.Rows);
             Assert.Equal("JC" + DateTime.Now.ToString("yyyyMMdd") + "0001", open.Rows[0]["BillNo"]);
             Assert.Equal("京A12345", open.Rows[0]["CarNo"]);
-            UseIsoShortDate();
             DataRow row = bll.GetReception(DateTime.Today, DateTime.Today).Rows[0];
             Assert.Equal("等待结算", row["Status"]);
             Assert.Equal("张", row["MemberName"]);
@@ -223,7 +222,6 @@ namespace Member.Tests
 
             Assert.Equal("B1", bll.GetServiceBill("VIN9").Rows[0]["BillNo"]);
             Assert.Equal(2, bll.GetServiceBill().Rows.Count);
-            UseIsoShortDate();
             Assert.Single(bll.GetServiceBill(DateTime.Today, DateTime.Today).Rows);
             DataTable list = bll.GetServiceList("B1");
             Assert.True(bll.UpdateServiceList(Convert.ToInt32(list.Rows[0]["id"]), 1));

@@ -108,6 +108,9 @@ namespace Member.Tests
             Assert.Equal("C1", bll.getCustomerInfo("京B1").Tables[0].Rows[0]["CardNo"]);
             Assert.Equal("C2", bll.getCustomerInfo("139C2").Tables[0].Rows[0]["CardNo"]);
             Assert.Equal(2, bll.GetCardInfo().Rows.Count);
+            CommonFunction.UserID = "小王";
+            CommonFunction.UserGroup = "前台";
+            Assert.Empty(bll.GetAllMemberInfo("FirstName='李四'", true).Tables[1].Rows);
 
             string insurance = bll.AddMemberInsurance(new M.MemberInsurance { MemberID = id, CarNo = "京B1", InsureType = "交强险", InsureMoney = 950m, EndDate = new DateTime(2027, 1, 1) });
             Assert.Equal(950m, Convert.ToDecimal(Scalar("select InsureMoney from MemberInsurance where ID=" + insurance)));
@@ -319,7 +322,6 @@ namespace Member.Tests
             Assert.Equal("C7", mine.Rows[0]["CardNo"]);
             Assert.Equal(2, bll.MemberOpinionSel(2, 0).Rows.Count);
             Assert.Equal("服务好", bll.MemberOpinionSel(4, int.Parse(opinion)).Rows[0]["Opinion"]);
-            UseIsoShortDate();
             Assert.Single(bll.MemberOpinionSel(new DateTime(2026, 3, 1), new DateTime(2026, 3, 31)).Rows);
 
             Assert.Equal(1, bll.MemberOpinionDel(opinion));

@@ -84,7 +84,6 @@ namespace Member.Tests
             Assert.Equal(200m, Points("P1"));
             Assert.Equal(130m, Convert.ToDecimal(Scalar("select BalanceMoney from CardInfo where CardNo='P1'")));
 
-            UseIsoShortDate();
             DataTable list = bll.GetIntegralToMoney(DateTime.Today, DateTime.Today);
             Assert.Single(list.Rows);
             Assert.Equal("甲", list.Rows[0]["MemberName"]);
@@ -253,11 +252,13 @@ namespace Member.Tests
             Assert.Equal(string.Empty, bll.Drawoff("W1"));
             Assert.Single(bll.GetWinningRecord("").Rows);
 
-            bll.UpdateBlackList(id, "1=0", "黑名单");
-            bll.UpdateBlackList(id, "1=0", "红名单");
-            bll.UpdateLuckyDraw(id, "春季抽奖", true, 30, Awards("纪念奖", string.Join(",", Enumerable.Range(1, 100))), Pick(bll.GetCardType(id), 1));
+            // 黑红名单条件为空：谁都不在名单上；有效期 -1：奖品不限期
+            bll.UpdateBlackList(id, "", "黑名单");
+            bll.UpdateBlackList(id, "", "红名单");
+            bll.UpdateLuckyDraw(id, "春季抽奖", true, -1, Awards("纪念奖", string.Join(",", Enumerable.Range(1, 100))), Pick(bll.GetCardType(id), 1));
             Assert.EndsWith(",纪念奖", bll.Drawoff("W1"));
             Assert.Equal(2, bll.GetWinningRecord("").Rows.Count);
+            Assert.Equal(DBNull.Value, bll.GetWinningRecord("Ranking='纪念奖'").Rows[0]["PeriodOfValidity"]);
         }
     }
 }

@@ -241,6 +241,7 @@ namespace Member.Tests
             Assert.Equal(a, Convert.ToInt32(bll.GetInviteList(model.ActivityID.ToString()).Rows[0]["MemberID"]));
 
             list.Rows.Add("MA2", "乙", true, true, b);
+            list.Rows[0]["Selected"] = false;
             model.ActivityName = "秋季自驾游";
             Assert.Equal(1, bll.MemberActivityUpdate(model, list, 1));
             Assert.Equal(2, bll.GetInviteList(model.ActivityID.ToString()).Rows.Count);
@@ -251,7 +252,7 @@ namespace Member.Tests
             Assert.True((bool)row["短信邀请"]);
             Assert.Equal("小王", row["短信邀请人"]);
 
-            list.Rows.RemoveAt(0);
+            list.Rows[0].Delete();
             Assert.Equal(1, bll.MemberActivityUpdate(model, list, 2));
             Assert.Equal(new[] { b }, Ids(bll.GetInviteList(model.ActivityID.ToString())));
             Assert.Equal(0, Convert.ToInt32(Scalar("select count(1) from ActivityListTemporary")));
@@ -269,7 +270,6 @@ namespace Member.Tests
             Sql("insert into BreakTheRules(CarNo,IllegalDate,Place,CreateDate) values('京D2',getdate(),'二环',dateadd(day,-10,getdate()))");
             BreakTheRules bll = new BreakTheRules();
             Assert.Equal(2, bll.GetBreakTheRulesList().Rows.Count);
-            UseIsoShortDate();
             DataTable dt = bll.GetBreakTheRulesList(DateTime.Today.AddDays(-1), DateTime.Today);
             Assert.Single(dt.Rows);
             Assert.Equal("BR1", dt.Rows[0]["CardNo"]);

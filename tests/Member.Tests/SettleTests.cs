@@ -46,9 +46,9 @@ namespace Member.Tests
             return dt;
         }
 
-        private static string Settle(CardConsumeModel model, string combo, string present, string reception, bool toMoney = false, bool merged = true, CardConsume bll = null)
+        private static string Settle(CardConsumeModel model, string combo, string present, string reception, bool toMoney = false, bool merged = true, CardConsume bll = null, DateTime? birthDate = null)
         {
-            return (bll ?? new CardConsume()).AddCardConsume(model, combo, false, "1", 0, DateTime.Today, null, new Member.MemberModel.CustomerInfo { MemberID = 1, BirthDate = DateTime.Today },
+            return (bll ?? new CardConsume()).AddCardConsume(model, combo, false, "1", 0, DateTime.Today, null, new Member.MemberModel.CustomerInfo { MemberID = 1, BirthDate = birthDate ?? DateTime.Today },
                 present, reception, "SA001", Items(), merged, new Member.MemberModel.CarInfo(), "1/100", toMoney, false);
         }
 
@@ -130,14 +130,20 @@ namespace Member.Tests
         }
 
         [Fact]
-        public void AddCardConsume_FailingBatchChangesNothing()
+        public void AddCardConsume_MaintenanceWithoutNextServiceAndFailingBatch()
         {
-            // 保养单未给下次保养里程，语句出错：整单回滚，不返回结果
+            // 保养单未给下次保养日期与里程：存为空
+            Sql("insert into CarInfo(MemberID,CarNo,NextMaintenanceDate,NextMaintenance) values(1,'京A1','2027-01-01',5000)");
             CardConsumeModel model = Bill("XF1", "会员卡");
             model.ServiceType = "保养";
-            Assert.ThrowsAny<Exception>(() => Settle(model, "", "", ""));
-            Assert.Equal(1000m, Card("BalanceMoney"));
-            Assert.Equal(0, Count("CardConsume"));
+            Assert.Equal("成功", Settle(model, "", "", ""));
+            Assert.Equal(1, Count("CarInfo where NextMaintenanceDate is null and NextMaintenance is null"));
+
+            // 语句出错（积分有效月数设置有误）：整单回滚，返回错误信息
+            Sql("update SysSeting set Value='十二' where KeyWord='IntegralPeriod_Months'");
+            Assert.StartsWith("Conversion failed", Settle(Bill("XF2", "会员卡"), "", "", ""));
+            Assert.Equal(800m, Card("BalanceMoney"));
+            Assert.Equal(1, Count("CardConsume"));
         }
 
         [Theory]
@@ -163,6 +169,25 @@ namespace Member.Tests
             Sql("delete from IntegralRules");
             Settle(Bill("XF2", "现金"), "", "", "", bll: bll);
             Assert.Equal(650m, Card("BalanceIntegral"));
+        }
+
+        [Theory]
+        [InlineData("1")]
+        [InlineData("2")]
+        [InlineData("3")]
+        [InlineData("4")]
+        public void GetIntegral_RuleHoldsOnlyOnItsDay(string useRuleType)
+        {
+            // 时间规则未给起止日期、“当天”生日规则遇上月同日生日：不加倍；每周会员日里周日记为 7
+            Sql("update SysSeting set Value='" + useRuleType + "' where KeyWord='UseRuleType'");
+            Sql("insert into IntegralRules(RuleType,IntegralPerMoney) values(3,'2')");
+            Sql("insert into IntegralRules(RuleType,BirthdayTime,IntegralPerMoney) values(4,'当天','2')");
+            int week = (int)DateTime.Today.DayOfWeek;
+            Sql("insert into IntegralRules(RuleType,MemberCycleTime,MemberTime,IntegralPerMoney) values(5,7,'" + (week == 0 ? 7 : week) + "','2')");
+            Sql("update IntegralRuleOrder set RuleType=3 where [Order]=1");
+
+            Settle(Bill("XF1", "现金"), "", "", "", birthDate: DateTime.Today.AddYears(-30).AddMonths(-1));
+            Assert.Equal(useRuleType == "3" || useRuleType == "4" ? 450m : 250m, Card("BalanceIntegral"));
         }
 
         [Fact]
@@ -199,6 +224,12 @@ namespace Member.Tests
             Assert.Equal(1, bll.CanCardUp("C001"));
             bll.CardTypeUpdate("C001", 100);
             Assert.Equal(1, Count("CardUpgrade"));
+
+            // 累计消费规则只看高于当前级别的卡
+            Sql("update CardInfo set IsLoss=0,TotalConsume=2000; update CardType set UpTotalConsume=UpOnceConsume; update SysSeting set Value='启用累计消费金额规则' where KeyWord='CardUpMethod2'");
+            bll.CardTypeUpdate("C001", 100);
+            Assert.Equal(1, Count("CardUpgrade"));
+            Assert.Equal(3m, Card("CardTypeCode"));
         }
 
         [Fact]
@@ -221,7 +252,6 @@ namespace Member.Tests
             Assert.Equal("张三", list.Rows[0]["CustomerName"]);
             Assert.Equal("JC001", list.Rows[0]["ReceptionBillNo"]);
             Assert.Empty(temp.GetCardConsumeTemporaryList("A.CardNo='C002'").Rows);
-            UseIsoShortDate();
             Assert.Single(temp.GetCardConsumeTemporaryList(DateTime.Today, DateTime.Today).Rows);
             Assert.Empty(temp.GetCardConsumeTemporaryList(DateTime.Today.AddDays(1), DateTime.Today.AddDays(2)).Rows);
             DataSet detail = temp.GetCardConsumeTemporaryDetailList("SA001");

@@ -94,6 +94,8 @@ namespace Member.Tests
             Assert.Equal(35m, new UsBalanceMoney().UseIniGivenMoney(iniPresent, layout, 300m));
             Assert.Equal(20m, new UsBalanceMoney().UseIniGivenMoney(iniPresent, layout, 20m));
             Assert.Equal(0m, new UsBalanceMoney().UseIniGivenMoney(new DataTable(), layout, 300m));
+            iniPresent.Rows[0]["UseType1"] = "10/";
+            Assert.Equal(15m, new UsBalanceMoney().UseIniGivenMoney(iniPresent, layout, 300m));
         }
 
         [Fact]
@@ -135,15 +137,17 @@ namespace Member.Tests
         [Fact]
         public void GetNextMaintenanceDate_UsesEarlierOfMileageAndPeriod()
         {
-            object next = DateTime.Today.AddDays(-10);
-            decimal mileage = 10000m;
+            // 上次保养后 30 天行驶 900 公里，每天 30 公里，3000 公里需 100 天，早于 6 个月；无上上次保养日期（含库中空值）
+            foreach (object lastDate2 in new object[] { null, DBNull.Value })
+            {
+                object next = DateTime.Today.AddDays(-10);
+                decimal mileage = 10000m;
+                new UsBalanceCarInfo().GetNextMaintenanceDate("1", ref next, ref mileage, DateTime.Today.AddDays(-30), 5000m,
+                    lastDate2, 0m, 5900m, 3000, "6月", null);
 
-            // 上次保养后 30 天行驶 900 公里，每天 30 公里，3000 公里需 100 天，早于 6 个月
-            new UsBalanceCarInfo().GetNextMaintenanceDate("1", ref next, ref mileage, DateTime.Today.AddDays(-30), 5000m,
-                null, 0m, 5900m, 3000, "6月", null);
-
-            Assert.Equal(DateTime.Today.AddDays(90), next);
-            Assert.Equal(13000m, mileage);
+                Assert.Equal(DateTime.Today.AddDays(90), next);
+                Assert.Equal(13000m, mileage);
+            }
         }
 
         [Fact]

@@ -22,16 +22,6 @@ namespace Member.Tests
             Thread.CurrentThread.CurrentCulture = zh;
             Thread.CurrentThread.CurrentUICulture = zh;
         }
-
-        /// <summary>
-        /// 按日期段查询的语句把 ToShortDateString() 与 convert(varchar(10),日期,120) 作文本比较：像用户那样把区域短日期设为 yyyy-MM-dd
-        /// </summary>
-        protected static void UseIsoShortDate()
-        {
-            CultureInfo culture = (CultureInfo)Thread.CurrentThread.CurrentCulture.Clone();
-            culture.DateTimeFormat.ShortDatePattern = "yyyy-MM-dd";
-            Thread.CurrentThread.CurrentCulture = culture;
-        }
     }
 
     /// <summary>
