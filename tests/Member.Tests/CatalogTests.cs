@@ -292,6 +292,16 @@ namespace Member.Tests
         }
 
         [Fact]
+        public void CardComboService_FailingPurchaseAnswersItsError()
+        {
+            // 语句出错（积分有效月数设置有误）：整单回滚，返回错误信息
+            Sql("update SysSeting set Value='十二' where KeyWord='IntegralPeriod_Months'");
+            string comboId;
+            Assert.StartsWith("Conversion failed", BuyYearCare("会员卡", out comboId));
+            Assert.Equal(1000m, Convert.ToDecimal(Scalar("select BalanceMoney from CardInfo where CardNo='P1'")));
+        }
+
+        [Fact]
         public void CardComboService_UpdateSumTimesLogsOrAnswersTheError()
         {
             string comboId;
