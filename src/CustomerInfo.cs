@@ -66,8 +66,14 @@ namespace Member.MemberBLL
             conn.Open();
             OleDbDataAdapter oleDbDataAdapter = new OleDbDataAdapter(selectString, conn);
             DataTable dtExcel = new DataTable();
-            try { oleDbDataAdapter.Fill(dtExcel); }
-            finally { conn.Close(); }
+            try
+            {
+                oleDbDataAdapter.Fill(dtExcel);
+            }
+            finally
+            {
+                conn.Close();
+            }
             
             return dtExcel;
         }

@@ -22,8 +22,14 @@ namespace Member.MemberBLL
             OleDbConnection1.Open();
             OleDbDataAdapter OleDbAdapter1 = new OleDbDataAdapter(queryString, OleDbConnection1);
             DataTable dtCardNo = new DataTable();
-            try { OleDbAdapter1.Fill(dtCardNo); }
-            finally { OleDbConnection1.Close(); }
+            try
+            {
+                OleDbAdapter1.Fill(dtCardNo);
+            }
+            finally
+            {
+                OleDbConnection1.Close();
+            }
             return dtCardNo;
         }
 
