@@ -1183,9 +1183,8 @@ CREATE PROCEDURE SysSeting_GetList
 AS
     SELECT KeyWord, Value FROM SysSeting
 GO
--- ==== end 员工 ====
 
--- ==== 会员、车辆、分组、兴趣、试驾、意见、导入 (issue 4) ====
+-- ==== 会员、车辆、分组、兴趣、试驾、意见、导入 ====
 -- 会员车辆保险
 CREATE TABLE MemberInsurance (
     ID int identity(1,1) PRIMARY KEY,
@@ -1273,9 +1272,8 @@ INSERT INTO SysDictionary (ItemName, Items) VALUES
 (N'意见类别', N'表扬'),
 (N'意见类别', N'投诉')
 GO
--- ==== end 会员、车辆、分组、兴趣、试驾、意见、导入 (issue 4) ====
 
--- ==== 会员卡 (issue 5) ====
+-- ==== 会员卡 ====
 -- 会员卡工本费（NickInsurance 应收，PaidMoney 已收；未收足为欠费）
 CREATE TABLE NickInsurance (
     ID int identity(1,1) PRIMARY KEY,
@@ -1363,9 +1361,8 @@ BEGIN
     END
 END
 GO
--- ==== end 会员卡 (issue 5) ====
 
--- ==== 卡类型、服务项目、套餐 (issue 6) ====
+-- ==== 卡类型、服务项目、套餐 ====
 -- 套餐包含的服务项目及次数
 CREATE TABLE ComboService (
     ComboID varchar(50) NOT NULL,
@@ -1424,9 +1421,8 @@ BEGIN
     VALUES (N'购买套餐,卡号:' + @CardNo + N',套餐:' + @ComboID + N',单号:' + @BillNo, N'会员管理', @Machine + ':' + @Creator)
 END
 GO
--- ==== end 卡类型、服务项目、套餐 (issue 6) ====
 
--- ==== 消费结算 (issue 7) ====
+-- ==== 消费结算 ====
 -- 结算：写入一条消费单（CarID 为空串时存 NULL），所得积分记为本单剩余积分，按 IntegralPeriod_Months 设置给出到期日；
 -- 用开卡赠送金支付的部分从该卡的开卡赠送金余额中扣除
 CREATE PROCEDURE UP_CardConsume_ADD
@@ -1581,9 +1577,8 @@ GO
 -- 参考数据：赠送金额占本金的比例、消费所得积分的有效月数
 INSERT INTO SysSeting (KeyWord, Value) VALUES ('GivenPrincipal', '0'), ('IntegralPeriod_Months', '12')
 GO
--- ==== end 消费结算 (issue 7) ====
 
--- ==== 充值、赠送、接车、前台、交班、寄存 (issue 7) ====
+-- ==== 充值、赠送、接车、前台、交班、寄存 ====
 -- 开卡赠送（赠送金及其余额、介绍人卡号、各部门签字与审批状态）
 CREATE TABLE IniPresent (
     ID int identity(1,1) PRIMARY KEY,
@@ -1826,9 +1821,8 @@ CREATE PROCEDURE USP_CarInfo_GetByMemberID @MemberID int
 AS
     SELECT * FROM CarInfo WHERE MemberID = @MemberID
 GO
--- ==== end 充值、赠送、接车、前台、交班、寄存 (issue 7) ====
 
--- ==== 积分与抽奖 (issue 8) ====
+-- ==== 积分与抽奖 ====
 -- 积分调整类型
 CREATE TABLE IntegralAdjustType (
     ID int identity(1,1) PRIMARY KEY,
@@ -1936,9 +1930,8 @@ BEGIN
     WHERE CardNo = @CardNo
 END
 GO
--- ==== end 积分与抽奖 (issue 8) ====
 
--- ==== 提醒、预约、活动、违章、备份 (issue 9) ====
+-- ==== 提醒、预约、活动、违章、备份 ====
 -- 各提醒的提前天数（售后回访、销售回访、考勤为事后天数）
 CREATE TABLE RemindSet (
     Model nvarchar(50) NOT NULL PRIMARY KEY,
@@ -2006,4 +1999,3 @@ BEGIN
     INSERT INTO RemindedRecord (Model, MemberID, ActualDate, Creator) VALUES (@Model, @MemberID, @ActualDate, @Creator)
 END
 GO
--- ==== end 提醒、预约、活动、违章、备份 (issue 9) ====
