@@ -45,7 +45,7 @@ namespace Member.MemberBLL
             if (num.Trim() != string.Empty)
                 intInspectionMonth = Convert.ToInt32(num);
 
-            return Convert.ToDateTime(OldAnnualDate).AddMonths(intInspectionMonth);
+            return OldAnnualDate.AddMonths(intInspectionMonth);
         }
     }
 }

@@ -92,7 +92,7 @@ namespace Member.MemberBLL
                 + ","
                 + curTotalIntegral
                 + " ) ");
-                strSql.AppendLine("UPDATE CardInfo SET SumIntegral= SumIntegral + " + decimal.Parse(SumIntegral.ToString()) + " ,BalanceIntegral =BalanceIntegral + " + decimal.Parse(SumIntegral.ToString()) + " WHERE CardNo = '" + SqlText(model.CardNo) + "';");
+                strSql.AppendLine("UPDATE CardInfo SET SumIntegral= SumIntegral + " + SumIntegral + " ,BalanceIntegral =BalanceIntegral + " + SumIntegral + " WHERE CardNo = '" + SqlText(model.CardNo) + "';");
             }
 
             //消费项目
@@ -158,7 +158,7 @@ namespace Member.MemberBLL
                     decimal rareNum, money, discount;
                     rareNum = model.Integral;
                     money = Convert.ToDecimal((int)(rareNum / Convert.ToDecimal(tString[1])));
-                    discount = Math.Round(Convert.ToDecimal(tString[0]) * Convert.ToDecimal(money), 2);
+                    discount = Math.Round(Convert.ToDecimal(tString[0]) * money, 2);
                     strSql.AppendLine(" execute P_DefaultIntegralToMoney_jdoe '" + SqlText(model.CardNo) + "','" + SqlText(integralToMoney) + "', " + rareNum + "," + discount + ",");
                     strSql.AppendLine(" '" + CommonFunction.UserID + "'," + CommonFunction.OrgID + ",'" + Environment.MachineName + "' ");
                 }
@@ -259,11 +259,11 @@ namespace Member.MemberBLL
                 {
                     strSql.AppendLine("");
                     strSql.AppendLine("UPDATE CarInfo SET LastCourse=" + (carInfoModel.LastCourse == null ? "Null" : carInfoModel.LastCourse.ToString()) +
-                        ",NextMaintenanceDate=" + ((carInfoModel.NextMaintenanceDate != null && carInfoModel.NextMaintenanceDate.ToString() != string.Empty) ? ("'" + Convert.ToDateTime((object)carInfoModel.NextMaintenanceDate).ToShortDateString() + "'") : "Null") +
+                        ",NextMaintenanceDate=" + ((carInfoModel.NextMaintenanceDate != null && carInfoModel.NextMaintenanceDate.ToString() != string.Empty) ? ("'" + Convert.ToDateTime(carInfoModel.NextMaintenanceDate).ToShortDateString() + "'") : "Null") +
                         ",NextMaintenance=" + (carInfoModel.NextMaintenance == null ? "Null" : carInfoModel.NextMaintenance.ToString()) +
-                        ",CarInsureOverdue=" + ((carInfoModel.CarInsureOverdue != null && carInfoModel.CarInsureOverdue.ToString() != string.Empty) ? ("'" + Convert.ToDateTime((object)carInfoModel.CarInsureOverdue).ToShortDateString() + "'") : "Null") +
-                        ",AnnualDate=" + ((carInfoModel.AnnualDate != null && carInfoModel.AnnualDate.ToString() != string.Empty) ? ("'" + Convert.ToDateTime((object)carInfoModel.AnnualDate).ToShortDateString() + "'") : "Null") +
-                        ",Warranty=" + ((carInfoModel.Warranty != null && carInfoModel.Warranty.ToString() != string.Empty) ? ("'" + Convert.ToDateTime((object)carInfoModel.Warranty).ToShortDateString() + "'") : "Null") +
+                        ",CarInsureOverdue=" + ((carInfoModel.CarInsureOverdue != null && carInfoModel.CarInsureOverdue.ToString() != string.Empty) ? ("'" + Convert.ToDateTime(carInfoModel.CarInsureOverdue).ToShortDateString() + "'") : "Null") +
+                        ",AnnualDate=" + ((carInfoModel.AnnualDate != null && carInfoModel.AnnualDate.ToString() != string.Empty) ? ("'" + Convert.ToDateTime(carInfoModel.AnnualDate).ToShortDateString() + "'") : "Null") +
+                        ",Warranty=" + ((carInfoModel.Warranty != null && carInfoModel.Warranty.ToString() != string.Empty) ? ("'" + Convert.ToDateTime(carInfoModel.Warranty).ToShortDateString() + "'") : "Null") +
                         ",WarrantyCourse=" + ((carInfoModel.WarrantyCourse != null && carInfoModel.WarrantyCourse.ToString() != string.Empty) ? carInfoModel.WarrantyCourse.ToString() : "Null"));
                     strSql.AppendLine("WHERE CarID='" + carInfoModel.CarID.ToString() + "'");
                 }
@@ -383,19 +383,19 @@ namespace Member.MemberBLL
                                 string[] stringDate = new string[0];
                                 string timeRuleValue = RuleDs.Tables[3].Rows[0]["MemberTime"].ToString().Trim();
                                 if (timeRuleValue.Trim() != "")
-                                    stringDate = timeRuleValue.ToString().Trim().Split(',');//得到的是星期几或几号
+                                    stringDate = timeRuleValue.Trim().Split(',');//得到的是星期几或几号
                                 switch (timeUseType)
                                 {
                                     case 7:
                                         //每周：7
                                         for (int j = 0; j < stringDate.Length; j++)
                                         {
-                                            string rx = stringDate[j].ToString();
+                                            string rx = stringDate[j];
                                             if (System.Text.RegularExpressions.Regex.IsMatch(rx, "^\\d+$"))
                                             {
-                                                if (int.Parse(stringDate[j].ToString().Trim()) <= 7 && int.Parse(stringDate[j].Trim()) >= 1)
+                                                if (int.Parse(stringDate[j].Trim()) <= 7 && int.Parse(stringDate[j].Trim()) >= 1)
                                                 {
-                                                    string nowweekdaystr = ((int)System.DateTime.Now.DayOfWeek).GetHashCode().ToString();
+                                                    string nowweekdaystr = ((int)System.DateTime.Now.DayOfWeek).ToString();
                                                     if (int.Parse(stringDate[j].Trim()) % 7 == int.Parse(nowweekdaystr))
                                                     {
                                                         _integralrate = membershipIntegral.Trim();
@@ -408,7 +408,7 @@ namespace Member.MemberBLL
                                         //每月：30
                                         for (int j = 0; j < stringDate.Length; j++)
                                         {
-                                            if (int.Parse(stringDate[j].ToString().Trim()) <= 31 && int.Parse(stringDate[j].Trim()) >= 1)
+                                            if (int.Parse(stringDate[j].Trim()) <= 31 && int.Parse(stringDate[j].Trim()) >= 1)
                                             {
                                                 string dayStr = DateTime.Now.Day.ToString();
                                                 if (int.Parse(stringDate[j].Trim()) == int.Parse(dayStr))
@@ -527,12 +527,12 @@ namespace Member.MemberBLL
                                                             //每周：7
                                                             for (int dayIndex = 0; dayIndex < timeRuleValue.Length; dayIndex++)
                                                             {
-                                                                string rx = timeRuleValue[dayIndex].ToString();
+                                                                string rx = timeRuleValue[dayIndex];
                                                                 if (System.Text.RegularExpressions.Regex.IsMatch(rx, "^\\d+$"))
                                                                 {
-                                                                    if (int.Parse(timeRuleValue[dayIndex].ToString().Trim()) <= 7 && int.Parse(timeRuleValue[dayIndex].Trim()) >= 1)
+                                                                    if (int.Parse(timeRuleValue[dayIndex].Trim()) <= 7 && int.Parse(timeRuleValue[dayIndex].Trim()) >= 1)
                                                                     {
-                                                                        string nowWeek = ((int)System.DateTime.Now.DayOfWeek).GetHashCode().ToString();
+                                                                        string nowWeek = ((int)System.DateTime.Now.DayOfWeek).ToString();
                                                                         if (int.Parse(timeRuleValue[dayIndex].Trim()) % 7 == int.Parse(nowWeek))
                                                                         {
                                                                             _integralrate = membershipIntegral.Trim();
@@ -545,7 +545,7 @@ namespace Member.MemberBLL
                                                             //每月：30
                                                             for (int dayIndex = 0; dayIndex < timeRuleValue.Length; dayIndex++)
                                                             {
-                                                                if (int.Parse(timeRuleValue[dayIndex].ToString().Trim()) <= 31 && int.Parse(timeRuleValue[dayIndex].Trim()) >= 1)
+                                                                if (int.Parse(timeRuleValue[dayIndex].Trim()) <= 31 && int.Parse(timeRuleValue[dayIndex].Trim()) >= 1)
                                                                 {
                                                                     string day = System.DateTime.Now.Day.ToString();
                                                                     if (int.Parse(timeRuleValue[dayIndex].Trim()) == int.Parse(day))
@@ -683,11 +683,11 @@ namespace Member.MemberBLL
                 {
                     strSql.AppendLine("");
                     strSql.AppendLine("UPDATE CarInfo SET LastCourse=" + ((carInfoModel.LastCourse != null && carInfoModel.LastCourse.ToString() != string.Empty) ? carInfoModel.LastCourse.ToString() : "Null") +
-                        ",NextMaintenanceDate=" + ((carInfoModel.NextMaintenanceDate != null && carInfoModel.NextMaintenanceDate.ToString() != string.Empty) ? ("'" + Convert.ToDateTime((object)carInfoModel.NextMaintenanceDate).ToShortDateString() + "'") : "Null") +
+                        ",NextMaintenanceDate=" + ((carInfoModel.NextMaintenanceDate != null && carInfoModel.NextMaintenanceDate.ToString() != string.Empty) ? ("'" + Convert.ToDateTime(carInfoModel.NextMaintenanceDate).ToShortDateString() + "'") : "Null") +
                         ",NextMaintenance=" + (carInfoModel.NextMaintenance == null ? "Null" : carInfoModel.NextMaintenance.ToString()) +
-                        ",CarInsureOverdue=" + ((carInfoModel.CarInsureOverdue != null && carInfoModel.CarInsureOverdue.ToString() != string.Empty) ? ("'" + Convert.ToDateTime((object)carInfoModel.CarInsureOverdue).ToShortDateString() + "'") : "Null") +
-                        ",AnnualDate=" + ((carInfoModel.AnnualDate != null && carInfoModel.AnnualDate.ToString() != string.Empty) ? ("'" + Convert.ToDateTime((object)carInfoModel.AnnualDate).ToShortDateString() + "'") : "Null") +
-                        ",Warranty=" + ((carInfoModel.Warranty != null && carInfoModel.Warranty.ToString() != string.Empty) ? ("'" + Convert.ToDateTime((object)carInfoModel.Warranty).ToShortDateString() + "'") : "Null") +
+                        ",CarInsureOverdue=" + ((carInfoModel.CarInsureOverdue != null && carInfoModel.CarInsureOverdue.ToString() != string.Empty) ? ("'" + Convert.ToDateTime(carInfoModel.CarInsureOverdue).ToShortDateString() + "'") : "Null") +
+                        ",AnnualDate=" + ((carInfoModel.AnnualDate != null && carInfoModel.AnnualDate.ToString() != string.Empty) ? ("'" + Convert.ToDateTime(carInfoModel.AnnualDate).ToShortDateString() + "'") : "Null") +
+                        ",Warranty=" + ((carInfoModel.Warranty != null && carInfoModel.Warranty.ToString() != string.Empty) ? ("'" + Convert.ToDateTime(carInfoModel.Warranty).ToShortDateString() + "'") : "Null") +
                         ",WarrantyCourse=" + ((carInfoModel.WarrantyCourse != null && carInfoModel.WarrantyCourse.ToString() != string.Empty) ? carInfoModel.WarrantyCourse.ToString() : "Null"));
                     strSql.AppendLine("WHERE CarID='" + carInfoModel.CarID.ToString() + "'");
                 }
@@ -1023,7 +1023,7 @@ namespace Member.MemberBLL
                 strSql.AppendLine("execute USP_RecordSalesPackage_Add_jdoe '" + SqlText(model.BillNo) + "','" + SqlText(model.CardNo)
                     + "','" + SqlText(dr["ComboID"].ToString().Trim()) + "','" + CommonFunction.UserID
                     + "','" + Environment.MachineName
-                    + "'," + CommonFunction.OrgID.ToString() + ",'" + SqlText(ChooseDate.ToString())
+                    + "'," + CommonFunction.OrgID.ToString() + ",'" + SqlText(ChooseDate)
                     + "'," + CycleTime);
             }
             if (CommonFunction.DataBaseConnectionType == "2") return DbHelper3.ExecuteScalar(strSql.ToString());

@@ -493,7 +493,7 @@ namespace Member.MemberBLL
             for (int i = 0; i < dt.Rows.Count; i++)
             {
 
-                sumIntegral = sumIntegral + Convert.ToDecimal(Convert.ToDecimal(dt.Rows[i]["IntegralRemain"].ToString()));
+                sumIntegral = sumIntegral + Convert.ToDecimal(dt.Rows[i]["IntegralRemain"].ToString());
             }
 
             if (BalanceIntegral - sumIntegral <= SumChangeIntegral)//如果计算出来，消费记录中的积分已全部过期
@@ -514,7 +514,7 @@ namespace Member.MemberBLL
                 {
                     if (decGetIntegral < SumChangeIntegral)
                     {
-                        decGetIntegral = decGetIntegral + Convert.ToDecimal(Convert.ToDecimal(dt.Rows[i+1]["IntegralRemain"].ToString()));
+                        decGetIntegral = decGetIntegral + Convert.ToDecimal(dt.Rows[i+1]["IntegralRemain"].ToString());
                         dt.Rows[i]["IntegralRemain"] = 0;
 
                     }

@@ -38,9 +38,9 @@ namespace Member.MemberBLL
             cmdText += ",'" + SqlLiteral(model.AdjustType) + "','" + SqlLiteral(model.Reason) + "','" + SqlLiteral(model.CreateDate) + "','" + SqlLiteral(model.CreatorId) + "','" + SqlLiteral(model.Remark) + "'," + model.OID;
 
             if (CommonFunction.DataBaseConnectionType == "2")
-                result = DbHelper3.ExecuteNonQuery(cmdText.ToString());
+                result = DbHelper3.ExecuteNonQuery(cmdText);
             else
-                result = DbHelper.ExecuteSql(cmdText.ToString());
+                result = DbHelper.ExecuteSql(cmdText);
             return result;
         }
         public void Update(Member.MemberModel.CardIntegralAdjust model)

@@ -132,7 +132,7 @@ namespace Member.MemberBLL
             string rowsIntegral = rowIntegral[0]["Integral"].ToString().Trim();
             string[] strSplit = rowsIntegral.Split('/');
             if (strSplit.Length > 1 && Convert.ToDecimal(strSplit[1]) != 0)
-                resultIntegral = Convert.ToDecimal(Math.Round(Convert.ToDecimal(strSplit[0]) / Convert.ToDecimal(strSplit[1]), 2));
+                resultIntegral = Math.Round(Convert.ToDecimal(strSplit[0]) / Convert.ToDecimal(strSplit[1]), 2);
             else
                 resultIntegral = 0.00M;
             return resultIntegral;
@@ -181,7 +181,7 @@ namespace Member.MemberBLL
             }
 
             if (strSplit != null && strSplit.Length > 1 && Convert.ToDecimal(strSplit[1]) != 0)
-                resultIntegral = Convert.ToDecimal(Math.Round(Convert.ToDecimal(strSplit[0]) / Convert.ToDecimal(strSplit[1]), 2));
+                resultIntegral = Math.Round(Convert.ToDecimal(strSplit[0]) / Convert.ToDecimal(strSplit[1]), 2);
             else
                 resultIntegral = 0.00M;
             return resultIntegral;
@@ -208,7 +208,7 @@ namespace Member.MemberBLL
             string[] strSplit = strIntegral.Split('/');
             decimal resultIntegral = 0.00M;
             if (strSplit.Length > 1 && Convert.ToDecimal(strSplit[1]) != 0)
-                resultIntegral = Convert.ToDecimal(Math.Round(Convert.ToDecimal(strSplit[0]) / Convert.ToDecimal(strSplit[1]),2));
+                resultIntegral = Math.Round(Convert.ToDecimal(strSplit[0]) / Convert.ToDecimal(strSplit[1]),2);
             else
                 resultIntegral = 0.00M;
             return resultIntegral;

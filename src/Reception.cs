@@ -51,8 +51,8 @@ namespace Member.MemberBLL
             if (IsReserveIntegral)
             {
                 strSql.AppendLine("update CardInfo set SumIntegral=SumIntegral+"
-                  + decimal.Parse(ReserveIntegral.ToString().Trim().ToString()) + ",BalanceIntegral=BalanceIntegral+"
-                  + decimal.Parse(ReserveIntegral.ToString().Trim().ToString()) + " ");
+                  + ReserveIntegral + ",BalanceIntegral=BalanceIntegral+"
+                  + ReserveIntegral + " ");
                 strSql.AppendLine("where CardNo='" + SqlText(ReceptionModel.CardNo) + "'");
                 strSql.AppendLine("");
                 if (ReserveIntegral == 0)
@@ -70,7 +70,7 @@ namespace Member.MemberBLL
                     strSql.AppendLine("Insert into CardIntegralAdjust([ID],[CardNo],[Integral],[AdjustType],[Reason],[CreateDate],");
                     strSql.AppendLine("[CreatorId],[Remark],[OID])");
                     strSql.AppendLine("values([dbo].[fn_GetMaxNum6]('CardIntegralAdjust'," + CommonFunction.OrgID.ToString() + "),'" + SqlText(ReceptionModel.CardNo) + "',");
-                    strSql.Append("'" + decimal.Parse(ReserveIntegral.ToString()) + "','预约积分','',GetDate(),'" + CommonFunction.UserID + "','',");
+                    strSql.Append("'" + ReserveIntegral + "','预约积分','',GetDate(),'" + CommonFunction.UserID + "','',");
                     strSql.AppendLine(CommonFunction.OrgID.ToString() + ")");
                     strSql.AppendLine("");
                 }

@@ -35,7 +35,7 @@ namespace Member.MemberBLL
                 if (span.Days == 0)
                     return "今天已做修正！";
                 //平均每日行使里程
-                decimal averageCourse = decreaseCourse / Convert.ToDecimal(span.Days);
+                decimal averageCourse = decreaseCourse / span.Days;
                 if (averageCourse <= 0)
                     return "修正失败！";
                 //还差多少天保养

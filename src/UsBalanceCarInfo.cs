@@ -133,7 +133,7 @@ namespace Member.MemberBLL
                 if ((avgLast + avg) == 0) return -1;
                 // Convert.ToInt32 rounds to the nearest whole day, with halves going to the even
                 // number.
-                return Convert.ToInt32(2 * Convert.ToInt32(MaintainMileage) / (avgLast + avg));
+                return Convert.ToInt32(2 * MaintainMileage / (avgLast + avg));
             }
             else if (vmt > lastMaintenance1)
             {
@@ -147,7 +147,7 @@ namespace Member.MemberBLL
                 if (avg == 0) return -1;
                 // One-point example: 900 km since the last service over 30 days gives 30/day, and
                 // 3000/30 = 100 days.
-                return Convert.ToInt32(Convert.ToInt32(MaintainMileage) / avg);
+                return Convert.ToInt32(MaintainMileage / avg);
             }
             return -1;
         }
@@ -182,7 +182,7 @@ namespace Member.MemberBLL
                             // Each accepted step adds one mileage interval, so the mileage stays
                             // in step with the number of date advances.
                             if (MaintainMileage > 0)
-                                nextMaintenance = nextMaintenance + Convert.ToDecimal(MaintainMileage);
+                                nextMaintenance = nextMaintenance + MaintainMileage;
                         }
                     }
                 }

@@ -72,7 +72,7 @@ namespace Member.MemberBLL
             }
 
             decimal curBalanceIntegral = Convert.ToDecimal((int)((balanceIntegral - dIntegral) / Convert.ToDecimal(strarrayRule[1])));
-            decimal dCanUsePoints = Math.Round(Convert.ToDecimal(strarrayRule[0]) * Convert.ToDecimal(curBalanceIntegral), 2);//计算会员余额兑换成积分之后可用于抵扣的账务额
+            decimal dCanUsePoints = Math.Round(Convert.ToDecimal(strarrayRule[0]) * curBalanceIntegral, 2);//计算会员余额兑换成积分之后可用于抵扣的账务额
             decimal dReceipts = Math.Round(Math.Min(Math.Min(dCanUsePoints,
                 dConsumeMoney * (Convert.IsDBNull(dtPointsDeduction.Select("ShowName='" + currentItem + "结款'")[0]["UpperLimit"]) ? 0.00M :
                 Convert.ToDecimal(dtPointsDeduction.Select("ShowName='" + currentItem + "结款'")[0]["UpperLimit"]))), dConsumeMoney), RoundAfterRadixPointConsume);//当前项可抵扣金额
