@@ -35,12 +35,11 @@ namespace Member.MemberBLL
                     }
                 }
             }
-            string nums = InspectionMonth;
             string num = string.Empty;
-            for (int i = 0; i < nums.Length; i++)
+            for (int i = 0; i < InspectionMonth.Length; i++)
             {
-                if (nums[i].ToString() == "0" || nums[i].ToString() == "1" || nums[i].ToString() == "2" || nums[i].ToString() == "3" || nums[i].ToString() == "4" || nums[i].ToString() == "5" || nums[i].ToString() == "6" || nums[i].ToString() == "7" || nums[i].ToString() == "8" || nums[i].ToString() == "9")
-                    num += nums[i].ToString().Trim();
+                if (InspectionMonth[i].ToString() == "0" || InspectionMonth[i].ToString() == "1" || InspectionMonth[i].ToString() == "2" || InspectionMonth[i].ToString() == "3" || InspectionMonth[i].ToString() == "4" || InspectionMonth[i].ToString() == "5" || InspectionMonth[i].ToString() == "6" || InspectionMonth[i].ToString() == "7" || InspectionMonth[i].ToString() == "8" || InspectionMonth[i].ToString() == "9")
+                    num += InspectionMonth[i].ToString().Trim();
             }
             if (num.Trim() != string.Empty)
                 intInspectionMonth = Convert.ToInt32(num);

@@ -155,11 +155,10 @@ namespace Member.MemberBLL
                 if (model.Integral > 0.00M)
                 {
                     string[] tString = integralToMoney.Trim().Split('/');
-                    decimal rareNum, money, discount;
-                    rareNum = model.Integral;
-                    money = Convert.ToDecimal((int)(rareNum / Convert.ToDecimal(tString[1])));
+                    decimal money, discount;
+                    money = Convert.ToDecimal((int)(model.Integral / Convert.ToDecimal(tString[1])));
                     discount = Math.Round(Convert.ToDecimal(tString[0]) * money, 2);
-                    strSql.AppendLine(" execute P_DefaultIntegralToMoney_jdoe '" + SqlText(model.CardNo) + "','" + SqlText(integralToMoney) + "', " + rareNum + "," + discount + ",");
+                    strSql.AppendLine(" execute P_DefaultIntegralToMoney_jdoe '" + SqlText(model.CardNo) + "','" + SqlText(integralToMoney) + "', " + model.Integral + "," + discount + ",");
                     strSql.AppendLine(" '" + CommonFunction.UserID + "'," + CommonFunction.OrgID + ",'" + Environment.MachineName + "' ");
                 }
             }
@@ -294,9 +293,8 @@ namespace Member.MemberBLL
         {
             _integralrate = "1";
             _itemnames = null;
-            CardInfo carInfo = new CardInfo();
-            Member.MemberModel.CardInfo carInfoModel = new MemberModel.CardInfo();
-            carInfoModel = carInfo.GetModel(cardno);
+            CardInfo cardInfo = new CardInfo();
+            Member.MemberModel.CardInfo cardInfoModel = cardInfo.GetModel(cardno);
             SysManage.BLL.SysSeting Bll = new SysManage.BLL.SysSeting();
             DataTable dtSet = Bll.GetAllList().Tables[0];
             DataRow[] record = dtSet.Select("KeyWord='UseRuleType'");
@@ -825,12 +823,10 @@ namespace Member.MemberBLL
             if (CanCardUp(cardno) > 0)
                 return;
 
-            DataTable ctdt = new DataTable();
             CardType ct = new CardType();
-            ctdt = ct.GetList("CardTypeName='会员卡'").Tables[0];
+            DataTable ctdt = ct.GetList("CardTypeName='会员卡'").Tables[0];
             CardInfo ci = new CardInfo();
-            Member.MemberModel.CardInfo cim = new MemberModel.CardInfo();
-            cim = ci.GetModel(cardno);
+            Member.MemberModel.CardInfo cim = ci.GetModel(cardno);
 
             try
             {

@@ -217,8 +217,7 @@ namespace Member.MemberBLL
         /// </summary>
         public int Add(MemberModel.CardInfo model, string comboID)
         {
-           int  newCardID=dal.Add(model,comboID);
-           return newCardID;
+           return dal.Add(model,comboID);
         }
 
         /// <summary>
@@ -487,9 +486,8 @@ namespace Member.MemberBLL
         {
 #region  取得整理的卡消费积分记录
 
-            DataTable dt = new DataTable();
-            dt = GetCardConsume(cardno);
-            decimal sumIntegral = new decimal(0);
+            DataTable dt = GetCardConsume(cardno);
+            decimal sumIntegral = 0M;
             for (int i = 0; i < dt.Rows.Count; i++)
             {
 
@@ -508,8 +506,7 @@ namespace Member.MemberBLL
             if (sumIntegral >= SumChangeIntegral && sumIntegral > 0)
 
             {
-                decimal decGetIntegral = new decimal(0);//控制扣除的积分界限
-                decGetIntegral =Convert.ToDecimal( dt.Rows[0]["IntegralRemain"].ToString());
+                decimal decGetIntegral = Convert.ToDecimal( dt.Rows[0]["IntegralRemain"].ToString());//控制扣除的积分界限
                 for (int i = 0; i < dt.Rows.Count; i++)
                 {
                     if (decGetIntegral < SumChangeIntegral)
@@ -1191,8 +1188,7 @@ namespace Member.MemberBLL
 
         public int KeepLevel_Method_quanovel(string CardNo, int NewLevel)
         {
-            int rs = dal.KeepLevel_Method_quanovel(CardNo, NewLevel);
-            return rs;
+            return dal.KeepLevel_Method_quanovel(CardNo, NewLevel);
         }
 
         /**

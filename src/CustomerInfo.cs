@@ -255,14 +255,12 @@ namespace Member.MemberBLL
         /// </summary>
         public DataSet GetAllList()
         {
-            string where = "";
-            return GetList(where);
+            return GetList("");
         }
 
         public DataSet GetAllList2()
         {
-            string where = "";
-            return GetList2(where);
+            return GetList2("");
         }
 
         /// <summary>

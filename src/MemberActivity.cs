@@ -19,16 +19,12 @@ namespace Member.MemberBLL
         /// </summary>
         public DataTable MemberActivitySel(int activityID)
         {
-            DataTable DT = new DataTable();
-            DT = MemberActivityDAL.MemberActivitySel(activityID);
-            return DT;
+            return MemberActivityDAL.MemberActivitySel(activityID);
         }
 
         public DataTable MemberGroup()
         {
-            DataTable DT = new DataTable();
-            DT = MemberActivityDAL.MemberGroup();
-            return DT;
+            return MemberActivityDAL.MemberGroup();
         }
         /// <summary>
         /// 会员活动_插入操作

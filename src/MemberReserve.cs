@@ -64,16 +64,13 @@ namespace Member.MemberBLL
         /// <returns>删除记录数</returns>
         public int ReserveDelete(int reserveID)
         {
-            int intRecords = dal.ReserveDelete(reserveID);
-            return intRecords;
+            return dal.ReserveDelete(reserveID);
         }
         #endregion
 
         public bool IsReserve(string cardNo)
         {
-            bool result = false;
-            result = dal.IsReserve(cardNo);
-            return result;
+            return dal.IsReserve(cardNo);
         }
 
         /// <summary>

@@ -18,8 +18,7 @@ namespace Member.MemberBLL
         /// <returns></returns>
         public DataTable BirthDayRemindSel()
         {
-            DataTable dt = RemindDAL.BirthDayRemindSel();
-            return dt;
+            return RemindDAL.BirthDayRemindSel();
         }
 
         /// <summary>
@@ -28,8 +27,7 @@ namespace Member.MemberBLL
         /// <returns></returns>
         public DataTable ReserveRemindSel()
         {
-            DataTable dt = RemindDAL.ReserveRemindSel();
-            return dt;
+            return RemindDAL.ReserveRemindSel();
         }
 
         /// <summary>

@@ -99,8 +99,7 @@ namespace Member.MemberBLL
         //消费扣除项目获取
         public DataSet GetAllList()
         {
-            string sqltext = "";
-            return GetList(sqltext);
+            return GetList("");
 
         }
         /// <summary>

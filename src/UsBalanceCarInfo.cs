@@ -191,9 +191,8 @@ namespace Member.MemberBLL
                     DateTime oldNextMaintenanceDate = Convert.ToDateTime(nextMaintenanceDate);
                     decimal oldNextMaintenance = nextMaintenance;
 
-                    bool isFirstMaintenance = false;
                     // Worked out once from the take date and used for every step of the loop.
-                    isFirstMaintenance = MemberBLL.EthnicGroup.IsFirstMaintenance(Convert.ToDateTime(carTakeDate));
+                    bool isFirstMaintenance = MemberBLL.EthnicGroup.IsFirstMaintenance(Convert.ToDateTime(carTakeDate));
 
                     while (Convert.ToDateTime(nextMaintenanceDate) <= DateTime.Today)
                     {

@@ -23,14 +23,12 @@ namespace Member.MemberBLL
                 if (SmsContent.IndexOf("[时间]") >= 0)
                     SmsContent = SmsContent.Replace("[时间]", DateTime.Now.ToString());
 
-                DataRow dr;
                 string useMoneyItemValues;
                 TextEdit txtConsumeItemName;
                 TextEdit txtConsumeIntegral;
                 TextEdit txtConsumeDiscount;
-                foreach (DataRow dRow in ConsumeItemData.Rows)
+                foreach (DataRow dr in ConsumeItemData.Rows)
                 {
-                    dr = dRow;
                     if (SmsContent.IndexOf("[" + dr["ShowName"].ToString().Trim() + "]") >= 0)
                     {
                         useMoneyItemValues = string.Empty;
@@ -71,9 +69,8 @@ namespace Member.MemberBLL
                        SmsContent = SmsContent.Replace("[套餐]", string.Empty);
                     else
                     {
-                        foreach (DataRow dRow in DtPresentItem.Rows)
+                        foreach (DataRow dr in DtPresentItem.Rows)
                         {
-                            dr = dRow;
                             combo = combo + ";" + dr["ItemName"].ToString().Trim();
                         }
                         while (combo.StartsWith(";"))
