@@ -95,7 +95,7 @@ namespace Member.MemberBLL
         /// <returns></returns>
         public string BuyPackage(string cardno, DataRow[] buyCombos, string ChooseDate, int CycleTime, Member.MemberModel.CardConsume model)
         {
-            CardConsume CardConsumeDAL = new CardConsume();
+            CardConsume cardConsumeBLL = new CardConsume();
             StringBuilder strSql = new StringBuilder();
 
             strSql.AppendLine("BEGIN TRANSACTION;");
@@ -114,7 +114,7 @@ namespace Member.MemberBLL
             foreach (DataRow row in buyCombos)
             {
                 strSql.AppendLine("");
-                strSql.AppendLine("execute USP_RecordSalesPackage_Add_zhongxy '" + SqlText(CardConsumeDAL.GetMaxBillNo())
+                strSql.AppendLine("execute USP_RecordSalesPackage_Add_zhongxy '" + SqlText(cardConsumeBLL.GetMaxBillNo())
                     + "','" + SqlText(cardno) + "','"
                     + SqlText(row["ComboID"].ToString().Trim()) + "','"
                     + SqlText(CommonFunction.UserID) + "','"

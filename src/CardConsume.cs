@@ -725,7 +725,7 @@ namespace Member.MemberBLL
                 if (model.Integral < 0)
                 {
                     Member.MemberModel.CardIntegralAdjust cardIntegralAdjustModel = new MemberModel.CardIntegralAdjust();
-                    CardIntegralAdjust cardIntegralAdjustDal = new CardIntegralAdjust();
+                    CardIntegralAdjust cardIntegralAdjustBLL = new CardIntegralAdjust();
 
                     cardIntegralAdjustModel.AdjustType = "自动";
                     cardIntegralAdjustModel.CardNo = model.CardNo;
@@ -733,7 +733,7 @@ namespace Member.MemberBLL
                     cardIntegralAdjustModel.CreatorId = model.Creator;
                     cardIntegralAdjustModel.Integral = model.Integral;
                     cardIntegralAdjustModel.Reason = "积分兑换现金付款，付款单号:" + model.BillNo;
-                    cardIntegralAdjustDal.Add(cardIntegralAdjustModel);
+                    cardIntegralAdjustBLL.Add(cardIntegralAdjustModel);
                 }
             }
             catch (Exception ex)

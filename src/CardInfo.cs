@@ -238,9 +238,9 @@ namespace Member.MemberBLL
         /// <param name="CardNo"></param>
         /// <param name="Points"></param>
         /// <returns></returns>
-        public int InsertPointsDetail(string CardNo, string ItemName, int Points, int PointsType, DataRow[] buyPakage)
+        public int InsertPointsDetail(string CardNo, string ItemName, int Points, int PointsType, DataRow[] buyPackage)
         {
-            return dal.InsertPointsDetail(CardNo,ItemName, Points, PointsType,buyPakage);
+            return dal.InsertPointsDetail(CardNo,ItemName, Points, PointsType,buyPackage);
         }
 
         /// <summary>
@@ -1309,26 +1309,26 @@ namespace Member.MemberBLL
         /// <summary>
         /// 通过电话手机号获取卡信息 quanovel 
         /// </summary>
-        /// <param name="strMoblie">电话或手机号</param>
+        /// <param name="strMobile">电话或手机号</param>
         /// <returns></returns>
-        public DataSet getCardIfnbyMobile(string strMoblie)
+        public DataSet getCardIfnbyMobile(string strMobile)
         {
-            return dal.getCardIfnbyMobile(strMoblie);
+            return dal.getCardIfnbyMobile(strMobile);
         }
 /// <summary>
 /// 替换短信模板里的特定信息
 /// </summary>
 /// <param name="SmsContent"></param>
 /// <param name="CustomerName"></param>
-/// <param name="Potions"></param>
+/// <param name="Points"></param>
 /// <param name="balanceMoney"></param>
 /// <returns></returns>
-        public string SetMessage(string SmsContent, string CustomerName, decimal Potions, decimal balanceMoney)
+        public string SetMessage(string SmsContent, string CustomerName, decimal Points, decimal balanceMoney)
         {
             if (SmsContent.IndexOf("[姓名]") >= 0)
                 SmsContent = SmsContent.Replace("[姓名]", CustomerName);
             if (SmsContent.IndexOf("[本次赠送积分]") >= 0)
-                SmsContent = SmsContent.Replace("[本次赠送积分]", Potions.ToString());
+                SmsContent = SmsContent.Replace("[本次赠送积分]", Points.ToString());
             if (SmsContent.IndexOf("[剩余积分]") >= 0)
             {
                 SmsContent = SmsContent.Replace("[剩余积分]", balanceMoney.ToString());

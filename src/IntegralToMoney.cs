@@ -14,13 +14,13 @@ namespace Member.MemberBLL
 
         public string AddIntegralToMoney(string cardNo, decimal money, decimal integral, string integralToMoney)
         {
-            string whereString = "execute P_IntegralToMoney_zhongxy '" + SqlValue(cardNo) + "','" + SqlValue(integralToMoney) + "',"
+            string cmdText = "execute P_IntegralToMoney_zhongxy '" + SqlValue(cardNo) + "','" + SqlValue(integralToMoney) + "',"
             + integral.ToString() + "," + money.ToString() + ",'" + CommonFunction.UserID + "'," + CommonFunction.OrgID.ToString() + ",'" + Environment.MachineName + "'";
 
             if (CommonFunction.DataBaseConnectionType == "2")
-                return DbHelper3.ExecuteScalar(whereString);
+                return DbHelper3.ExecuteScalar(cmdText);
             else
-                return DbHelper.ExecuteScalar(whereString).ToString().Trim();
+                return DbHelper.ExecuteScalar(cmdText).ToString().Trim();
         }
 
         public DataTable GetIntegralToMoney(string whereString)
@@ -54,13 +54,13 @@ namespace Member.MemberBLL
 
         public string CancelIntegralToMoney(string id)
         {
-            string whereString = "execute USP_CancelIntegralToMoney_IntegralToMoney '" + SqlValue(id) + "','"
+            string cmdText = "execute USP_CancelIntegralToMoney_IntegralToMoney '" + SqlValue(id) + "','"
             + CommonFunction.UserID + "'," + CommonFunction.OrgID.ToString() + ",'" + Environment.MachineName + "'";
 
             if (CommonFunction.DataBaseConnectionType == "2")
-                return DbHelper3.ExecuteScalar(whereString);
+                return DbHelper3.ExecuteScalar(cmdText);
             else
-                return DbHelper.ExecuteScalar(whereString).ToString().Trim();
+                return DbHelper.ExecuteScalar(cmdText).ToString().Trim();
         }
     }
 }

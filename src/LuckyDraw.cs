@@ -356,15 +356,15 @@ namespace Member.MemberBLL
             }
             else if (ds.Tables.Count >= 3 && Convert.ToInt32(ds.Tables[2].Rows[0][0]) > 0)
             {
-                int a1 = rnd.Next(0, numlist_array.Length);
-                num = numlist_array[a1].Trim();
+                int randomIndex = rnd.Next(0, numlist_array.Length);
+                num = numlist_array[randomIndex].Trim();
             }
             else
             {
-                int a = rnd.Next(1, 101);
+                int randomNumber = rnd.Next(1, 101);
                 for (int i = 0; i < numlist_array.Length; i++)
                 {
-                    if (a.ToString() == numlist_array[i].Trim())
+                    if (randomNumber.ToString() == numlist_array[i].Trim())
                     {
                         num = numlist_array[i].Trim();
                         break;
@@ -373,7 +373,7 @@ namespace Member.MemberBLL
             }
             if (num != string.Empty)
             {
-                int ki = 0;
+                int winningRowNumber = 0;
                 int k = 0;
                 foreach (DataRow dr in ds.Tables[0].Rows)
                 {
@@ -383,35 +383,35 @@ namespace Member.MemberBLL
                     {
                         if (num == Numbers_array[j].Trim())
                         {
-                            ki = k;
+                            winningRowNumber = k;
                             break;
                         }
                     }
-                    if (ki > 0)
+                    if (winningRowNumber > 0)
                     {
                         break;
                     }
                 }
-                if (ki > 0)
+                if (winningRowNumber > 0)
                 {
                     strSql = new StringBuilder();
                     strSql.AppendLine("Insert into WinningRecord(ID,LuckyDrawID,CardNo,Numbers,Number,Ranking,");
                     strSql.AppendLine("Awards,Amount,OID,PeriodOfValidity,IsTake,CreateDate,Creator)");
                     strSql.AppendLine("values('" + CommonFunction.OrgID.ToString() + "'+[dbo].[fn_GetMaxNum]('WinningRecord'," + CommonFunction.OrgID.ToString() + "),'"
-                                    + SqlValue(ds.Tables[0].Rows[ki - 1]["LuckyDrawID"].ToString().Trim()) + "','" + SqlValue(CardNo) + "','"
-                                    + SqlValue(ds.Tables[0].Rows[ki - 1]["Numbers"].ToString().Trim()) + "'," + num + ",'"
-                                    + SqlValue(ds.Tables[0].Rows[ki - 1]["Ranking"].ToString().Trim()) + "','"
-                                    + SqlValue(ds.Tables[0].Rows[ki - 1]["Awards"].ToString().Trim()) + "',"
-                                    + ds.Tables[0].Rows[ki - 1]["Amount"].ToString().Trim() + ","
-                                    + ds.Tables[0].Rows[ki - 1]["OID"].ToString().Trim() + ","
-                                    + (Convert.IsDBNull(ds.Tables[0].Rows[ki - 1]["PeriodOfValidity"]) || ds.Tables[0].Rows[ki - 1]["PeriodOfValidity"].ToString().Trim() == "-1" ? "Null" : "DateAdd(dd," + ds.Tables[0].Rows[ki - 1]["PeriodOfValidity"].ToString().Trim() + ",getdate())")
+                                    + SqlValue(ds.Tables[0].Rows[winningRowNumber - 1]["LuckyDrawID"].ToString().Trim()) + "','" + SqlValue(CardNo) + "','"
+                                    + SqlValue(ds.Tables[0].Rows[winningRowNumber - 1]["Numbers"].ToString().Trim()) + "'," + num + ",'"
+                                    + SqlValue(ds.Tables[0].Rows[winningRowNumber - 1]["Ranking"].ToString().Trim()) + "','"
+                                    + SqlValue(ds.Tables[0].Rows[winningRowNumber - 1]["Awards"].ToString().Trim()) + "',"
+                                    + ds.Tables[0].Rows[winningRowNumber - 1]["Amount"].ToString().Trim() + ","
+                                    + ds.Tables[0].Rows[winningRowNumber - 1]["OID"].ToString().Trim() + ","
+                                    + (Convert.IsDBNull(ds.Tables[0].Rows[winningRowNumber - 1]["PeriodOfValidity"]) || ds.Tables[0].Rows[winningRowNumber - 1]["PeriodOfValidity"].ToString().Trim() == "-1" ? "Null" : "DateAdd(dd," + ds.Tables[0].Rows[winningRowNumber - 1]["PeriodOfValidity"].ToString().Trim() + ",getdate())")
                                     + ",0,getdate(),'" + CommonFunction.UserID
                                     + "')");
                     if (CommonFunction.DataBaseConnectionType == "2")
                         DbHelper3.ExecuteNonQuery(strSql.ToString());
                     else
                         DbHelper.ExecuteSql(strSql.ToString());
-                    num = num + "," + ds.Tables[0].Rows[ki - 1]["Ranking"].ToString().Trim();
+                    num = num + "," + ds.Tables[0].Rows[winningRowNumber - 1]["Ranking"].ToString().Trim();
                 }
             }
             return num;
@@ -472,12 +472,12 @@ namespace Member.MemberBLL
             strSql.AppendLine("from LuckyDrawCardType inner join LuckyDraw");
             strSql.AppendLine("on LuckyDrawCardType.LuckyDrawID=LuckyDraw.[ID]");
             strSql.AppendLine("where CardTypeID='" + SqlValue(cardTypeID) + "' and IsUsed=1");
-            object a = null;
+            object luckyDrawID = null;
             if (CommonFunction.DataBaseConnectionType == "2")
-                a = DbHelper3.ExecuteScalar2(strSql.ToString());
+                luckyDrawID = DbHelper3.ExecuteScalar2(strSql.ToString());
             else
-                a = DbHelper.ExecuteScalar(strSql.ToString());
-            if (a == null) return false;
+                luckyDrawID = DbHelper.ExecuteScalar(strSql.ToString());
+            if (luckyDrawID == null) return false;
             else return true;
         }
     }

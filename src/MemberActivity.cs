@@ -41,10 +41,10 @@ namespace Member.MemberBLL
             ActivityListInsert(memberInfoData, 1, sqlString);
 
             // Returns the new activity's value when positive, otherwise 0.
-            int C = MemberActivityDAL.MemberActivityInsert(memberActivity);
-            if (C > 0)
+            int activityID = MemberActivityDAL.MemberActivityInsert(memberActivity);
+            if (activityID > 0)
             {
-                return C;
+                return activityID;
             }
             else
             {
@@ -123,8 +123,8 @@ namespace Member.MemberBLL
                 // the result matches what is shown on the page.
                 MemberActivityDAL.ActivityListDel(memberActivity.ActivityID);
 
-                string sqlString1 = "select * from ActivityListTemporary where 1=0";
-                ActivityListInsert(memberInfoData, memberActivity.ActivityID, sqlString1);
+                string sqlString = "select * from ActivityListTemporary where 1=0";
+                ActivityListInsert(memberInfoData, memberActivity.ActivityID, sqlString);
             }
 
             return MemberActivityDAL.MemberActivityUpdate(memberActivity);

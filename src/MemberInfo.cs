@@ -31,13 +31,13 @@ namespace Member.MemberBLL
         public DataTable MemberInfoSel(string parameter)
         {
             string sqlstr = "Select MemberID,[头像] as Photo,[会员姓名] as MemberName,[会员卡号] as CardNo,[手机号码] as Mobile,Selected=cast(1 as bit),[会员卡号] as LongCardNo,IsParticipate=cast(0 as bit) from View_MemberCardInfo "+parameter;
-            DataTable tem = new DataTable();
+            DataTable dt = new DataTable();
 
             if (CommonFunction.DataBaseConnectionType == "2")
-                DbHelper3.Query(sqlstr, tem);
+                DbHelper3.Query(sqlstr, dt);
             else
-                tem = DbHelper.Query(sqlstr).Tables[0];
-            return tem ;
+                dt = DbHelper.Query(sqlstr).Tables[0];
+            return dt ;
         }
         /// <summary>
         /// 查询未参与活动的会员信息，addmember

@@ -28,16 +28,16 @@ namespace Member.MemberBLL
         /// </summary>
         public DataTable GetServiceItemDiscout(string itemcode)
         {
-            string StrSql1 = "Select * from ServiceItemDiscount where ItemCode='" + SqlValue(itemcode) + "'";
+            string strSql = "Select * from ServiceItemDiscount where ItemCode='" + SqlValue(itemcode) + "'";
 
             DataTable dt = new DataTable();
             if (CommonFunction.DataBaseConnectionType == "2")
             {
-                DbHelper3.Query(StrSql1, dt);
+                DbHelper3.Query(strSql, dt);
             }
             else
             {
-                dt = DbHelper.Query(StrSql1).Tables[0];
+                dt = DbHelper.Query(strSql).Tables[0];
             }
 
             return dt;
@@ -121,23 +121,23 @@ namespace Member.MemberBLL
         /// </summary>
         public decimal GetDiscount(int cardtypecode, string itemcode)
         {
-            object sical;
+            object discount;
             if (CommonFunction.DataBaseConnectionType == "2")
             {
-                sical = DbHelper3.ExecuteScalar2("Select Discount from ServiceItemDiscount where CardTypeCode=" + cardtypecode + " and ItemCode='" + SqlValue(itemcode) + "'");
+                discount = DbHelper3.ExecuteScalar2("Select Discount from ServiceItemDiscount where CardTypeCode=" + cardtypecode + " and ItemCode='" + SqlValue(itemcode) + "'");
             }
             else
             {
-                sical = DbHelper.ExecuteScalar("Select Discount from ServiceItemDiscount where CardTypeCode=" + cardtypecode + " and ItemCode='" + SqlValue(itemcode) + "'");
+                discount = DbHelper.ExecuteScalar("Select Discount from ServiceItemDiscount where CardTypeCode=" + cardtypecode + " and ItemCode='" + SqlValue(itemcode) + "'");
             }
 
-            if (sical == null)
+            if (discount == null)
             {
                 return 10;
             }
             else
             {
-                return decimal.Parse(sical.ToString());
+                return decimal.Parse(discount.ToString());
             }
         }
         public int ExeSQL(string sqlstring)

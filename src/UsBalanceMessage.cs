@@ -13,7 +13,7 @@ namespace Member.MemberBLL
 {
         public class UsBalanceMessage
         {
-            public string SetSmsContent(string SmsContent, ref LayoutControl layoutControl4, string customerName, DataTable ConsumeItemData, string sumFee, string integral, string ComboItem, DataTable DtPresentItem, string cardNo, string balanceMoney, string balanceIntegral,string allowrance)
+            public string SetSmsContent(string SmsContent, ref LayoutControl layoutControl4, string customerName, DataTable ConsumeItemData, string sumFee, string integral, string ComboItem, DataTable DtPresentItem, string cardNo, string balanceMoney, string balanceIntegral,string allowance)
             {
 
                 #region 短信正文
@@ -56,7 +56,7 @@ namespace Member.MemberBLL
               if (SmsContent.IndexOf("[结算总金额]") >= 0)
                     SmsContent = SmsContent.Replace("[结算总金额]", sumFee);
                 if (SmsContent.IndexOf("[折让价]") >= 0)
-                    SmsContent = SmsContent.Replace("[折让价]", allowrance);
+                    SmsContent = SmsContent.Replace("[折让价]", allowance);
                 if (SmsContent.IndexOf("[本次积分]") >= 0)
                     SmsContent = SmsContent.Replace("[本次积分]", integral);
                 if (SmsContent.IndexOf("[套餐项]") >= 0)
@@ -90,7 +90,7 @@ namespace Member.MemberBLL
                 return SmsContent;
             }
 
-            public string SetSmsContent(string SmsContent, DataTable dtConsumeItem, string customerName, string sumFee, string integral, DataTable DtPresentItem, string cardNo, string balanceMoney, string balanceIntegral,string allowrance)
+            public string SetSmsContent(string SmsContent, DataTable dtConsumeItem, string customerName, string sumFee, string integral, DataTable DtPresentItem, string cardNo, string balanceMoney, string balanceIntegral,string allowance)
             {
                 #region 短信正文
                 if (SmsContent.IndexOf("[姓名]") >= 0)
@@ -101,7 +101,7 @@ namespace Member.MemberBLL
                 if (SmsContent.IndexOf("[结算总金额]") >= 0)
                     SmsContent = SmsContent.Replace("[结算总金额]", sumFee);
                 if (SmsContent.IndexOf("[优惠金额]") >= 0)
-                    SmsContent = SmsContent.Replace("[优惠金额]",allowrance);
+                    SmsContent = SmsContent.Replace("[优惠金额]",allowance);
                 if (SmsContent.IndexOf("[本次积分]") >= 0)
                     SmsContent = SmsContent.Replace("[本次积分]", integral);
 

@@ -64,9 +64,9 @@ namespace Member.MemberBLL
             if (dConsumeMoney <= 0.00M)
             {
                 DataRow[] dr = dtIToMDeduction.Select("ItemName='" + currentItem + "结款'");
-                foreach (DataRow dt in dr)
+                foreach (DataRow row in dr)
                 {
-                    dtIToMDeduction.Rows.Remove(dt);
+                    dtIToMDeduction.Rows.Remove(row);
                 }
                 return;
             }

@@ -296,10 +296,10 @@ namespace Member.MemberDAL
         /// <summary>
         /// 增加一条购买套餐的积分明细，项目名后列出所购套餐的名称
         /// </summary>
-        public int InsertPointsDetail(string cardNo, string itemName, int points, int pointsType, DataRow[] buyPakage)
+        public int InsertPointsDetail(string cardNo, string itemName, int points, int pointsType, DataRow[] buyPackage)
         {
             List<string> names = new List<string>();
-            foreach (DataRow row in buyPakage)
+            foreach (DataRow row in buyPackage)
                 names.Add(Convert.ToString(DbHelper.ExecuteScalar("select ComboName from Combo where ID=@ID", new SqlParameter("@ID", row["ComboID"].ToString().Trim()))));
             return InsertPointsDetail(cardNo, itemName + "(" + string.Join(",", names.ToArray()) + ")", points, pointsType);
         }
@@ -459,9 +459,9 @@ namespace Member.MemberDAL
         /// <summary>
         /// 通过电话或手机号取卡信息
         /// </summary>
-        public DataSet getCardIfnbyMobile(string strMoblie)
+        public DataSet getCardIfnbyMobile(string strMobile)
         {
-            return DbHelper.Query("select * from View_MemberCardInfo where 手机号码=@Mobile or 手机号码2=@Mobile or 联系电话=@Mobile", new SqlParameter("@Mobile", strMoblie));
+            return DbHelper.Query("select * from View_MemberCardInfo where 手机号码=@Mobile or 手机号码2=@Mobile or 联系电话=@Mobile", new SqlParameter("@Mobile", strMobile));
         }
 
         /// <summary>
