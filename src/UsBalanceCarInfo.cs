@@ -65,43 +65,43 @@ namespace Member.MemberBLL
 
             // Estimated days until the mileage interval is reached, or -1 when there is no
             // estimate.
-            int expected1 = GetExpected1(lastMaintenanceDate1, lastMaintenance1, lastMaintenanceDate2, lastMaintenance2, vmt, MaintainMileage);
+            int expectedDays = GetExpectedDays(lastMaintenanceDate1, lastMaintenance1, lastMaintenanceDate2, lastMaintenance2, vmt, MaintainMileage);
 
-            DateTime nextmaintenancedate_app1 = Convert.ToDateTime(nextMaintenanceDate);
-            if (expected1 > 0)
-                nextmaintenancedate_app1 = Convert.ToDateTime(nextMaintenanceDate).AddDays(expected1);
+            DateTime mileageDueDate = Convert.ToDateTime(nextMaintenanceDate);
+            if (expectedDays > 0)
+                mileageDueDate = Convert.ToDateTime(nextMaintenanceDate).AddDays(expectedDays);
 
-            DateTime nextmaintenancedate_app2 = Convert.ToDateTime(nextMaintenanceDate);
+            DateTime periodDueDate = Convert.ToDateTime(nextMaintenanceDate);
             // The period text is read as a leading number followed by a month or year unit. If the
             // unit comes first or the number is missing, that part is skipped; a non-numeric
             // prefix makes Convert throw.
             if (MaintenancePeriod.IndexOf("月") > 0)
-                nextmaintenancedate_app2 = Convert.ToDateTime(nextMaintenanceDate).AddMonths(Convert.ToInt32(MaintenancePeriod.Substring(0, MaintenancePeriod.IndexOf("月"))));
+                periodDueDate = Convert.ToDateTime(nextMaintenanceDate).AddMonths(Convert.ToInt32(MaintenancePeriod.Substring(0, MaintenancePeriod.IndexOf("月"))));
             // A year unit is checked after a month unit, so when the text holds both, the year
             // result wins.
             if (MaintenancePeriod.IndexOf("年") > 0)
-                nextmaintenancedate_app2 = Convert.ToDateTime(nextMaintenanceDate).AddYears(Convert.ToInt32(MaintenancePeriod.Substring(0, MaintenancePeriod.IndexOf("年"))));
+                periodDueDate = Convert.ToDateTime(nextMaintenanceDate).AddYears(Convert.ToInt32(MaintenancePeriod.Substring(0, MaintenancePeriod.IndexOf("年"))));
 
             // Each candidate equals the input date only when its rule gave no change. The earlier
             // of two real candidates is taken; if neither moved, the input date comes back and the
             // caller's loop stops.
-            if (nextmaintenancedate_app1 == Convert.ToDateTime(nextMaintenanceDate))
+            if (mileageDueDate == Convert.ToDateTime(nextMaintenanceDate))
             {
-                if (nextmaintenancedate_app2 != Convert.ToDateTime(nextMaintenanceDate)) return nextmaintenancedate_app2;
+                if (periodDueDate != Convert.ToDateTime(nextMaintenanceDate)) return periodDueDate;
             }
-            else if (nextmaintenancedate_app2 == Convert.ToDateTime(nextMaintenanceDate))
+            else if (periodDueDate == Convert.ToDateTime(nextMaintenanceDate))
             {
-                if (nextmaintenancedate_app1 != Convert.ToDateTime(nextMaintenanceDate)) return nextmaintenancedate_app1;
+                if (mileageDueDate != Convert.ToDateTime(nextMaintenanceDate)) return mileageDueDate;
             }
-            else if (nextmaintenancedate_app1 < nextmaintenancedate_app2)
+            else if (mileageDueDate < periodDueDate)
             {
-                return nextmaintenancedate_app1;
+                return mileageDueDate;
             }
             else
             {
-                return nextmaintenancedate_app2;
+                return periodDueDate;
             }
-            return nextmaintenancedate_app2;
+            return periodDueDate;
         }
 
         /// <summary>
@@ -109,7 +109,7 @@ namespace Member.MemberBLL
         /// With two past services, the two averages are summed and doubled into the interval, which
         /// works out to the interval over their mean.
         /// </summary>
-        private int GetExpected1(object lastMaintenanceDate1, decimal lastMaintenance1, object lastMaintenanceDate2, decimal lastMaintenance2, decimal vmt, int MaintainMileage)
+        private int GetExpectedDays(object lastMaintenanceDate1, decimal lastMaintenance1, object lastMaintenanceDate2, decimal lastMaintenance2, decimal vmt, int MaintainMileage)
         {
             if (lastMaintenanceDate1 == null || lastMaintenanceDate1.ToString().Trim() == string.Empty) return -1;
             // Two-point example: 3000 km over 100 days gives 30/day, and 600 km over 20 days gives
