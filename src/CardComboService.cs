@@ -63,10 +63,10 @@ namespace Member.MemberBLL
             strSql.AppendLine("BEGIN TRY");
             strSql.AppendLine("    update CardComboService");
             strSql.AppendLine("    set SumTimes=" + newTimes.ToString() + ",Times=Times+" + (newTimes - oldTimes).ToString());
-            strSql.AppendLine("    where SalesPackageID='" + SqlText(salesPackageID) + "' and ItemName='" + SqlText(itemName) + "'");
+            strSql.AppendLine("    where SalesPackageID='" + SqlText(salesPackageID.ToString()) + "' and ItemName='" + SqlText(itemName) + "'");
             strSql.AppendLine("");
             strSql.AppendLine("    Insert into SysLog(Infomation,OperateModule,OperateMan)");
-            strSql.AppendLine("    values('修改套餐服务次数,套餐销售编号:" + SqlText(salesPackageID) + ",服务项目:" + SqlText(itemName) + ",原次数:" + oldTimes.ToString() + ",新次数:" + newTimes.ToString() + "','会员管理','" + SqlText(Environment.MachineName + ":" + CommonFunction.UserName) + "')");
+            strSql.AppendLine("    values('修改套餐服务次数,套餐销售编号:" + SqlText(salesPackageID.ToString()) + ",服务项目:" + SqlText(itemName) + ",原次数:" + oldTimes.ToString() + ",新次数:" + newTimes.ToString() + "','会员管理','" + SqlText(Environment.MachineName + ":" + CommonFunction.UserName) + "')");
             strSql.AppendLine("");
             strSql.AppendLine("    select '成功'");
             strSql.AppendLine("END TRY");
@@ -120,7 +120,7 @@ namespace Member.MemberBLL
                     + SqlText(CommonFunction.UserID) + "','"
                     + SqlText(Environment.MachineName) + "',"
                     + CommonFunction.OrgID.ToString()
-                    + ",'" + SqlText(ChooseDate) + "',"
+                    + ",'" + SqlText(ChooseDate.ToString()) + "',"
                     + CycleTime + "");
             }
 

@@ -1019,7 +1019,7 @@ namespace Member.MemberBLL
                 strSql.AppendLine("execute USP_RecordSalesPackage_Add_jdoe '" + SqlText(model.BillNo) + "','" + SqlText(model.CardNo)
                     + "','" + SqlText(dr["ComboID"].ToString().Trim()) + "','" + CommonFunction.UserID
                     + "','" + Environment.MachineName
-                    + "'," + CommonFunction.OrgID.ToString() + ",'" + SqlText(ChooseDate)
+                    + "'," + CommonFunction.OrgID.ToString() + ",'" + SqlText(ChooseDate.ToString())
                     + "'," + CycleTime);
             }
             if (CommonFunction.DataBaseConnectionType == "2") return DbHelper3.ExecuteScalar(strSql.ToString());

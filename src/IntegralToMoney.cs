@@ -15,7 +15,7 @@ namespace Member.MemberBLL
         public string AddIntegralToMoney(string cardNo, decimal money, decimal integral, string integralToMoney)
         {
             string cmdText = "execute P_IntegralToMoney_zhongxy '" + SqlValue(cardNo) + "','" + SqlValue(integralToMoney) + "',"
-            + integral.ToString() + "," + money.ToString() + ",'" + CommonFunction.UserID + "'," + CommonFunction.OrgID.ToString() + ",'" + Environment.MachineName + "'";
+            + integral.ToString() + "," + money.ToString() + ",'" + CommonFunction.UserID.ToString() + "'," + CommonFunction.OrgID.ToString() + ",'" + Environment.MachineName + "'";
 
             if (CommonFunction.DataBaseConnectionType == "2")
                 return DbHelper3.ExecuteScalar(cmdText);
